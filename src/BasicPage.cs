@@ -1,0 +1,6 @@
+/// <summary>
+/// Page with no behaviour beyond PageBase.
+/// </summary>
+public class BasicPage : PageBase {
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour; attaching it only marks an object.
+/// </summary>
+public class EdgeSwipeDetector : MonoBehaviour
+{
+}

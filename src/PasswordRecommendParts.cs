@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// No members of its own.
+/// </summary>
+public class PasswordRecommendParts : PagePartsBase
+{
+}

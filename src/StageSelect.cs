@@ -1,0 +1,6 @@
+/// <summary>
+/// No behaviour beyond PageBase.
+/// </summary>
+public class StageSelect : PageBase
+{
+}
