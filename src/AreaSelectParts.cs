@@ -95,7 +95,7 @@ public class AreaSelectParts : SelectListParts
 		{
 			GameObject _obj = common.InstantiateByRatio(rowPrefab) as GameObject;
 			_obj.name = string.Format("{0:D3}", _i--);
-			_obj.transform.parent = grid.transform;
+			_obj.transform.parent = this.grid.transform;
 			
 			Vector3 _localPosition = _obj.transform.localPosition;
 			_localPosition.z = 0f;

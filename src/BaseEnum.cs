@@ -32,6 +32,14 @@ public enum Hardness
 	HardL3,
 	HardL4,
 	HardL5,
+	/// <summary>
+	/// Soft body, in the fallback rate table of WeaponExtension
+	/// </summary>
+	Slime,
+	/// <summary>
+	/// Armoured, in the fallback rate table of WeaponExtension
+	/// </summary>
+	Armor,
 }
 
 /// <summary>
@@ -67,6 +75,30 @@ public enum Weapon
 	/// Heal
 	/// </summary>
 	Heal		,
+	/// <summary>
+	/// Physical, a category of the fallback rate table of WeaponExtension
+	/// </summary>
+	Physical	,
+	/// <summary>
+	/// Attribute
+	/// </summary>
+	Attribute	,
+	/// <summary>
+	/// Purge
+	/// </summary>
+	Purge		,
+	/// <summary>
+	/// Crawl
+	/// </summary>
+	Crawl		,
+	/// <summary>
+	/// Pierce
+	/// </summary>
+	Pierce		,
+	/// <summary>
+	/// No weapon: a document without weapon_id reads as None.
+	/// </summary>
+	None = 0	,
 }
 
 /// <summary>
@@ -94,4 +126,8 @@ public enum Attr
 	/// 闇属性
 	/// </summary>
 	Dark,
+	/// <summary>
+	/// No attribute: a document without attr_id reads as None, which has no attribute rates (rate 1).
+	/// </summary>
+	None = 0,
 }

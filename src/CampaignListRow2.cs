@@ -64,7 +64,7 @@ public class CampaignListRow2 : ListRowBase
             var doc = new Document(json);
             // The response filter runs before the null check, so failed requests still go through
             // the shared handling.
-            SingletonAppMonoBehaviour<Common>.instance.ResponseFilter(json, background: true);
+            SingletonAppMonoBehaviour<Common>.instance.ResponseFilter(json, _silent: true);
             if(json == null)
             {
                 return;

@@ -1954,9 +1954,9 @@ public class Common: SingletonAppMonoBehaviour<Common> {
         }
     }
 
-    public UnityEngine.Object InstantiateByRatio(GameObject _prefab, Vector3 _position, Quaternion _rotate, bool _convertByRatio = true)
+    public GameObject InstantiateByRatio(GameObject _prefab, Vector3 _position, Quaternion _rotate, bool _convertByRatio = true)
     {
-        UnityEngine.Object _instance = Instantiate(_prefab, _position, _rotate);
+        GameObject _instance = (GameObject)Instantiate(_prefab, _position, _rotate);
 
         if (_convertByRatio) {
             ((GameObject)_instance).transform.localScale *= 160f / screenRatio;
@@ -1966,7 +1966,7 @@ public class Common: SingletonAppMonoBehaviour<Common> {
         return _instance;
     }
 
-    public UnityEngine.Object InstantiateByRatio(GameObject _prefab)
+    public GameObject InstantiateByRatio(GameObject _prefab)
     {
         return InstantiateByRatio(_prefab, _prefab.transform.position, Quaternion.identity);
     }

@@ -50,7 +50,7 @@ public class CommunityMessages : Messages {
         // キャッシュからドキュメントを取得する.
         document = common.cache.Get(option.s("data_key"));
         titleLabel.text = document.s("title");
-        yield return StartCoroutine(SetImageAsset(document.s("room_icon"), roomIcon));
+        yield return StartCoroutine(this.SetImageAsset(document.s("room_icon"), roomIcon));
         congestionSprite.spriteName = document.s("congestion_asset_name");
         
         // スクロールに関する処理

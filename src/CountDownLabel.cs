@@ -25,7 +25,7 @@ public class CountDownLabel : MonoBehaviour
     /// Restarts the countdown each call; a second call starts another coroutine alongside any
     /// earlier one, since none is stopped here.
     /// </summary>
-    public void SetTime(long _until, string _afterFinishString, string _type = "")
+    public void SetTime(long _until, string _afterFinishString = "", string _type = "")
     {
         label = this.GetComponent<UILabel>();
         until = _until;

@@ -24,7 +24,7 @@ public class FollowListRow : ListRowBase
         {
             SingletonAppMonoBehaviour<Common>.instance.loading.Hide();
             // 相手のコメントをログで保持しておきます
-            SingletonAppMonoBehaviour<Common>.instance.ResponseFilter(_json, background: true);
+            SingletonAppMonoBehaviour<Common>.instance.ResponseFilter(_json, _silent: true);
             if (_json != null)
             {
                 messageParts.gameObject.SetActive(true);

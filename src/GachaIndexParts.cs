@@ -197,7 +197,7 @@ public class GachaIndexParts : PagePartsBase
         if (gachaDocuments.ContainsKey("1"))
         {
             if (gachaDocuments["1"].has("began_at") &&
-                IsValidTime(gachaDocuments["1"].i("began_at"), gachaDocuments["1"].i("ended_at"))
+                PageBase.IsValidTime(gachaDocuments["1"].i("began_at"), gachaDocuments["1"].i("ended_at"))
             ) {
                 activeTabId = "1";
                 pageButton_1.disabledSprite = "icon-tab_limited";
@@ -223,7 +223,7 @@ public class GachaIndexParts : PagePartsBase
             bool isActived = false;
 			if (gachaDocuments.ContainsKey("1") &&
 			    gachaDocuments["1"].has("began_at") &&
-			    IsValidTime(gachaDocuments["1"].i("began_at"), gachaDocuments["1"].i("ended_at"))
+			    PageBase.IsValidTime(gachaDocuments["1"].i("began_at"), gachaDocuments["1"].i("ended_at"))
 			) {
                 // The sprite name itself serves as the on/off state: the tab is re-enabled only on
                 // the transition from the disabled sprite, not on every tick.
@@ -418,7 +418,7 @@ public class GachaIndexParts : PagePartsBase
         pageButton_1.isEnabled = false;
         if(gachaDocuments.ContainsKey("1")
             && gachaDocuments["1"].has("began_at")
-            && IsValidTime(gachaDocuments["1"].i("began_at"), gachaDocuments["1"].i("ended_at")) ){
+            && PageBase.IsValidTime(gachaDocuments["1"].i("began_at"), gachaDocuments["1"].i("ended_at")) ){
             pageButton_1.isEnabled = true;
         }
         pageButton_2.isEnabled = true;

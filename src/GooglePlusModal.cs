@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UuidPlugin;
+using static UuidPlugin;
 
 public class GooglePlusModal : MonoBehaviour {
 

@@ -429,7 +429,7 @@ public class GuildRankingListParts : ListParts {
     int cnt = 0;
     //スクロール追加で取得されてるアイテム数関連を無くして、
     //rows全てを対象とさせる。
-    int rowCount = rows.Count - addedRows.Count;
+    int rowCount = this.rows.Count - addedRows.Count;
     ListRowBase[] rows = this.rows.ToArray();
     for( int i = 0; i < rows.Length; ++i ) {
       ListRowBase row = rows[i];

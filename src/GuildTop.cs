@@ -846,7 +846,7 @@ public class GuildTop : PageBase
 		string url = Setting.getBaseURL () + common.cache.consts.s("help_url", "/battles/help");
 		JSONRequester.GetFromServer (url, delegate (JSONObject _json) {
 			common.TouchEnable ();
-			common.ResponseFilter (_json, showErrorMessage: true);
+			common.ResponseFilter (_json, _silent: false);
 
 			if(false == UserInfo.Instance.BattleAnimationSkip)
 			{
@@ -892,7 +892,7 @@ public class GuildTop : PageBase
 		string url = Setting.getBaseURL () + common.cache.consts.s("pray_url", "/battles/pray");
 		JSONRequester.GetFromServer (url, delegate (JSONObject _json) {
 			common.TouchEnable ();
-			common.ResponseFilter (_json, showErrorMessage: true);
+			common.ResponseFilter (_json, _silent: false);
 			
 			if(false == UserInfo.Instance.BattleAnimationSkip)
 			{

@@ -764,7 +764,7 @@ public class ListParts : PagePartsBase
         grid.repositionNow = true;
     }
 
-    public void ChangeRowsFadeInPanels(float _to, bool _withAnimation)
+    public void ChangeRowsFadeInPanels(float _to, bool _withAnimation = false)
     {
         foreach (var _row in rows)
         {

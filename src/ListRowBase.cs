@@ -231,7 +231,7 @@ public class ListRowBase : MonoBehaviour, IPageComponent
     /// 条件は選択中でtureそれ以外はfalse
     /// </summary>
     /// <param name="_val"> 条件 選択中ならtrue それ以外false</param>
-    public bool ChangeSelectCondition(bool _val)
+    public bool ChangeSelectCondition(bool _val = false)
     {
         // Returns true only when the selection state actually changed.
         bool sc = this.selected; //行の元々の状態を取得

@@ -168,7 +168,7 @@ public class MonsterButtonsListComponent : ButtonsListComponentBase {
 					((MonsterListRow)row).UpdateOverlayCondition(mode);
 				}
 				list.common.footer.UpdateDescription(Localization.instance.Get("COMMON_INFO_SELECT_MONSTER"), 450, 32);
-				ResizeDraggablePanel();
+				ResizeDraggablePanel(true);
 				SingletonAppMonoBehaviour<Common>.instance.background.ChangeBackgroundMask("Materials/gradation_list_select_mode");
 			} break;
 		}

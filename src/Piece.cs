@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using IcoParticleSystem;
 
 public class Piece : AppMonoBehaviour
 {
@@ -1428,7 +1427,7 @@ public class Piece : AppMonoBehaviour
                     var _obj = (GameObject)UnityEngine.Object.Instantiate(prefab, Vector3.zero, _rotate);
                     _obj.transform.parent = parent;
                     var _base = _obj.AddComponent<EffectBase>();
-                    _base.pd = _obj.GetComponentsInChildren<IcoParticleSystem.IcoParticleSystem>();
+                    _base.pd = _obj.GetComponentsInChildren<IcoParticleSystem>();
                     return _base;
                 }
             });

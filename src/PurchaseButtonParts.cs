@@ -189,7 +189,7 @@ public class PurchaseButtonParts : ListRowPartsBase {
 		JSONRequester.SendToServer (Setting.getBaseURL() + "/purchase/finish", request, delegate(JSONObject _jsonReturnedFinished) {
 			// Once the retries are used up, the last response is handled like any other, even if
 			// it is an error.
-			if(JSONRequester.lastError != JsonError.OK && retryCount < 3) {
+			if(JSONRequester.lastError != JSONRequester.ErrorType.None && retryCount < 3) {
 				retryCount++;
 				ProceedServerPurchaseFlow (_privateDoc, _privateCompletedCallback);
 			} else {

@@ -46,9 +46,8 @@ public class RejectAllButtonParts : PagePartsBase
 			Localization.instance.Get("C_GUILDMEMBER_REJECT_ALL_CONFIRM"), 
 			"/guilds/reject_all_subscription", 
 			delegate(JSONObject json) {
-				// The server response goes through the common filter, with the version-up prompt
-				// suppressed.
-				Common.instance.ResponseFilter(json, isShowVersionUp:false, isDirectUniSWF:true);
+				// The server response goes through the common filter.
+				Common.instance.ResponseFilter(json);
 			});
 	}
 }

@@ -745,7 +745,7 @@ public class SWFQuestClear : SWFBase
 		if(levelupShown == expIndex) return;
 		levelupShown = expIndex;
 
-		var _swf = SingletonAppMonoBehaviour<Common>.instance.ShowSWF (this.transform, "uniSWF/SWF/mainCharactorLevelup.swf", "levelUp_mc");
+		var _swf = SingletonAppMonoBehaviour<Common>.instance.ShowSWF (this.transform, "uniSWF/SWF/mainCharactorLevelup.swf", "levelUp_mc", 37);
 		var _pos = _swf.transform.localPosition;
 		_pos.x += 18.0f;
 		if (1.0f < SingletonAppMonoBehaviour<Common>.instance.screenRatio)

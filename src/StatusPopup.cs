@@ -129,7 +129,7 @@ public class StatusPopup : PagePartsBase, IPageComponent {
 	}
 
 	private void OnAppCameraTap(bool _pressed) {
-		if (status != Status.Shown || Common.instance.IsLoading()) { return; }
+		if (status != PageBase.Status.Shown || Common.instance.IsLoading()) { return; }
 
 		bool isTouchOverPanel = IsTouchOverPanel();
 		// Only a press over the panel shows the popup; a release or a touch elsewhere hides it.
@@ -142,7 +142,7 @@ public class StatusPopup : PagePartsBase, IPageComponent {
 	}
 
 	private void OnAppCameraDrag() {
-		if (status != Status.Shown || Common.instance.IsLoading()) { return; }
+		if (status != PageBase.Status.Shown || Common.instance.IsLoading()) { return; }
 
 		bool isTouchOverPanel = IsTouchOverPanel();
 		if (isTouchOverPanel) {

@@ -193,7 +193,7 @@ public class UnitEvolutionModal : MonoBehaviour {
 		JSONRequester.GetFromServer(url, (_json) => {
 			// Cached data is not updated here; it is applied in flashCallback so the new unit
 			// appears in sync with the animation.
-			var is_error = SingletonAppMonoBehaviour<Common>.instance.ResponseFilter(_json, use_original_error_handling: false, update_data_by_response: false);
+			var is_error = SingletonAppMonoBehaviour<Common>.instance.ResponseFilter(_json, _updateCache: false);
 			if(is_error) {
 				executeButton.isEnabled = true;
 				return;

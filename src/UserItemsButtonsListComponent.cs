@@ -134,7 +134,7 @@ public class UserItemsButtonsListComponent :
 		}
 
 		// The empty label is toggled after the rows load, since it depends on the new row count.
-		list.ChangeFadeInPanels();
+		list.ChangeFadeInPanels(1f);
 
 		noRecordLabel.gameObject.SetActive(list.rows.Count <= 0);
 	}

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GuildTop;
+using static GuildTop;
 using UITween;
 
 public class UserPage : PageBase

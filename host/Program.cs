@@ -1,0 +1,186 @@
+// The program's start: does Unity's part and no more. It builds the first scene through the
+// engine stand-in's prefab builder, runs the player loop until Application.Quit, and reads
+// commands (tap, wait, screen, quit) from its arguments and standard input, one a line.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+public static class Host
+{
+    // The scene's root objects, as Unity's first scene holds them.
+    static readonly Type[] SceneObjects = {
+        typeof(JSONRequester), typeof(AssetResources), typeof(CatchException), typeof(PurchaseManager), typeof(Tracking), typeof(UnityPush), typeof(AppCamera),
+    };
+
+    public static Common BuildScene()
+    {
+        using (PrefabBuilder.DeferAwake())
+        {
+            var common = PrefabBuilder.Build("Common", typeof(Common)).GetComponent<Common>();
+            for (int i = 0; i <= 6; i++)
+            {
+                common.transform.Find("HUD" + i);
+            }
+            common.transform.Find("HUD0/LeftFrameSprite").gameObject.GetComponent<UISprite>();
+            common.transform.Find("HUD0/RightFrameSprite").gameObject.GetComponent<UISprite>();
+            foreach (var type in SceneObjects) PrefabBuilder.Build(type.Name, type);
+            common.top.type = "Top";
+            common.top.termGo.GetComponent<TermParts>();
+            common.modal.gameObject.SetActive(false);
+            return common;
+        }
+    }
+
+    // Runs one command; false when the program is to end.
+    public static bool Execute(string line)
+    {
+        var words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return true;
+        switch (words[0])
+        {
+            case "tap":
+                Tap(words[1], words.Length > 2 ? words[2] : "OnClick");
+                PlayerLoop.Frame();
+                return true;
+            case "wait":
+                PlayerLoop.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+                return !PlayerLoop.QuitRequested;
+            case "screen":
+                Console.Write(Screen());
+                return true;
+            case "quit":
+                return false;
+            default:
+                Console.WriteLine("unknown command: " + line);
+                return true;
+        }
+    }
+
+    // Sends the click (or the handler the scene's button would send) to the object at that path.
+    public static bool Tap(string path, string message = "OnClick")
+    {
+        var go = Find(path);
+        if (go == null || !go.activeInHierarchy)
+        {
+            Console.WriteLine("tap: no active object at " + path);
+            return false;
+        }
+        var button = go.GetComponents<UIImageButton>().FirstOrDefault();
+        if (button != null && !button.isEnabled)
+        {
+            Console.WriteLine("tap: " + path + " is disabled");
+            return false;
+        }
+        // A handler named on the command goes to the first object up from there that has it.
+        for (var tr = go.transform; message != "OnClick" && tr != null; tr = tr.parent)
+        {
+            if (tr.GetComponents<MonoBehaviour>().Any(c => c.GetType().GetMethods(Flags).Any(m => m.Name == message)))
+            {
+                go = tr.gameObject;
+                break;
+            }
+        }
+        go.SendMessage(message, SendMessageOptions.DontRequireReceiver);
+        return true;
+    }
+
+    const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Instance
+        | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+
+    public static GameObject Find(string path)
+    {
+        var parts = path.Split(new[] { '/' }, 2);
+        foreach (var root in Roots())
+        {
+            if (root.name != parts[0]) continue;
+            if (parts.Length == 1) return root;
+            var tr = FindActive(root.transform, parts[1]);
+            if (tr != null) return tr.gameObject;
+        }
+        return null;
+    }
+
+    // Like Transform.Find, but prefers an active child where names repeat, and never makes one.
+    static Transform FindActive(Transform tr, string path)
+    {
+        var parts = path.Split(new[] { '/' }, 2);
+        Transform found = null;
+        foreach (Transform child in tr)
+        {
+            if (child.name != parts[0]) continue;
+            var t = parts.Length == 1 ? child : FindActive(child, parts[1]);
+            if (t != null && (found == null || (!found.gameObject.activeInHierarchy && t.gameObject.activeInHierarchy))) found = t;
+        }
+        return found;
+    }
+
+    static IEnumerable<GameObject> Roots()
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject);
+    }
+
+    // The active objects with their visible label texts, and the open modal.
+    public static string Screen()
+    {
+        var sb = new StringBuilder();
+        var common = Common.instance;
+        if (common != null && common.currentPage != null) sb.AppendLine("page: " + common.currentPage.name);
+        foreach (var root in Roots()) Print(root.transform, root.name, sb);
+        if (common != null && common.modal != null && common.modal.gameObject.activeInHierarchy)
+            sb.AppendLine("modal: " + common.modal.title + " / " + common.modal.body);
+        return sb.ToString();
+    }
+
+    static void Print(Transform tr, string path, StringBuilder sb)
+    {
+        if (!tr.gameObject.activeInHierarchy) return;
+        var label = tr.GetComponents<UILabel>().FirstOrDefault();
+        if (label != null && !string.IsNullOrEmpty(label.text) && label.alpha > 0f) sb.AppendLine(path + ": " + label.text);
+        foreach (Transform child in tr) Print(child, path + "/" + child.name, sb);
+    }
+}
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        var commands = new BlockingCollection<string>();
+        var dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-client");
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--data" && i + 1 < args.Length) dataPath = args[++i];
+            else commands.Add(args[i]);
+        }
+        Directory.CreateDirectory(dataPath);
+        Application.persistentDataPath = dataPath;
+        new Thread(() =>
+        {
+            string line;
+            while ((line = Console.In.ReadLine()) != null) commands.Add(line);
+            commands.CompleteAdding();
+        }) { IsBackground = true }.Start();
+
+        Host.BuildScene();
+        while (!PlayerLoop.QuitRequested)
+        {
+            if (commands.TryTake(out var line))
+            {
+                if (!Host.Execute(line)) break;
+            }
+            else if (commands.IsCompleted)
+            {
+                break;
+            }
+            else
+            {
+                PlayerLoop.Frame();
+            }
+        }
+        return 0;
+    }
+}

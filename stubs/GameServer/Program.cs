@@ -1,0 +1,22 @@
+// Game server stand-in: `dotnet run --project stubs/GameServer [--port N]` serves http://localhost:3000 by default.
+using System;
+using System.Threading;
+
+namespace GameServer
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            int port = 3000;
+            for (int i = 0; i + 1 < args.Length; i++)
+                if (args[i] == "--port") port = int.Parse(args[i + 1]);
+                else if (args[i] == "--urls") port = new Uri(args[i + 1]).Port;
+            using (new Server(port).Start())
+            {
+                Console.WriteLine("Game server stand-in on http://localhost:" + port);
+                Thread.Sleep(Timeout.Infinite);
+            }
+        }
+    }
+}

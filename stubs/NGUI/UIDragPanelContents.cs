@@ -1,0 +1,7 @@
+// NGUI stand-in: UIDragPanelContents, marks an object whose drags scroll a UIDraggablePanel.
+using UnityEngine;
+
+public class UIDragPanelContents : MonoBehaviour
+{
+	public UIDraggablePanel draggablePanel;
+}

@@ -1,0 +1,436 @@
+// Engine stand-in: builds the objects that prefabs and the scene would have held, from the game's
+// component classes (no prefab or scene files exist here).
+//
+// Rules for a component the builder makes (and for [Serializable] plain classes inside it):
+// - Serialized fields (public, or [SerializeField] non-public; not static, readonly or
+//   [NonSerialized]) that are empty are filled:
+//   * arrays and List<T> become empty;
+//   * GameObject / Transform / component fields get a new blank child object named after the
+//     field, carrying that component (a concrete subclass for an abstract type), built the same
+//     way down to MaxDepth levels;
+//   * a component field whose type an enclosing object already carries (the object itself or an
+//     ancestor, e.g. a part's `common` of type Common) points at that component instead;
+//   * asset fields (Texture, Material, AudioClip, TextAsset, Shader, ScriptableObject ...) get a
+//     blank asset; [Serializable] class fields get a new instance, filled the same way.
+// - Runtime state stays null (the code sets it while running):
+//   * fields whose name starts with the word "current" or "parent" (currentPage, parentPage,
+//     currentStoryViewer, currentPopup ...), except NGUI widgets (a UIWidget subclass such as
+//     currentLabel, which are wired labels);
+//   * GameObject fields named "target", "eventReceiver" or ending in "Target" (message receivers:
+//     the library falls back to its own object when they are empty);
+//   * a field typed as a singleton (a SingletonAppMonoBehaviour<T> subclass, e.g. `common`) is
+//     never built: it points at an enclosing one or the live one in the scene, else stays null;
+//   * a field typed as a page (a PageBase subclass, e.g. Background.quest, PagePartsBase.page)
+//     points at an enclosing page or stays null; it is built only on a singleton, i.e. a scene
+//     root object (Common.top, the title page placed in the scene).
+// - On built objects Transform.Find of a missing path makes blank built children, and
+//   GetComponent / GetComponentInChildren of a missing component add a blank built one (Collider
+//   gives a BoxCollider). Objects the code makes with `new GameObject` stay strict.
+// - Awake (then OnEnable) runs only once the whole built object graph is filled; prefab assets
+//   (Resources.Load) get no callbacks until they are instantiated.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class PrefabBuilder
+    {
+        // Resources path -> component class name where the path's last part names no class. A key
+        // ending in '/' applies to every path under it.
+        public static Dictionary<string, string> PathTable = new Dictionary<string, string>
+        {
+            { "Common/Pages/Basic", "BasicPage" },
+            { "Common/Pages/Lobi", "LobiPage" },
+            { "Common/App/UuidRequester", "UuidRequesterAndroid" },
+            { "Common/App/DropIcon", "DroppedIcon" },
+            { "Common/App/SkipButton", "UIImageButton" },
+            { "Common/Piece/UserUnitLargeRow", "UnitListRow" },
+            { "Common/Piece/UserUnitListRow", "UnitListRow" },
+            { "Common/Piece/UserUnitRectangleRow", "UnitListRow" },
+            { "Common/Piece/UserUnitIconRow", "UnitListRow" },
+            { "Common/Piece/UserMonsterGuildDeckSharedRow", "MonsterListRow" },
+            { "Common/Piece/UserMonsterRectangleRow", "MonsterListRow" },
+            { "Common/Piece/GuildMonsterListRow", "MonsterListRow" },
+            { "Common/PageParts/MessageModal", "UserMessageParts" },
+            { "Common/PageParts/List/IndicatorIcon", "UISprite" },
+            { "Common/PageParts/ModalScrollableLabel", "UILabel" },
+            { "Common/PageParts/ModalScrollableInput", "UIInput" },
+            { "Common/ModalContents/List", "ListModalContents" },
+            { "Quest/Flag", "UITexture" },
+            { "StampPopup", "MessageStampPopup" },
+            { "Story/Actress/NaviActressPanel", "Navi" },
+            { "Story/Actress/", "UIAtlas" },
+            { "SS/", "Script_SpriteStudio_PartsRoot" },
+            { "IcoParticle/", "EffectBase" },
+        };
+
+        public static int MaxDepth = 6;
+
+        static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
+        static readonly Dictionary<Type, Type> s_concrete = new Dictionary<Type, Type>();
+
+        // Inside `using (PrefabBuilder.DeferAwake()) { ... }` Awake and OnEnable of everything made
+        // wait until the end; then every Awake runs, then every OnEnable, in creation order.
+        public static IDisposable DeferAwake()
+        {
+            return Engine.Defer(false);
+        }
+
+        // A built scene object carrying componentType (may be null), its fields filled.
+        public static GameObject Build(string name, Type componentType)
+        {
+            return Build(name, componentType, null);
+        }
+
+        public static GameObject Build(string name, Type componentType, Transform parent)
+        {
+            using (Engine.Defer(false))
+            {
+                return BuildObject(name, componentType, parent, 0, false);
+            }
+        }
+
+        public static T Build<T>(string name, Transform parent = null) where T : Component
+        {
+            return (T)Build(name, typeof(T), parent).FindComponent(typeof(T));
+        }
+
+        // Fills the empty serialized fields of a component added by hand, as the builder would.
+        public static void Fill(Component component)
+        {
+            using (Engine.Defer(false))
+            {
+                FillFields(component, component.gameObject, 0);
+            }
+        }
+
+        public static bool IsBuilt(GameObject go) { return go != null && go.m_built; }
+
+        public static void SetBuilt(GameObject go, bool built) { go.m_built = built; }
+
+        // A component type of the game (or a library) by class name, from all loaded assemblies.
+        public static Type FindType(string name)
+        {
+            Type found;
+            if (s_types.TryGetValue(name, out found)) return found;
+            found = null;
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = a.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (Type t in types)
+                {
+                    if (t == null || t.Name != name || !typeof(Component).IsAssignableFrom(t)) continue;
+                    if (found == null || (found.Namespace != null && t.Namespace == null)) found = t;
+                }
+            }
+            s_types[name] = found;
+            return found;
+        }
+
+        internal static Type TypeForPath(string path)
+        {
+            string name;
+            if (PathTable.TryGetValue(path, out name)) return FindType(name);
+            string best = null;
+            foreach (KeyValuePair<string, string> kv in PathTable)
+                if (kv.Key.EndsWith("/") && path.StartsWith(kv.Key) && (best == null || kv.Key.Length > best.Length))
+                    best = kv.Key;
+            if (best != null) return FindType(PathTable[best]);
+            return FindType(LastPart(path));
+        }
+
+        internal static string LastPart(string path)
+        {
+            int i = path.LastIndexOf('/');
+            return i < 0 ? path : path.Substring(i + 1);
+        }
+
+        // A prefab asset for a Resources path: not in the scene, no callbacks until instantiated.
+        internal static GameObject BuildAsset(string name, Type componentType)
+        {
+            return BuildObject(name, componentType, null, 0, true);
+        }
+
+        internal static Component AddMissing(GameObject go, Type type)
+        {
+            Type ct = Concrete(type);
+            if (ct == null || !typeof(Component).IsAssignableFrom(ct)) return null;
+            using (Engine.Defer(true))
+            {
+                Component c = Engine.AddComponent(go, ct);
+                if (c != null) FillFields(c, go, MaxDepth - 2);
+                return c;
+            }
+        }
+
+        internal static Transform MakeMissingChild(Transform parent, string name)
+        {
+            using (Engine.Defer(true))
+            {
+                return BuildObject(name, null, parent, 0, parent.m_gameObject.m_asset).m_transform;
+            }
+        }
+
+        internal static void ClearCache()
+        {
+            s_types.Clear();
+        }
+
+        // ---- building ----
+
+        static GameObject BuildObject(string name, Type componentType, Transform parent, int depth, bool asset)
+        {
+            GameObject go = new GameObject(name, asset);
+            go.m_built = true;
+            if (parent != null)
+            {
+                go.m_transform.m_parent = parent;
+                parent.m_children.Add(go.m_transform);
+            }
+            if (componentType != null && typeof(Component).IsAssignableFrom(componentType) && componentType != typeof(Transform))
+            {
+                Type ct = Concrete(componentType);
+                Component c = ct == null ? null : Engine.AddComponent(go, ct);
+                if (c != null && depth < MaxDepth) FillFields(c, go, depth);
+            }
+            return go;
+        }
+
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            if (f.IsStatic || f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
+            return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+        }
+
+        internal static bool IsEngineBase(Type t)
+        {
+            return t == null || t == typeof(object) || t == typeof(Object) || t == typeof(Component)
+                || t == typeof(Behaviour) || t == typeof(MonoBehaviour);
+        }
+
+        internal static IEnumerable<FieldInfo> Fields(Type type)
+        {
+            for (Type t = type; !IsEngineBase(t); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    yield return f;
+        }
+
+        internal static bool IsSerializableClass(Type t)
+        {
+            if (!t.IsClass || t.IsAbstract || typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t)) return false;
+            if (t == typeof(string) || t.IsArray || t.IsGenericType) return false;
+            if (t.Namespace != null && t.Namespace.StartsWith("System")) return false;
+            return t.IsDefined(typeof(SerializableAttribute), false);
+        }
+
+        static void FillFields(object target, GameObject owner, int depth)
+        {
+            foreach (FieldInfo f in Fields(target.GetType()))
+            {
+                if (!IsSerialized(f)) continue;
+                Type ft = f.FieldType;
+                object v = f.GetValue(target);
+                Object uo = v as Object;
+                if (v != null && (uo == null || !uo.m_destroyed))
+                {
+                    if (uo == null && IsSerializableClass(v.GetType()) && depth < MaxDepth) FillFields(v, owner, depth + 1);
+                    continue;
+                }
+                try
+                {
+                    object nv = MakeValue(f, ft, target.GetType(), owner, depth);
+                    if (nv != null) f.SetValue(target, nv);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("PrefabBuilder: " + target.GetType().Name + "." + f.Name + ": " + e.Message);
+                }
+            }
+        }
+
+        static object MakeValue(FieldInfo f, Type ft, Type ownerType, GameObject owner, int depth)
+        {
+            if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
+            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
+            if (typeof(Object).IsAssignableFrom(ft))
+            {
+                bool isGo = ft == typeof(GameObject), isTr = ft == typeof(Transform);
+                if (isGo || isTr || typeof(Component).IsAssignableFrom(ft))
+                {
+                    if (IsRuntimeState(f)) return null;
+                    if (!isGo && !isTr)
+                    {
+                        Component anc = FindEnclosing(owner, ft);
+                        if (anc != null) return anc;
+                        if (IsSingleton(ft))
+                        {
+                            foreach (Object o in Engine.FindObjects(ft, false)) return o;
+                            return null;
+                        }
+                        if (HasBaseNamed(ft, "PageBase") && !IsSingleton(ownerType)) return null;
+                    }
+                    Type ct = isGo || isTr ? null : Concrete(ft);
+                    if (!isGo && !isTr && ct == null) return null;
+                    GameObject child = BuildObject(f.Name, ct, owner.m_transform, depth + 1, owner.m_asset);
+                    if (isGo) return child;
+                    if (isTr) return child.m_transform;
+                    return child.FindComponent(ct);
+                }
+                return BlankAsset(ft, f.Name);
+            }
+            if (IsSerializableClass(ft) && depth < MaxDepth)
+            {
+                object inst = Activator.CreateInstance(ft, true);
+                FillFields(inst, owner, depth + 1);
+                return inst;
+            }
+            return null;
+        }
+
+        static bool StartsWithWord(string name, string word)
+        {
+            if (!name.StartsWith(word, StringComparison.Ordinal)) return false;
+            if (name.Length == word.Length) return true;
+            char c = name[word.Length];
+            return char.IsUpper(c) || c == '_' || char.IsDigit(c);
+        }
+
+        static bool HasBaseNamed(Type t, string name)
+        {
+            for (; t != null; t = t.BaseType)
+            {
+                string n = t.IsGenericType ? t.GetGenericTypeDefinition().Name : t.Name;
+                if (n == name) return true;
+            }
+            return false;
+        }
+
+        static bool IsRuntimeState(FieldInfo f)
+        {
+            string n = f.Name;
+            if ((StartsWithWord(n, "current") || StartsWithWord(n, "parent")) && !HasBaseNamed(f.FieldType, "UIWidget")) return true;
+            if (f.FieldType == typeof(GameObject) && (n == "target" || n == "eventReceiver" || n.EndsWith("Target", StringComparison.Ordinal))) return true;
+            return false;
+        }
+
+        static bool IsSingleton(Type t)
+        {
+            return HasBaseNamed(t, "SingletonAppMonoBehaviour`1");
+        }
+
+        static Component FindEnclosing(GameObject owner, Type type)
+        {
+            for (Transform t = owner.m_transform; t != null; t = t.m_parent)
+            {
+                Component c = t.m_gameObject.FindComponent(type);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        static Object BlankAsset(Type ft, string name)
+        {
+            if (ft == typeof(Object)) return null;
+            Type ct = Concrete(ft);
+            if (ct == null) return null;
+            Object o;
+            if (typeof(ScriptableObject).IsAssignableFrom(ct)) o = ScriptableObject.CreateInstance(ct);
+            else if (ct.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                o = (Object)Activator.CreateInstance(ct, true);
+            else return null;
+            if (o != null) o.name = name;
+            return o;
+        }
+
+        // A type that can be made for t: t itself, or for an abstract base its usual (or first
+        // by name) concrete subclass.
+        internal static Type Concrete(Type t)
+        {
+            if (t == typeof(Collider)) return typeof(BoxCollider);
+            if (t == typeof(Renderer)) return typeof(MeshRenderer);
+            if (t == typeof(Texture)) return typeof(Texture2D);
+            if (t.IsInterface) return null;
+            if (!t.IsAbstract) return t;
+            Type found;
+            if (s_concrete.TryGetValue(t, out found)) return found;
+            found = null;
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = a.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (Type c in types)
+                {
+                    if (c == null || c.IsAbstract || c.IsGenericTypeDefinition || !t.IsAssignableFrom(c)) continue;
+                    if (found == null || string.CompareOrdinal(c.FullName, found.FullName) < 0) found = c;
+                }
+            }
+            s_concrete[t] = found;
+            return found;
+        }
+    }
+
+    // Field copying for Instantiate. Serialized fields are copied as Unity deserializes them
+    // (arrays and lists duplicated, [Serializable] classes deep-copied); other fields are copied
+    // shallowly too, except collections and other objects held in non-serialized fields, which
+    // keep the copy's own value from its constructor so that copies never share mutable state.
+    // References to objects inside the cloned hierarchy point at the copy's counterparts.
+    internal static class Cloner
+    {
+        static readonly object Keep = new object();
+
+        internal static void CopyFields(object src, object dst, Dictionary<object, object> map)
+        {
+            foreach (FieldInfo f in PrefabBuilder.Fields(src.GetType()))
+            {
+                if (f.IsStatic || f.IsLiteral) continue;
+                object v = f.GetValue(src);
+                object nv = CopyValue(v, PrefabBuilder.IsSerialized(f), map, 0);
+                if (nv != Keep) f.SetValue(dst, nv);
+            }
+        }
+
+        static object CopyValue(object v, bool serialized, Dictionary<object, object> map, int depth)
+        {
+            if (v == null) return null;
+            Object uo = v as Object;
+            if (uo != null)
+            {
+                object m;
+                return map.TryGetValue(uo, out m) ? m : uo;
+            }
+            Type t = v.GetType();
+            if (t.IsValueType || v is string) return v;
+            if (!serialized || depth > 8) return serialized ? v : Keep;
+            Array a = v as Array;
+            if (a != null)
+            {
+                Array na = Array.CreateInstance(t.GetElementType(), a.Length);
+                for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), true, map, depth + 1), i);
+                return na;
+            }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                IList list = (IList)Activator.CreateInstance(t);
+                foreach (object e in (IList)v) list.Add(CopyValue(e, true, map, depth + 1));
+                return list;
+            }
+            if (PrefabBuilder.IsSerializableClass(t))
+            {
+                object copy = Activator.CreateInstance(t, true);
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (f.IsLiteral) continue;
+                    object nv = CopyValue(f.GetValue(v), PrefabBuilder.IsSerialized(f), map, depth + 1);
+                    if (nv != Keep) f.SetValue(copy, nv);
+                }
+                return copy;
+            }
+            return v;
+        }
+    }
+}
