@@ -1,6 +1,6 @@
 // The program's start: does Unity's part and no more. It builds the first scene through the
 // engine stand-in's prefab builder, runs the player loop until Application.Quit, and reads
-// commands (tap, wait, screen, quit) from its arguments and standard input, one a line.
+// commands (tap, type, wait, screen, quit) from its arguments and standard input, one a line.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -45,6 +45,12 @@ public static class Host
         {
             case "tap":
                 Tap(words[1], words.Length > 2 ? words[2] : "OnClick");
+                PlayerLoop.Frame();
+                return true;
+            case "type":
+                var input = Find(words[1])?.GetComponents<UIInput>().FirstOrDefault();
+                if (input == null) Console.WriteLine("type: no input at " + words[1]);
+                else input.text = string.Join(" ", words.Skip(2));
                 PlayerLoop.Frame();
                 return true;
             case "wait":

@@ -91,7 +91,8 @@ public class PowerupButton : MonoBehaviour
         }
         if (quest == null)
         {
-            quest = (Quest)Object.FindObjectOfType(typeof(Quest));
+            // The gauge belongs to the quest page it sits in.
+            quest = GetComponentInParent<Quest>() ?? (Quest)Object.FindObjectOfType(typeof(Quest));
             if (quest == null)
             {
                 return;

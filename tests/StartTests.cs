@@ -23,4 +23,17 @@ public class StartTests
         Assert.Contains("COMMUNICATION_ERR", Harness.Screen);
         Assert.False(common.IsPrepared());
     }
+
+    [Fact]
+    public void AStoredUuidWithAWrongHashIsNotUsed()
+    {
+        var data = Harness.NewDataFolder();
+        Application.persistentDataPath = data;
+        PlayerPrefs.SetString("UUID", "copied-uuid");
+        PlayerPrefs.SetString("UUID_H", "not-its-hash");
+        PlayerPrefs.Save();
+
+        Harness.Boot(data: data);
+        Assert.True(UserInfo.Instance.IsUUIDBlank());
+    }
 }

@@ -82,6 +82,8 @@ namespace GameServer
                 var doc = JsonNode.Parse(text);
                 doc["data"]["user"]["game_status"] = Registered ? 2 : 0;
                 doc["data"]["consts"]["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                // AP counts as last updated when the preset is served, so it recovers from there.
+                doc["data"]["user"]["int_ap_updated_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 text = doc.ToJsonString();
             }
             Write(ctx, Encoding.UTF8.GetBytes(text), "application/json");

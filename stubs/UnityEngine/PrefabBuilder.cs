@@ -61,6 +61,8 @@ namespace UnityEngine
             { "Quest/Flag", "UITexture" },
             { "StampPopup", "MessageStampPopup" },
             { "Story/Actress/NaviActressPanel", "Navi" },
+            { "Story/Actress/Actress", "Actress" },
+            { "Story/Actress/ScoutActress", "ScoutActress" },
             { "Story/Actress/", "UIAtlas" },
             { "SS/", "Script_SpriteStudio_PartsRoot" },
             { "IcoParticle/", "EffectBase" },
