@@ -30,7 +30,13 @@ public static class Host
             common.transform.Find("HUD0/RightFrameSprite").gameObject.GetComponent<UISprite>();
             foreach (var type in SceneObjects) PrefabBuilder.Build(type.Name, type);
             common.top.type = "Top";
+            // The scene marks the shared page parts so that pages don't take them along when they go.
+            foreach (PagePartsBase shared in new PagePartsBase[] { common.header, common.footer, common.message, common.background, common.storyTrigger }) shared.sharedParts = true;
             common.top.termGo.GetComponent<TermParts>();
+            common.top.mailButton.GetComponent<MailButton>();
+            // The modal's labels and buttons sit in its panel, which hiding zooms out.
+            foreach (Transform child in new List<Transform>(common.modal.transform.Cast<Transform>()))
+                if (child != common.modal.panelGo.transform && child != common.modal.overlay.transform) child.parent = common.modal.panelGo.transform;
             common.modal.gameObject.SetActive(false);
             return common;
         }
@@ -82,7 +88,9 @@ public static class Host
             Console.WriteLine("tap: " + path + " is disabled");
             return false;
         }
-        // A handler named on the command goes to the first object up from there that has it.
+        // A handler named on the command goes to the first object up from there that has it,
+        // with the tapped object along, as UIButtonMessage sends its own object.
+        var tapped = go;
         for (var tr = go.transform; message != "OnClick" && tr != null; tr = tr.parent)
         {
             if (tr.GetComponents<MonoBehaviour>().Any(c => c.GetType().GetMethods(Flags).Any(m => m.Name == message)))
@@ -91,7 +99,13 @@ public static class Host
                 break;
             }
         }
-        go.SendMessage(message, SendMessageOptions.DontRequireReceiver);
+        // A plain tap is a press and a release before the click, as NGUI's camera sends them (list rows act on the release).
+        if (message == "OnClick")
+        {
+            go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+            go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        }
+        go.SendMessage(message, message == "OnClick" ? null : tapped, SendMessageOptions.DontRequireReceiver);
         return true;
     }
 
@@ -137,7 +151,7 @@ public static class Host
         var common = Common.instance;
         if (common != null && common.currentPage != null) sb.AppendLine("page: " + common.currentPage.name);
         foreach (var root in Roots()) Print(root.transform, root.name, sb);
-        if (common != null && common.modal != null && common.modal.gameObject.activeInHierarchy)
+        if (common != null && common.modal != null && common.modal.panelGo.activeInHierarchy)
             sb.AppendLine("modal: " + common.modal.title + " / " + common.modal.body);
         return sb.ToString();
     }

@@ -80,4 +80,19 @@ public static class Harness
     }
 
     public static string Screen => Host.Screen();
+
+    // A registered player taps start on the title screen and reaches a loaded Home, closing the
+    // day's login stamp popup on the way as the player would (it shows once a day per device).
+    public static Common Home(string data = null, string baseUrl = null)
+    {
+        var common = Boot(registered: true, data: data, baseUrl: baseUrl);
+        Until(() => common.top.touchCollider.activeInHierarchy);
+        Tap("Common/top/touchCollider", "GameStartClick");
+        Until(() =>
+        {
+            if (Host.Find("Common/HUD0/PopupParts") != null) Host.Tap("Common/HUD0/PopupParts", "PopupClose");
+            return common.currentPage != null && common.currentPage.type == "Home" && !common.isLoading;
+        });
+        return common;
+    }
 }

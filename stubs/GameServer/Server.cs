@@ -15,6 +15,8 @@ namespace GameServer
         readonly string dataDir;
         // The one piece of state: a new player until /users/update brings tutorial_finish.
         public bool Registered;
+        // A player level for the preset data other than the file's (0: keep the file's), set by tests.
+        public int UserLevel;
 
         public int Port { get; }
 
@@ -81,6 +83,7 @@ namespace GameServer
             {
                 var doc = JsonNode.Parse(text);
                 doc["data"]["user"]["game_status"] = Registered ? 2 : 0;
+                if (UserLevel > 0) doc["data"]["user"]["level"] = UserLevel;
                 doc["data"]["consts"]["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 // AP counts as last updated when the preset is served, so it recovers from there.
                 doc["data"]["user"]["int_ap_updated_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();

@@ -49,12 +49,14 @@ public abstract class UIWidget : MonoBehaviour
 		}
 	}
 
-	/// <summary>The UIPanel on this object or the nearest parent, or null.</summary>
+	/// <summary>The UIPanel on this object or the nearest parent; with none, one is added to the
+	/// topmost parent, as the library does for a widget outside any panel.</summary>
 	public UIPanel panel
 	{
 		get
 		{
 			if (mPanel == null) mPanel = NGUITools.FindInParents<UIPanel>(transform);
+			if (mPanel == null && transform.parent != null) mPanel = transform.root.gameObject.AddComponent<UIPanel>();
 			return mPanel;
 		}
 		set { mPanel = value; }

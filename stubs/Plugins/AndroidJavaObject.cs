@@ -25,7 +25,7 @@ namespace UnityEngine
 
 		public void CallStatic(string _methodName, params object[] _args)
 		{
-			Debug.Log("AndroidJavaObject " + className + "." + _methodName + " (static): no Java side");
+			Debug.Log("AndroidJavaObject " + className + "." + _methodName + "(" + string.Join(", ", _args) + ") (static): no Java side");
 		}
 
 		public ReturnType CallStatic<ReturnType>(string _methodName, params object[] _args)

@@ -4,7 +4,7 @@
 // Rules for a component the builder makes (and for [Serializable] plain classes inside it):
 // - Serialized fields (public, or [SerializeField] non-public; not static, readonly or
 //   [NonSerialized]) that are empty are filled:
-//   * arrays and List<T> become empty;
+//   * arrays, List<T> and strings become empty (Unity keeps no null string);
 //   * GameObject / Transform / component fields get a new blank child object named after the
 //     field, carrying that component (a concrete subclass for an abstract type), built the same
 //     way down to MaxDepth levels;
@@ -18,6 +18,11 @@
 //     currentLabel, which are wired labels);
 //   * GameObject fields named "target", "eventReceiver" or ending in "Target" (message receivers:
 //     the library falls back to its own object when they are empty);
+//   * fields typed as a battle piece (a Piece subclass: Quest.mainCharacter, a panel's unit_)
+//     or an SWF effect (an SWFBase subclass, which Common.CreateSWF / ShowSWF make), except
+//     SWFPrologue, which IntroduceText's prefab holds;
+//   * a row's or list component's `list` (ListRowBase.list, ListComponentBase.list): the list
+//     that makes the row sets it; a row placed by other code (a TabList table) has none;
 //   * a field typed as a singleton (a SingletonAppMonoBehaviour<T> subclass, e.g. `common`) is
 //     never built: it points at an enclosing one or the live one in the scene, else stays null;
 //   * a field typed as a page (a PageBase subclass, e.g. Background.quest, PagePartsBase.page)
@@ -43,6 +48,9 @@ namespace UnityEngine
         {
             { "Common/Pages/Basic", "BasicPage" },
             { "Common/Pages/Lobi", "LobiPage" },
+            { "Common/Pages/GuildCreate", "GuildNotJoinedPageBase" },
+            { "Common/Pages/GuildSearchNotJoined", "GuildNotJoinedPageBase" },
+            { "Common/Pages/GuildWaitForInvitation", "GuildNotJoinedPageBase" },
             { "Common/App/UuidRequester", "UuidRequesterAndroid" },
             { "Common/App/DropIcon", "DroppedIcon" },
             { "Common/App/SkipButton", "UIImageButton" },
@@ -53,8 +61,11 @@ namespace UnityEngine
             { "Common/Piece/UserMonsterGuildDeckSharedRow", "MonsterListRow" },
             { "Common/Piece/UserMonsterRectangleRow", "MonsterListRow" },
             { "Common/Piece/GuildMonsterListRow", "MonsterListRow" },
+            { "Common/Piece/UserSkillListRow", "ListRowBase" },
             { "Common/PageParts/MessageModal", "UserMessageParts" },
             { "Common/PageParts/List/IndicatorIcon", "UISprite" },
+            { "Common/PageParts/List/QuestAreaButtonListRow", "AreaListButton" },
+            { "Common/PageParts/List/StageListRow", "ListRowBase" },
             { "Common/PageParts/ModalScrollableLabel", "UILabel" },
             { "Common/PageParts/ModalScrollableInput", "UIInput" },
             { "Common/ModalContents/List", "ListModalContents" },
@@ -66,6 +77,47 @@ namespace UnityEngine
             { "Story/Actress/", "UIAtlas" },
             { "SS/", "Script_SpriteStudio_PartsRoot" },
             { "IcoParticle/", "EffectBase" },
+        };
+
+        // Asset name (a Resources path's last part) -> what its prefab holds beyond the blank
+        // fields: lists wired by hand in the editor, children the code looks up by type.
+        public static Dictionary<string, Action<GameObject>> AssetParts = new Dictionary<string, Action<GameObject>>
+        {
+            // Mission: a cleared-count badge and a summary label per category (six).
+            { "Mission", go => {
+                var m = (Mission)go.FindComponent(typeof(Mission));
+                for (int i = 0; i < 6; i++)
+                {
+                    m.clearedMissionGOs.Add(BuildObject("cleared" + i, null, go.m_transform, 1, true));
+                    m.summaryLabels.Add((UILabel)BuildObject("summary" + i, typeof(UILabel), go.m_transform, 1, true).FindComponent(typeof(UILabel)));
+                }
+            } },
+            // The scout animation: the part instances GachaAnimation switches by ID.
+            { "scout", go => {
+                foreach (int id in new[] { 21, 22, 23 })
+                    ((Script_SpriteStudio_PartsInstance)BuildObject("part" + id, typeof(Script_SpriteStudio_PartsInstance), go.m_transform, 1, true)
+                        .FindComponent(typeof(Script_SpriteStudio_PartsInstance))).ID = id;
+            } },
+            // The battle page: five unit panels, each with its seed panel, in both lists (the seed
+            // effect in a holder of its own), the drop icon prefab; the flag, story viewer and heal
+            // effect are made by the code while it runs.
+            { "Quest", go => {
+                var q = (Quest)go.FindComponent(typeof(Quest));
+                if (q == null) return;
+                q.unitControllerPanel = new UnitControllerPanel[5];
+                q.seedControllerPanel = new SeedControllerPanel[5];
+                for (int i = 0; i < 5; i++)
+                {
+                    q.unitControllerPanel[i] = (UnitControllerPanel)BuildObject("UnitControllerPanel" + (i + 1), typeof(UnitControllerPanel), go.m_transform.Find("L4"), 2, true).FindComponent(typeof(UnitControllerPanel));
+                    q.seedControllerPanel[i] = q.unitControllerPanel[i].seedControllerPanel;
+                    // The panel shows and hides its seed effect through the effect's own parent.
+                    q.unitControllerPanel[i].effectMc.transform.parent = BuildObject("effectMcBase", null, q.unitControllerPanel[i].transform, 3, true).m_transform;
+                }
+                q.droppedIconPrefab = (GameObject)Resources.Load("Common/App/DropIcon");
+                q.flag = null;
+                q.storyViewer = null;
+                q.IyashiEffectPrefab = null;
+            } },
         };
 
         public static int MaxDepth = 6;
@@ -154,7 +206,10 @@ namespace UnityEngine
         // A prefab asset for a Resources path: not in the scene, no callbacks until instantiated.
         internal static GameObject BuildAsset(string name, Type componentType)
         {
-            return BuildObject(name, componentType, null, 0, true);
+            GameObject go = BuildObject(name, componentType, null, 0, true);
+            Action<GameObject> parts;
+            if (AssetParts.TryGetValue(name, out parts)) parts(go);
+            return go;
         }
 
         internal static Component AddMissing(GameObject go, Type type)
@@ -257,6 +312,7 @@ namespace UnityEngine
         static object MakeValue(FieldInfo f, Type ft, Type ownerType, GameObject owner, int depth)
         {
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
+            if (ft == typeof(string)) return string.Empty;
             if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
             if (typeof(Object).IsAssignableFrom(ft))
             {
@@ -277,7 +333,11 @@ namespace UnityEngine
                     }
                     Type ct = isGo || isTr ? null : Concrete(ft);
                     if (!isGo && !isTr && ct == null) return null;
-                    GameObject child = BuildObject(f.Name, ct, owner.m_transform, depth + 1, owner.m_asset);
+                    // Names stay unique among siblings, as in a prefab (e.g. status1.statusBaseGo and
+                    // status2.statusBaseGo become statusBaseGo and statusBaseGo2).
+                    string name = f.Name;
+                    for (int n = 2; owner.m_transform.m_children.Exists(c => c.m_gameObject.name == name); n++) name = f.Name + n;
+                    GameObject child = BuildObject(name, ct, owner.m_transform, depth + 1, owner.m_asset);
                     if (isGo) return child;
                     if (isTr) return child.m_transform;
                     return child.FindComponent(ct);
@@ -316,6 +376,8 @@ namespace UnityEngine
             string n = f.Name;
             if ((StartsWithWord(n, "current") || StartsWithWord(n, "parent")) && !HasBaseNamed(f.FieldType, "UIWidget")) return true;
             if (f.FieldType == typeof(GameObject) && (n == "target" || n == "eventReceiver" || n.EndsWith("Target", StringComparison.Ordinal))) return true;
+            if (HasBaseNamed(f.FieldType, "Piece") || (HasBaseNamed(f.FieldType, "SWFBase") && f.FieldType.Name != "SWFPrologue")) return true;
+            if (n == "list" && (f.DeclaringType.Name == "ListRowBase" || f.DeclaringType.Name == "ListComponentBase")) return true;
             return false;
         }
 

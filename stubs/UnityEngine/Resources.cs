@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -165,7 +166,7 @@ namespace UnityEngine
         public override string ToString() { return text; }
     }
 
-    // A blank bundle: named objects are blank placeholders, LoadAll is empty.
+    // A blank bundle: named objects are blank placeholders; LoadAll lists a piece's root only.
     public class AssetBundle : Object
     {
         internal string m_url = string.Empty;
@@ -231,8 +232,17 @@ namespace UnityEngine
         public T Load<T>(string name) where T : Object { return Load(name, typeof(T)) as T; }
         public T LoadAsset<T>(string name) where T : Object { return Load(name, typeof(T)) as T; }
 
-        public Object[] LoadAll() { return new Object[0]; }
-        public Object[] LoadAll(Type type) { return new Object[0]; }
+        // A piece bundle (unit/unit_N, monster/monster_N) holds its SpriteStudio animation root,
+        // named as the piece (the file name without its CRC); other bundles list nothing.
+        public Object[] LoadAll()
+        {
+            Match m = Regex.Match(m_url, @"/(?:unit|monster)/((?:unit|monster)_\d+)_\d+\.");
+            if (!m.Success) return new Object[0];
+            GameObject root = (GameObject)Load(m.Groups[1].Value, typeof(GameObject));
+            root.GetComponent<Script_SpriteStudio_PartsRoot>();
+            return new Object[] { root };
+        }
+        public Object[] LoadAll(Type type) { return type.IsAssignableFrom(typeof(GameObject)) ? LoadAll() : new Object[0]; }
 
         public bool Contains(string name) { return false; }
 

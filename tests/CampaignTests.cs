@@ -1,0 +1,56 @@
+using UnityEngine;
+using Xunit;
+
+public class CampaignTests
+{
+    static string OpenCampaigns(Common common)
+    {
+        Harness.Tap("Common/footer/buttonsGo", "MenuButton");
+        Assert.True(Harness.Until(() => common.currentPage is Menu && common.currentPage.IsShown() && !common.isLoading));
+        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name, "InviteClick");
+        Assert.True(Harness.Until(() => common.currentPage.type == "Campaigns" && common.currentPage.IsShown() && !common.isLoading));
+        return "Common/pageBaseTr/" + common.currentPage.name;
+    }
+
+    [Fact]
+    public void CampaignRewardIsReceivedWithTheCode()
+    {
+        var common = Harness.Home();
+        var page = OpenCampaigns(common);
+        var row = page + "/List/grid/001";
+        Assert.Contains(row + "/nameLabel: Spring Gift", Harness.Screen);
+        Assert.Contains(page + "/List/grid/002/nameLabel: Serial Code", Harness.Screen);
+        Assert.False(Host.Tap(row + "/buttonReceive", "OnClickReceive"));
+
+        // The player types a code into the row's input, which reports the change to the row.
+        Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text = "SPRING2024";
+        Harness.Tap(row + "/inputSerialNumber", "OnTextChange");
+        Harness.Tap(row + "/buttonReceive", "OnClickReceive");
+        Assert.True(Harness.Until(() => common.modal.gameObject.activeInHierarchy));
+        Assert.Contains("Coin x5", Harness.Screen);
+        Assert.Equal("C_CAMPAIGNSLISTROW_STATE_ALREADY_INPUT_SERIAL", Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text);
+    }
+
+    [Fact]
+    public void ReceivedCampaignStaysReceivedAndGreeOfferwallStaysOffWithoutImei()
+    {
+        var data = Harness.NewDataFolder();
+        var common = Harness.Home(data);
+        var row = OpenCampaigns(common) + "/List/grid/001";
+        Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text = "SPRING2024";
+        Harness.Tap(row + "/inputSerialNumber", "OnTextChange");
+        Harness.Tap(row + "/buttonReceive", "OnClickReceive");
+        Assert.True(Harness.Until(() => common.modal.gameObject.activeInHierarchy));
+
+        common = Harness.Home(data);
+        var page = OpenCampaigns(common);
+        row = page + "/List/grid/001";
+        Assert.Equal("C_CAMPAIGNSLISTROW_STATE_ALREADY_INPUT_SERIAL", Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text);
+        Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text = "AGAIN";
+        Harness.Tap(row + "/inputSerialNumber", "OnTextChange");
+        Assert.False(Host.Tap(row + "/buttonReceive", "OnClickReceive"));
+
+        Assert.False(Host.Find(page + "/GreeAds").activeInHierarchy);
+        Assert.True(Host.Find(page + "/AppDriver").activeInHierarchy);
+    }
+}

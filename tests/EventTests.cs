@@ -1,0 +1,50 @@
+using UnityEngine;
+using Xunit;
+
+public class EventTests
+{
+    // Home → footer Quest → the events tab of the stage list.
+    static Common ToEvents()
+    {
+        var common = Harness.Home();
+        Harness.Tap("Common/footer/buttonsGo", "QuestButton");
+        QuestSelectTests.WaitFor(common, "StageSelect");
+        Harness.Tap(QuestSelectTests.Page(common) + "/List", "ClickButton3");
+        return common;
+    }
+
+    [Fact]
+    public void AReleasedEventOpensItsAreasAndTheRanking()
+    {
+        var common = ToEvents();
+        Assert.Contains("List/grid/0000/restLabel: C_COUNTDOWN_REST_TIME", Harness.Screen);
+        Harness.Tap(QuestSelectTests.Page(common) + "/List/grid/0000", "BannerClick");
+        QuestSelectTests.WaitFor(common, "ReleasedEventAreaSelect");
+        Assert.Contains("areaLabel: Festival Square", Harness.Screen);
+        Assert.Contains("questLabel: Lantern Walk", Harness.Screen);
+
+        Harness.Tap(QuestSelectTests.Page(common) + "/Ranking/tempTr/RankingButton", "Click");
+        QuestSelectTests.WaitFor(common, "EventRanking");
+        Assert.Contains("Ranking/grid/0000/rank_and_name: 1. Silver Wolves", Harness.Screen);
+        Harness.Tap(QuestSelectTests.Page(common) + "/Ranking", "ButtonRanking2Click");
+        Assert.Contains("Ranking/grid/0000/rank_and_name: 101. Blue Herons", Harness.Screen);
+    }
+
+    [Fact]
+    public void ALockedEventAsksBeforeItIsReleased()
+    {
+        var common = ToEvents();
+        var locked = QuestSelectTests.Page(common) + "/List/grid/0001";
+        Harness.Tap(locked, "BannerClick");
+        Assert.Contains("modal: COMMON_TITLE_CONFIRM / C_EVENTLIST_RELEASE_CONF", Harness.Screen);
+        Harness.Tap("Common/modal/panelGo/noButton", "NoClicked");
+        Harness.Until(() => false, 0.5f);
+        Assert.False(common.modal.IsShow());
+        Assert.Equal("StageSelect", common.currentPage.type);
+
+        Harness.Tap(locked, "BannerClick");
+        Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+        QuestSelectTests.WaitFor(common, "ReleasedEventAreaSelect");
+        Assert.Contains("areaLabel: Moon Lake", Harness.Screen);
+    }
+}

@@ -1,0 +1,49 @@
+using Xunit;
+
+public class GuildTests
+{
+    // A level-25 player without a guild taps the footer's guild button and opens the create page.
+    static Common OpenGuildCreate()
+    {
+        Harness.Server.UserLevel = 25;
+        var common = Harness.Home();
+        Harness.Tap("Common/footer/buttonsGo", "GuildButton");
+        Assert.True(Harness.Until(() => common.currentPage.type == "GuildTopNotJoined" && !common.isLoading));
+        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/createButton", "CreateButtonClick");
+        Assert.True(Harness.Until(() => common.currentPage.type == "GuildCreate" && !common.isLoading));
+        Assert.Contains("guildPolicyButtonLabel: Casual", Harness.Screen);
+        return common;
+    }
+
+    [Fact]
+    public void APlayerWithoutAGuildCreatesOneAndSeesItsTop()
+    {
+        try
+        {
+            var common = OpenGuildCreate();
+            var page = "Common/pageBaseTr/" + common.currentPage.name;
+            Host.Execute("type " + page + "/guildNameInput Dawn");
+            Harness.Tap(page, "CreateClick");
+            Assert.True(Harness.Until(() => common.currentPage.type == "GuildTop" && !common.isLoading));
+            var screen = Harness.Screen;
+            Assert.Contains("guildNameLabel: Dawn", screen);
+            Assert.Contains("masterNameLabel: Player", screen);
+            Assert.Contains("ratingLabel: 1,200(B)", screen);
+        }
+        finally { Harness.Server.UserLevel = 0; }
+    }
+
+    [Fact]
+    public void AGuildWithAnEmptyNameIsNotCreated()
+    {
+        try
+        {
+            var common = OpenGuildCreate();
+            Harness.Tap("Common/pageBaseTr/" + common.currentPage.name, "CreateClick");
+            Harness.Until(() => false, 1f);
+            Assert.Contains("modal: COMMON_TITLE_CONFIRM / C_GUILDNOTJOINEDPAGEBASE_INFO_INPUT_GUILD_NAME_EMPTY_VERIFY", Harness.Screen);
+            Assert.Equal("GuildCreate", common.currentPage.type);
+        }
+        finally { Harness.Server.UserLevel = 0; }
+    }
+}

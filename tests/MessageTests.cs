@@ -1,0 +1,41 @@
+using Xunit;
+
+public class MessageTests
+{
+    static Messages OpenMessages(Common common)
+    {
+        Harness.Tap("Common/footer/buttonsGo", "LogButton");
+        Assert.True(Harness.Until(() => common.currentPage is Messages && !common.isLoading));
+        return (Messages)common.currentPage;
+    }
+
+    [Fact]
+    public void TheLogShowsTheGuildCommentsAndSendsAComment()
+    {
+        var common = Harness.Home();
+        var messages = OpenMessages(common);
+        var screen = Harness.Screen;
+        Assert.Contains("textLabel: Guild battle at nine tonight", screen);
+        Assert.Contains("nameLabel: Mika", screen);
+        // The ticker shows the guild's comments on every page as they come in.
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("message/footerLabels/TextLabel: [008bd1]")));
+
+        var page = "Common/pageBaseTr/" + messages.name;
+        Host.Execute("type " + page + "/input Hello all");
+        Harness.Tap(page + "/submitButton", "SubmitButton");
+        Assert.Contains(page + "/modal/bodyLabel: Hello all", Harness.Screen);
+        Harness.Tap(page + "/modal/yesButton", "YesClicked");
+        // The comment went out: the code clears the input once the server answers success.
+        Assert.True(Harness.Until(() => messages.input.text == string.Empty));
+    }
+
+    [Fact]
+    public void AnEmptyCommentIsNotSent()
+    {
+        var common = Harness.Home();
+        var messages = OpenMessages(common);
+        Harness.Tap("Common/pageBaseTr/" + messages.name + "/submitButton", "SubmitButton");
+        Assert.Contains("modal: COMMON_TITLE_ERR / COMMON_INFO_INPUT_MESSAGE_EMPTY_VERIFY", Harness.Screen);
+        Assert.DoesNotContain("COMMON_TITLE_CONTRIBUTE_CONF", Harness.Screen);
+    }
+}
