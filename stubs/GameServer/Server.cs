@@ -69,6 +69,9 @@ namespace GameServer
                 return;
             }
             var file = Path.Combine(dataDir, path.Trim('/').TrimEnd('/'));
+            // A file `<name>@<key>=<value>.json` answers instead when the query or form carries that pair.
+            foreach (var pair in (ctx.Request.Url.Query.TrimStart('?') + "&" + form).Split('&'))
+                if (pair.Contains('=') && !pair.Contains('/') && File.Exists(file + "@" + pair + ".json")) { file += "@" + pair; break; }
             if (!File.Exists(file)) file += ".json";
             if (!File.Exists(file))
             {

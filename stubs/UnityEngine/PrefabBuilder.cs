@@ -66,6 +66,7 @@ namespace UnityEngine
             { "Common/PageParts/List/IndicatorIcon", "UISprite" },
             { "Common/PageParts/List/QuestAreaButtonListRow", "AreaListButton" },
             { "Common/PageParts/List/StageListRow", "ListRowBase" },
+            { "Common/PageParts/List/GuildListRow", "ListRowBase" },
             { "Common/PageParts/ModalScrollableLabel", "UILabel" },
             { "Common/PageParts/ModalScrollableInput", "UIInput" },
             { "Common/ModalContents/List", "ListModalContents" },
@@ -117,6 +118,16 @@ namespace UnityEngine
                 q.flag = null;
                 q.storyViewer = null;
                 q.IyashiEffectPrefab = null;
+            } },
+            // The user page: its modals start hidden, the change-name modal holds its request
+            // address, the search modal sits on its own object.
+            { "UserPage", go => {
+                var p = (UserPage)go.FindComponent(typeof(UserPage));
+                if (p == null) return;
+                p.changeNameModal.url = "/users/update?user_name=";
+                AddMissing(p.searchUserGo, typeof(SearchUserModal));
+                foreach (Component m in new Component[] { p.passwordModal, p.changeNameModal, p.notificationParts, p.messageParts }) m.gameObject.SetActive(false);
+                p.searchUserGo.SetActive(false);
             } },
         };
 

@@ -1,0 +1,39 @@
+using UnityEngine;
+using Xunit;
+
+public class HomeTests
+{
+    [Fact]
+    public void RegisteredPlayerReachesHomeWithHeaderFooterAndPickupInfo()
+    {
+        var common = Harness.Home();
+        var screen = Harness.Screen;
+        Assert.Contains("status_partial_1Status/tempTr/name: Player", screen);
+        Assert.Contains("status_partial_1Status/tempTr/level: Lv.12", screen);
+        Assert.Contains("status_partial_1Status/tempTr/coin: 50", screen);
+        Assert.Contains("status_partial_1ApGauge/valueLabel: 30/40", screen);
+        Assert.Contains("status_partial_1ExpGauge/valueLabel: 320/500", screen);
+        Assert.Contains("IconPresent/countLabel: 2", screen);
+        Assert.Contains("pickupInfoPanel/titleLabel: Summer event", screen);
+
+        // The footer's Menu stacks on Home; the header's back button returns to it.
+        Harness.Tap("Common/footer/buttonsGo", "MenuButton");
+        Assert.True(Harness.Until(() => common.currentPage.type == "Menu" && !common.isLoading));
+        Harness.Tap("Common/header/backButtonGo", "HeaderBackButton");
+        Assert.True(Harness.Until(() => common.currentPage.type == "Home" && !common.isLoading));
+    }
+
+    [Fact]
+    public void APickupInfoAlreadySeenIsNotShownAgain()
+    {
+        var data = Harness.NewDataFolder();
+        Harness.Home(data);
+        Assert.Contains("pickupInfoPanel/titleLabel: Summer event", Harness.Screen);
+
+        Harness.Home(data);
+        Harness.Until(() => false, 1f);
+        var screen = Harness.Screen;
+        Assert.DoesNotContain("Summer event", screen);
+        Assert.Contains("pickupInfoPanel/titleLabel: New gacha", screen);
+    }
+}

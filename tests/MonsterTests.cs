@@ -1,0 +1,58 @@
+using UnityEngine;
+using Xunit;
+
+public class MonsterTests
+{
+    [Fact]
+    public void MonsterListOpensADetailThatAttachesItToAUnit()
+    {
+        var common = Harness.Home();
+        var monsters = UnitTests.OpenFromMenu(common, "MonsterClick", "UserMonsters");
+        var list = "Common/pageBaseTr/" + monsters.name + "/List/grid/";
+        Assert.Contains(list + "0000/nameLabel: Slime", Harness.Screen);
+        Assert.Contains(list + "0002/nameLabel: Wisp", Harness.Screen);
+
+        Harness.Tap(list + "0002");
+        Assert.True(Harness.Until(() => common.currentPage is UserMonsterDetail && common.currentPage.IsShown() && !common.isLoading));
+        var detail = "Common/pageBaseTr/" + common.currentPage.name;
+        Assert.Contains("header/titleRightLabel: Wisp", Harness.Screen);
+        Assert.Contains(detail + "/unitInfoCenterLabel: C_USERMONSTERDETAIL_STATE_MONSTER_NO_SET_UNIT", Harness.Screen);
+
+        // A tap on the unit slot opens the units to pick one.
+        Harness.Tap(detail, "UnitButtonPress");
+        Harness.Tap(detail, "UnitButtonRelease");
+        Assert.True(Harness.Until(() => common.currentPage.type == "UserUnits" && common.currentPage.IsShown() && !common.isLoading));
+        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/List/grid/0001");
+        Assert.Contains("modal: COMMON_TITLE_CONFIRM / COMMON_INFO_SET_CONF", Harness.Screen);
+        Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+        Assert.True(Harness.Until(() => common.currentPage is UserMonsterDetail && Harness.Screen.Contains(detail + "/unitInfoLeftLabel: Archer Bran")));
+    }
+
+    [Fact]
+    public void PowerUpStopsAtTheSeedsHeldAndAProtectedMonsterIsNotSold()
+    {
+        var common = Harness.Home();
+        var monsters = UnitTests.OpenFromMenu(common, "MonsterClick", "UserMonsters");
+        var page = "Common/pageBaseTr/" + monsters.name;
+
+        // Slime's power-up starts at the 12 fire seeds held and can't go higher.
+        Harness.Tap(page + "/Buttons/powerupButton", "PowerupButton");
+        Harness.Tap(page + "/List/grid/0000");
+        var modal = monsters.GetComponentInChildren<MonsterPowerupModal>();
+        Assert.Equal("Slime", modal.nameLabel.text);
+        Assert.Equal("12", modal.maxItemCountLabel.text);
+        Assert.False(modal.upButton.isEnabled);
+        var next = modal.nextCountLabel.text;
+        modal.UpButton();
+        Assert.Equal(next, modal.nextCountLabel.text);
+        modal.CancelButton();
+
+        // Goblin is protected: a tap in sell mode leaves nothing selected to sell.
+        Harness.Tap(page + "/Buttons/sellButton", "SellButton");
+        Harness.Tap(page + "/List/grid/0001");
+        Assert.Contains(page + "/List/grid/0001/overlayLabel: C_MONSTERLISTROW_STATE_NOT_SELL_PROTECTED", Harness.Screen);
+        var buttons = monsters.GetComponentInChildren<MonsterButtonsListComponent>();
+        Assert.False(buttons.decidedButton.isEnabled);
+        Assert.Equal(3, common.cache.Get("user_monsters").Count);
+    }
+}
