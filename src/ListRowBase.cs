@@ -110,6 +110,13 @@ public class ListRowBase : MonoBehaviour, IPageComponent
         if (this.hasBeenDestroyed) {
             yield break;
         }
+
+        // The row's parts (its buy buttons) take the row's document and, by name, their row option.
+        foreach (var _parts in GetComponentsInChildren<ListRowPartsBase>(true)) {
+            _parts.document = document;
+            _parts.option = option != null ? option.doc(_parts.name) : new Document();
+            (widgetGoArr = widgetGoArr ?? new Dictionary<string, GameObject>())[_parts.name] = _parts.gameObject;
+        }
     }
     
     /// <summary>

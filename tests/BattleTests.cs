@@ -1,43 +1,91 @@
-// Scratch exploration for j6 (replaced before the report).
-using System;
+// Battle (issue 19): the Quest page opened with the page message the quest select's Start button
+// sends, played as the player plays it.
+using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class BattleTests
 {
-    readonly ITestOutputHelper o;
-    public BattleTests(ITestOutputHelper o) { this.o = o; }
+    static Quest OpenQuest(Common common, int id)
+    {
+        common.ShowPage("name=Quest&base=Quest/Quest&mode=quest&id=" + id + "&difficulty_id=1");
+        Assert.True(Harness.Until(() => common.currentPage is Quest q && q.IsPlaying()));
+        return (Quest)common.currentPage;
+    }
+
+    static string Path(Quest quest, string child) { return "Common/pageBaseTr/" + quest.name + "/" + child; }
+
+    // Taps the screen whenever the clear effect waits for a tap, until the condition holds.
+    static bool TapThrough(Quest quest, System.Func<bool> condition, float seconds)
+    {
+        float next = 0f;
+        return Harness.Until(() =>
+        {
+            var clear = quest.swfQuestClear;
+            if (clear != null && !clear.hasBeenDestroyed && clear.onClick != null && Time.realtimeSinceStartup > next)
+            {
+                next = Time.realtimeSinceStartup + 0.5f;
+                Host.Tap(Path(quest, "SWFQuestClear(Clone)"), "ScreenClick");
+            }
+            return condition();
+        }, seconds);
+    }
 
     [Fact]
-    public void J6Explore()
+    public void UnitsPlacedFromThePanelsClearBothWavesAndTheResultShowsGpAndExp()
     {
-        var steps = Environment.GetEnvironmentVariable("J6_STEPS");
-        if (steps == null) return;
-        var log = new System.IO.StreamWriter("/tmp/j6/log.txt") { AutoFlush = true };
-        var stdout = Console.Out; var stderr = Console.Error;
-        Console.SetOut(log); Console.SetError(log);
-        try
-        {
-            var common = Harness.Home();
-            Console.WriteLine("J6 home shown=" + common.currentPage.IsShown() + " loading=" + common.isLoading);
-            foreach (var step in steps.Split(';', StringSplitOptions.RemoveEmptyEntries))
-            {
-                var w = step.Trim().Split(' ', 3);
-                Console.WriteLine("J6 STEP " + step);
-                if (w[0] == "page") common.ShowPage(w[1]);
-                else if (w[0] == "tap") Host.Tap(w[1], w.Length > 2 ? w[2] : "OnClick");
-                else if (w[0] == "wait") PlayerLoop.Run(float.Parse(w[1]));
-                else if (w[0] == "screen") Console.WriteLine(Harness.Screen);
-                else if (w[0] == "info")
-                {
-                    var q = common.currentPage as Quest;
-                    Console.WriteLine("J6 page=" + common.currentPage?.name + " loading=" + common.isLoading + " modal=" + common.modal.gameObject.activeInHierarchy);
-                    if (q != null) foreach (var pn in q.unitControllerPanel) { var pp = pn.transform; var full = pp.name; while (pp.parent != null) { pp = pp.parent; full = pp.name + "/" + full; } Console.WriteLine("J6 panel " + full + " active=" + pn.gameObject.activeInHierarchy + " usable=" + pn.isUsable + " title=" + pn.titleLabel.text + " unit=" + (pn.unit != null)); }
-                    if (q != null) Console.WriteLine("J6 quest state=" + q.state + " user=" + q.userPlayState + " wave=" + (int)q.currentWaveId + " units=" + q.units?.Count + " monsters=" + q.monsters?.Count + " power=" + q.powerupButton.power + " rest=" + q.restMonster.count + " curtain=" + q.swfQuestCurtain?.loaded + " cutin=" + q.swfQuestCutin?.loaded + " mc=" + (q.mainCharacter != null));
-                }
-            }
-        }
-        finally { Console.SetOut(stdout); Console.SetError(stderr); log.Flush(); log.Close(); }
+        var common = Harness.Home();
+        var quest = OpenQuest(common, 1);
+        Assert.Contains("waveLabel: WAVE 1/2", Harness.Screen);
+
+        Harness.Tap(Path(quest, "L4/UnitControllerPanel1"));
+        Harness.Tap(Path(quest, "L4/UnitControllerPanel2"));
+        Assert.Equal(2, quest.units.Count);
+        Assert.Contains("UnitControllerPanel1/label: 1\n20", Harness.Screen.Replace("\r", ""));
+
+        Assert.True(Harness.Until(() => (int)quest.currentWaveId == 2, 60));
+        Assert.Contains("waveLabel: WAVE 2/2", Harness.Screen);
+        Assert.True(Harness.Until(() => quest.IsCleared() && quest.swfQuestClear != null, 60));
+
+        Assert.True(TapThrough(quest, () => Harness.Screen.Contains("SWFQuestClear(Clone)/expPercentLabel"), 30));
+        var screen = Harness.Screen;
+        Assert.Contains("SWFQuestClear(Clone)/gachaPointLabel: 120", screen);
+        Assert.Contains("SWFQuestClear(Clone)/expLabel: 120", screen);
+        Assert.Contains("seedIconTarget/Label: 1", screen);
+
+        Assert.True(TapThrough(quest, () => common.currentPage.type == "Home" && !common.isLoading, 30));
+    }
+
+    [Fact]
+    public void WithoutEnoughApTheNoApModalOpensInsteadOfTheBattle()
+    {
+        var common = Harness.Home();
+        var home = common.currentPage;
+        common.ShowPage("name=Quest&base=Quest/Quest&mode=quest&id=2&difficulty_id=1");
+
+        Assert.True(Harness.Until(() => Object.FindObjectOfType<NoApModal>() != null && Object.FindObjectOfType<NoApModal>().isShown && !common.isLoading));
+        Assert.Same(home, common.currentPage);
+        Assert.Null(Object.FindObjectOfType<Quest>());
+        Assert.Contains("labelBody: NOAPMODAL_BODY", Harness.Screen);
+    }
+
+    [Fact]
+    public void AUnitsHitLowersTheMonstersHpByItsAttackTimesTheWeaponRateAgainstItsHardness()
+    {
+        var common = Harness.Home();
+        var quest = OpenQuest(common, 1);
+        Harness.Tap(Path(quest, "L4/UnitControllerPanel1"));
+        var knight = quest.units.Single();
+
+        Assert.True(Harness.Until(() => quest.monsters.Count > 0, 10));
+        var slime = quest.monsters[0];
+        Assert.Equal(Hardness.Soft, slime.hardness);
+        int before = (int)slime.hp;
+        Assert.True(Harness.Until(() => (int)slime.hp < before, 30));
+        int damage = before - (int)slime.hp;
+
+        // At x 0.2, +-5%, x the Slash rate against Soft (1.2, preset hardness table).
+        float at = knight.At * 0.2f * 1.2f;
+        Assert.InRange(damage, (int)(at * 0.95f), (int)(at * 1.05f));
     }
 }

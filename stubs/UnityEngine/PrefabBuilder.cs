@@ -63,6 +63,7 @@ namespace UnityEngine
             { "Common/Piece/GuildMonsterListRow", "MonsterListRow" },
             { "Common/Piece/UserSkillListRow", "ListRowBase" },
             { "Common/PageParts/MessageModal", "UserMessageParts" },
+            { "Common/PageParts/List/PurchaseListRow", "ListRowBase" },
             { "Common/PageParts/List/IndicatorIcon", "UISprite" },
             { "Common/PageParts/List/QuestAreaButtonListRow", "AreaListButton" },
             { "Common/PageParts/List/StageListRow", "ListRowBase" },
@@ -119,6 +120,13 @@ namespace UnityEngine
                 q.storyViewer = null;
                 q.IyashiEffectPrefab = null;
             } },
+            // The skills-with-unit list: six rune slots (a unit holds up to six skills) and its
+            // "remove" row.
+            { "SkillWithUnitListComponent", go => {
+                var c = (SkillWithUnitListComponent)go.FindComponent(typeof(SkillWithUnitListComponent));
+                for (int i = 0; i < 6; i++) c.skillGoList.Add(BuildObject("skill" + (i + 1), null, go.m_transform, 1, true));
+                AddMissing(c.removeDeckListRowPrefab, typeof(RemoveDeckListRow));
+            } },
             // The user page: its modals start hidden, the change-name modal holds its request
             // address, the search modal sits on its own object.
             { "UserPage", go => {
@@ -128,6 +136,11 @@ namespace UnityEngine
                 AddMissing(p.searchUserGo, typeof(SearchUserModal));
                 foreach (Component m in new Component[] { p.passwordModal, p.changeNameModal, p.notificationParts, p.messageParts }) m.gameObject.SetActive(false);
                 p.searchUserGo.SetActive(false);
+            } },
+            // A coin shop row: its buy button.
+            { "PurchaseListRow", go => {
+                var button = BuildObject("buy_button", typeof(PurchaseButtonParts), go.m_transform, 1, true);
+                AddMissing(button, typeof(UIImageButton));
             } },
         };
 

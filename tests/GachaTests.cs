@@ -1,0 +1,60 @@
+using UnityEngine;
+using Xunit;
+
+public class GachaTests
+{
+    static string OpenGacha(Common common)
+    {
+        Harness.Tap("Common/footer", "GachaButton");
+        Assert.True(Harness.Until(() => common.currentPage.type == "Gacha" && !common.isLoading));
+        return "Common/pageBaseTr/" + common.currentPage.name + "/GachaIndex";
+    }
+
+    [Fact]
+    public void FooterGachaDrawsAndListsWhatCameOut()
+    {
+        var common = Harness.Home();
+        var g = OpenGacha(common);
+        // The limited scout is in its period, so its tab comes first.
+        Assert.Contains("GachaIndex/nameLabel: Limited Scout", Harness.Screen);
+        Harness.Tap(g + "/pageButton_2", "ClickPageButton2");
+        Assert.Contains("GachaIndex/nameLabel: Friend Scout", Harness.Screen);
+        Harness.Tap(g + "/singleExecuteButton", "ClickSingleExecute");
+        Assert.Contains("modal: COMMON_TITLE_CONFIRM / C_GACHAINDEXPARTS_INFO_GACHA_CONF", Harness.Screen);
+        Harness.Tap("Common/modal", "YesClicked");
+
+        Assert.True(Harness.Until(() => Host.Find("Common/HUD3/GachaAnimation") != null));
+        Harness.Tap("Common/HUD3/GachaAnimation", "ClickTicket");
+        Assert.True(Harness.Until(() => Host.Find("Common/HUD3/GachaAnimation/SkipButton(Clone)")?.activeInHierarchy == true));
+        Assert.Contains("SkipButton(Clone): 1/3", Harness.Screen);
+        Harness.Tap("Common/HUD3/GachaAnimation/SkipButton(Clone)");
+        Assert.True(Harness.Until(() => common.currentPage is GachaResult result && result.IsBackable));
+
+        var screen = Harness.Screen;
+        Assert.Contains("grid/0/namePrefixNameLabelSpace: Blue Slime", screen);
+        Assert.Contains("grid/0/additionalLabel: ×2", screen);
+        Assert.Contains("grid/1/namePrefixNameLabelSpace: Brave Knight", screen);
+        Assert.Contains("grid/1/rareTypeLabel: SR", screen);
+        Assert.Equal(800, common.cache.Get("user").i("gacha_point"));
+    }
+
+    [Fact]
+    public void DrawIsRefusedWithoutTheCoinsAndOnAnEmptyResult()
+    {
+        var common = Harness.Home();
+        var g = OpenGacha(common);
+        // The premium scout costs 300 coins; the player has 50.
+        Harness.Tap(g + "/pageButton_3", "ClickPageButton3");
+        Assert.Contains("GachaIndex/nameLabel: Premium Scout", Harness.Screen);
+        Assert.False(Host.Tap(g + "/singleExecuteButton", "ClickSingleExecute"));
+        Assert.DoesNotContain("modal:", Harness.Screen);
+
+        // The limited scout's draw comes back with nothing in temp_gacha_result.
+        Harness.Tap(g + "/pageButton_1", "ClickPageButton1");
+        Harness.Tap(g + "/singleExecuteButton", "ClickSingleExecute");
+        Harness.Tap("Common/modal", "YesClicked");
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: COMMON_TITLE_COMMUNICATION_ERR")));
+        Assert.Equal("Gacha", common.currentPage.type);
+        Assert.Null(Host.Find("Common/HUD3/GachaAnimation"));
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+using Xunit;
+
+public class NewsTests
+{
+    [Fact]
+    public void InfoIconListsNewsAndShowsADetail()
+    {
+        var common = Harness.Home();
+        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/IconInfo");
+        Assert.True(Harness.Until(() => common.currentPage.type == "Infos" && !common.isLoading));
+        var page = "Common/pageBaseTr/" + common.currentPage.name;
+        var screen = Harness.Screen;
+        Assert.Contains("table/0/InfoDetailButton/TitleLabel: Maintenance finished", screen);
+        Assert.Contains("table/1/InfoDetailButton/TitleLabel: New scout started", screen);
+
+        Harness.Tap(page + "/table/1/InfoDetailButton", "InfoClick");
+        screen = Harness.Screen;
+        Assert.Contains(page + "/titleLabel: New scout started", screen);
+        Assert.Contains(page + "/bodyLabel: The limited scout is on.", screen);
+    }
+
+    [Fact]
+    public void ReadingTheNewestInfoClearsTheHomeBadge()
+    {
+        var common = Harness.Home();
+        var home = "Common/pageBaseTr/" + common.currentPage.name;
+        Assert.True(Host.Find(home + "/IconInfo/noticeGo").activeInHierarchy);
+        Harness.Tap(home + "/IconInfo");
+        Assert.True(Harness.Until(() => common.currentPage.type == "Infos" && !common.isLoading));
+        Harness.Tap("Common/overlayModalGo", "OverlayModalCloseButton");
+        Assert.True(Harness.Until(() => common.currentPage.type == "Home" && !common.isLoading));
+        Assert.False(Host.Find(home + "/IconInfo/noticeGo").activeInHierarchy);
+        Assert.Equal(7, PlayerPrefs.GetInt("info_last_read_id"));
+    }
+}
