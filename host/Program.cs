@@ -34,6 +34,9 @@ public static class Host
             foreach (PagePartsBase shared in new PagePartsBase[] { common.header, common.footer, common.message, common.background, common.storyTrigger }) shared.sharedParts = true;
             common.top.termGo.GetComponent<TermParts>();
             common.top.mailButton.GetComponent<MailButton>();
+            // The cloud save modal waits hidden in the title screen until its button opens it.
+            common.top.googlePlusModalGo.GetComponent<GooglePlusModal>();
+            common.top.googlePlusModalGo.SetActive(false);
             // The modal's labels and buttons sit in its panel, which hiding zooms out.
             foreach (Transform child in new List<Transform>(common.modal.transform.Cast<Transform>()))
                 if (child != common.modal.panelGo.transform && child != common.modal.overlay.transform) child.parent = common.modal.panelGo.transform;

@@ -1,5 +1,5 @@
-// Battle (issue 19): the Quest page opened with the page message the quest select's Start button
-// sends, played as the player plays it.
+// Battle (issue 19): the Quest page, reached from quest select's Start (or opened with the page
+// message that button sends), played as the player plays it.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -34,9 +34,22 @@ public class BattleTests
     [Fact]
     public void UnitsPlacedFromThePanelsClearBothWavesAndTheResultShowsGpAndExp()
     {
+        // Home → footer Quest → the first stage → Forest Path → Start, as the player goes.
         var common = Harness.Home();
-        var quest = OpenQuest(common, 1);
+        Harness.Tap("Common/footer/buttonsGo", "QuestButton");
+        QuestSelectTests.WaitFor(common, "StageSelect");
+        Harness.Tap(QuestSelectTests.Page(common) + "/List/grid/0000");
+        QuestSelectTests.WaitFor(common, "AreaSelect");
+        Harness.Tap(QuestSelectTests.Page(common) + "/AreaSelect/grid/002/QuestGrid/99998", "RowClick");
+        QuestSelectTests.WaitFor(common, "QuestSelect");
+        Harness.Tap(QuestSelectTests.Page(common) + "/QuestSelect/startButton", "StartClick");
+        // The loading tips wait for a tap once the battle is ready.
+        Assert.True(Harness.Until(() => common.loading.touchGo.activeInHierarchy));
+        Harness.Tap("Common/loading/touchGo", "TipsClicked");
+        Assert.True(Harness.Until(() => common.currentPage is Quest q && q.IsPlaying()));
+        var quest = (Quest)common.currentPage;
         Assert.Contains("waveLabel: WAVE 1/2", Harness.Screen);
+        Assert.Contains("DifficultyLabel: Normal", Harness.Screen);
 
         Harness.Tap(Path(quest, "L4/UnitControllerPanel1"));
         Harness.Tap(Path(quest, "L4/UnitControllerPanel2"));
@@ -47,10 +60,9 @@ public class BattleTests
         Assert.Contains("waveLabel: WAVE 2/2", Harness.Screen);
         Assert.True(Harness.Until(() => quest.IsCleared() && quest.swfQuestClear != null, 60));
 
-        Assert.True(TapThrough(quest, () => Harness.Screen.Contains("SWFQuestClear(Clone)/expPercentLabel"), 30));
+        Assert.True(TapThrough(quest, () => Harness.Screen.Contains("SWFQuestClear(Clone)/expLabel: 120"), 30));
         var screen = Harness.Screen;
         Assert.Contains("SWFQuestClear(Clone)/gachaPointLabel: 120", screen);
-        Assert.Contains("SWFQuestClear(Clone)/expLabel: 120", screen);
         Assert.Contains("seedIconTarget/Label: 1", screen);
 
         Assert.True(TapThrough(quest, () => common.currentPage.type == "Home" && !common.isLoading, 30));

@@ -23,8 +23,9 @@ public class GachaTests
         Assert.Contains("modal: COMMON_TITLE_CONFIRM / C_GACHAINDEXPARTS_INFO_GACHA_CONF", Harness.Screen);
         Harness.Tap("Common/modal", "YesClicked");
 
-        Assert.True(Harness.Until(() => Host.Find("Common/HUD3/GachaAnimation") != null));
-        Harness.Tap("Common/HUD3/GachaAnimation", "ClickTicket");
+        // The scout plays over the result page; a tap on its background goes on.
+        Assert.True(Harness.Until(() => common.currentPage is GachaResult && !common.isLoading));
+        Harness.Tap("Common/HUD3/GachaAnimation/New Game Object");
         Assert.True(Harness.Until(() => Host.Find("Common/HUD3/GachaAnimation/SkipButton(Clone)")?.activeInHierarchy == true));
         Assert.Contains("SkipButton(Clone): 1/3", Harness.Screen);
         Harness.Tap("Common/HUD3/GachaAnimation/SkipButton(Clone)");

@@ -21,16 +21,9 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; } = true;
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -210,8 +203,6 @@ namespace UnityEngine
             foreach (Coroutine c in s_all)
                 if ((object)c.m_owner == owner) c.m_done = true;
         }
-
-        internal static int Count { get { return s_all.Count; } }
 
         internal static void Clear()
         {

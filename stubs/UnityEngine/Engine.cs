@@ -62,8 +62,7 @@ namespace UnityEngine
             if (withRequired)
             {
                 foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                    foreach (Type req in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                        if (req != null && go.FindComponent(req) == null && !req.IsAbstract) AddComponent(go, req);
+                    if (rc.m_Type0 != null && go.FindComponent(rc.m_Type0) == null && !rc.m_Type0.IsAbstract) AddComponent(go, rc.m_Type0);
             }
             Component c;
             try

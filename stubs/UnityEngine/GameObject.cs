@@ -22,11 +22,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, false) { }
 
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         internal GameObject(string name, bool asset)
         {
             this.name = name;
@@ -45,8 +40,6 @@ namespace UnityEngine
             get { return m_tag; }
             set { m_tag = value ?? "Untagged"; }
         }
-
-        public bool CompareTag(string tag) { return m_tag == tag; }
 
         // ---- active state ----
 
@@ -108,21 +101,6 @@ namespace UnityEngine
             return (T)(object)GetComponent(typeof(T));
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_components)
-                if (!c.m_destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> list = new List<Component>();
-            foreach (Component c in m_components)
-                if (!c.m_destroyed && type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
@@ -160,13 +138,6 @@ namespace UnityEngine
             return (T)(object)GetComponentInChildren(typeof(T));
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            List<Component> list = new List<Component>();
-            CollectInChildren(type, includeInactive, list);
-            return list.ToArray();
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return GetComponentsInChildren<T>(false);
@@ -197,25 +168,9 @@ namespace UnityEngine
             return (T)(object)GetComponentInParent(typeof(T));
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            List<T> list = new List<T>();
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-            {
-                if (!includeInactive && !t.m_gameObject.activeInHierarchy) continue;
-                foreach (Component c in t.m_gameObject.m_components)
-                    if (!c.m_destroyed && c is T) list.Add((T)(object)c);
-            }
-            return list.ToArray();
-        }
-
         // Unity 4 shortcut properties.
         public Collider collider { get { return (Collider)GetComponent(typeof(Collider)); } }
         public Camera camera { get { return (Camera)GetComponent(typeof(Camera)); } }
-        public Renderer renderer { get { return (Renderer)GetComponent(typeof(Renderer)); } }
-        public AudioSource audio { get { return (AudioSource)GetComponent(typeof(AudioSource)); } }
-        public Animation animation { get { return (Animation)GetComponent(typeof(Animation)); } }
-        public ParticleSystem particleSystem { get { return (ParticleSystem)GetComponent(typeof(ParticleSystem)); } }
 
         // ---- messages ----
 
@@ -230,17 +185,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
         }
 
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool received = Broadcast(methodName, parameter);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver! (" + name + ")");
-        }
-
         bool Broadcast(string methodName, object parameter)
         {
             if (!activeInHierarchy) return false;
@@ -250,35 +194,7 @@ namespace UnityEngine
             return received;
         }
 
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-                received |= Messages.Send(t.m_gameObject, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessageUpwards " + methodName + " has no receiver! (" + name + ")");
-        }
-
         // ---- static lookups ----
-
-        public static GameObject Find(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return null;
-            string path = name.TrimStart('/');
-            int slash = path.IndexOf('/');
-            string first = slash < 0 ? path : path.Substring(0, slash);
-            foreach (GameObject go in Engine.SceneObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                if (slash < 0 && go.name == first) return go;
-                if (go.m_transform.m_parent == null && go.name == first)
-                {
-                    Transform t = go.m_transform.FindStrict(path.Substring(slash + 1));
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-            }
-            return null;
-        }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
@@ -287,14 +203,6 @@ namespace UnityEngine
                 if (go.m_tag == tag && go.activeInHierarchy) list.Add(go);
             return list.ToArray();
         }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
     }
 
     public enum SendMessageOptions

@@ -81,17 +81,6 @@ namespace UnityEngine
             }
         }
 
-        // Calls OnApplicationPause(paused) on every active behaviour (the host's pause/resume).
-        public static void SendApplicationPause(bool paused)
-        {
-            foreach (MonoBehaviour mb in Engine.s_behaviours.ToArray())
-            {
-                if (mb.m_destroyed || !mb.m_gameObject.activeInHierarchy) continue;
-                if (Messages.Find(mb.GetType(), "OnApplicationPause").Length == 0) continue;
-                Messages.Call(mb, "OnApplicationPause", paused);
-            }
-        }
-
         // Destroys every object and clears all stand-in state so the game can boot again in the
         // same process (the game's own static fields are not touched).
         public static void Reset()
@@ -117,14 +106,9 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float fixedTime { get { return time; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static int captureFramerate { get; set; }
 
         public static float realtimeSinceStartup
         {

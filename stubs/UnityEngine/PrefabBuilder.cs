@@ -62,6 +62,7 @@ namespace UnityEngine
             { "Common/Piece/UserMonsterRectangleRow", "MonsterListRow" },
             { "Common/Piece/GuildMonsterListRow", "MonsterListRow" },
             { "Common/Piece/UserSkillListRow", "ListRowBase" },
+            { "Common/Piece/UserDeckPartyRow", "UIPanel" },
             { "Common/PageParts/MessageModal", "UserMessageParts" },
             { "Common/PageParts/List/PurchaseListRow", "ListRowBase" },
             { "Common/PageParts/List/IndicatorIcon", "UISprite" },
@@ -127,6 +128,8 @@ namespace UnityEngine
                 for (int i = 0; i < 6; i++) c.skillGoList.Add(BuildObject("skill" + (i + 1), null, go.m_transform, 1, true));
                 AddMissing(c.removeDeckListRowPrefab, typeof(RemoveDeckListRow));
             } },
+            // The unit list picks a unit for a party slot, with a "remove" row.
+            { "UnitButtonsListComponent", go => AddMissing(((ButtonsListComponentBase)go.FindComponent(typeof(UnitButtonsListComponent))).removeDeckListRowPrefab, typeof(RemoveDeckListRow)) },
             // The user page: its modals start hidden, the change-name modal holds its request
             // address, the search modal sits on its own object.
             { "UserPage", go => {
@@ -137,12 +140,93 @@ namespace UnityEngine
                 foreach (Component m in new Component[] { p.passwordModal, p.changeNameModal, p.notificationParts, p.messageParts }) m.gameObject.SetActive(false);
                 p.searchUserGo.SetActive(false);
             } },
+            // Guild settings: the change-name modal holds its request address, the shift modal a
+            // checkbox and label per weekday; both modals start hidden.
+            { "GuildSettings", go => {
+                var p = (GuildSettings)go.FindComponent(typeof(GuildSettings));
+                if (p == null) return;
+                p.changeNameModal.url = "/guilds/update?name=";
+                var days = new UICheckbox[7];
+                var labels = new UILabel[7];
+                for (int i = 0; i < 7; i++)
+                {
+                    days[i] = (UICheckbox)BuildObject("day" + i, typeof(UICheckbox), p.changeBattleSettingModal.transform, 2, true).FindComponent(typeof(UICheckbox));
+                    labels[i] = (UILabel)BuildObject("dayLabel" + i, typeof(UILabel), p.changeBattleSettingModal.transform, 2, true).FindComponent(typeof(UILabel));
+                }
+                typeof(ChangeBattleSettingModal).GetField("checkboxes", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p.changeBattleSettingModal, days);
+                typeof(ChangeBattleSettingModal).GetField("labels", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p.changeBattleSettingModal, labels);
+                p.changeNameModal.gameObject.SetActive(false);
+                p.changeBattleSettingModal.gameObject.SetActive(false);
+            } },
+            // The guild deck list: its page dots sit in a holder of their own, which the list hides.
+            { "GuildDeckListParts", go => {
+                var l = (GuildDeckListParts)go.FindComponent(typeof(GuildDeckListParts));
+                l.indicatorsTransform.parent = BuildObject("indicatorsBase", null, go.m_transform, 1, true).m_transform;
+            } },
+            // A row of guild equipment: four cells, each with its labels, ribbon, background and
+            // texture, every cell knowing its row.
+            { "GuildEquipmentListRows", go => {
+                var r = (GuildEquipmentListRows)go.FindComponent(typeof(GuildEquipmentListRows));
+                for (int i = 0; i < GuildEquipmentListRows.EQUIPMENT_COUNT; i++)
+                {
+                    var cell = BuildObject("equipment" + i, typeof(GuildEquipmentListRow), go.m_transform, 1, true);
+                    ((GuildEquipmentListRow)cell.FindComponent(typeof(GuildEquipmentListRow))).rowbase = r;
+                    r.equipments.Add(cell);
+                    foreach (var kv in new[] { ("descriptionLabel", r.descriptionLabels), ("pointLabel", r.pointLabels), ("effectLabel", r.effectLabels), ("nameLabel", r.nameLabels), ("restPointLabel", r.restPointLabels) })
+                        kv.Item2.Add((UILabel)BuildObject(kv.Item1, typeof(UILabel), cell.m_transform, 2, true).FindComponent(typeof(UILabel)));
+                    r.equipmentRibbons.Add(BuildObject("ribbon" + i, null, go.m_transform, 1, true));
+                    r.equipmentBackgrounds.Add(BuildObject("background" + i, null, go.m_transform, 1, true));
+                    r.bgTextures.Add((UITexture)BuildObject("bgTexture" + i, typeof(UITexture), cell.m_transform, 2, true).FindComponent(typeof(UITexture)));
+                }
+            } },
+            { "GuildEquipmentListParts", go => ((GuildEquipmentListParts)go.FindComponent(typeof(GuildEquipmentListParts))).assetModal.baseGo.SetActive(false) },
+            // The stamp popup: each stamp made from its template answers a tap with its name; the
+            // templates themselves are not shown.
+            { "StampPopup", go => {
+                var popup = (MessageStampPopup)go.FindComponent(typeof(MessageStampPopup));
+                var f = typeof(MessageStampPopup).GetField("m_Prefab", BindingFlags.Instance | BindingFlags.NonPublic);
+                var template = (GameObject)f.GetValue(popup);
+                typeof(StampClick).GetField("m_StampPopup", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(template.AddComponent<StampClick>(), popup);
+                template.SetActive(false);
+                ((GameObject)typeof(MessageStampPopup).GetField("m_StampBackgroundPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup)).SetActive(false);
+            } },
+            // Guild page parts whose button or modal only shows when the code says so.
+            { "RejectAllButtonParts", go => ((RejectAllButtonParts)go.FindComponent(typeof(RejectAllButtonParts))).rejectButton.gameObject.SetActive(false) },
+            { "PushNotifyParts", go => ((PushNotifyParts)go.FindComponent(typeof(PushNotifyParts))).modal.SetActive(false) },
+            // The age question: a select modal whose age buttons are its own children (no grid).
+            { "AgeConfirmOpenParts", go => {
+                var a = (AgeConfirmOpenParts)go.FindComponent(typeof(AgeConfirmOpenParts));
+                ((SelectModal)AddMissing(a.selectModalPrefab, typeof(SelectModal))).grid = null;
+                a.selectModalPrefab.SetActive(false);
+            } },
             // A coin shop row: its buy button.
             { "PurchaseListRow", go => {
                 var button = BuildObject("buy_button", typeof(PurchaseButtonParts), go.m_transform, 1, true);
                 AddMissing(button, typeof(UIImageButton));
             } },
+            // An album page: twelve unit (or monster) pieces, one per album entry on the page.
+            { "AlbumListRow", go => AlbumPieces(go, typeof(UnitListRow)) },
+            { "MonsterAlbumListRow", go => AlbumPieces(go, typeof(MonsterListRow)) },
+            // The filter and sort modal and its sort choices start hidden.
+            { "MultiFilterAndSorterButtonListComponent", go => {
+                var f = (MultiFilterAndSorterButtonListComponent)go.FindComponent(typeof(MultiFilterAndSorterButtonListComponent));
+                f.modalBaseGo.SetActive(false);
+                f.sortSelectModal.gameObject.SetActive(false);
+            } },
+            // The gallery: its row template holds a gallery row and starts hidden.
+            { "GalleryParts", go => {
+                var g = (GalleryParts)go.FindComponent(typeof(GalleryParts));
+                AddMissing(g.rowPrefab, typeof(GalleryListRow));
+                g.rowPrefab.SetActive(false);
+            } },
         };
+
+        static void AlbumPieces(GameObject go, Type piece)
+        {
+            var row = (AlbumListRow)go.FindComponent(typeof(AlbumListRow));
+            for (int i = 0; i < 12; i++)
+                row.pieceLists.Add((PieceListRowBase)BuildObject("piece" + i, piece, go.m_transform, 1, true).FindComponent(piece));
+        }
 
         public static int MaxDepth = 6;
 
@@ -169,24 +253,6 @@ namespace UnityEngine
                 return BuildObject(name, componentType, parent, 0, false);
             }
         }
-
-        public static T Build<T>(string name, Transform parent = null) where T : Component
-        {
-            return (T)Build(name, typeof(T), parent).FindComponent(typeof(T));
-        }
-
-        // Fills the empty serialized fields of a component added by hand, as the builder would.
-        public static void Fill(Component component)
-        {
-            using (Engine.Defer(false))
-            {
-                FillFields(component, component.gameObject, 0);
-            }
-        }
-
-        public static bool IsBuilt(GameObject go) { return go != null && go.m_built; }
-
-        public static void SetBuilt(GameObject go, bool built) { go.m_built = built; }
 
         // A component type of the game (or a library) by class name, from all loaded assemblies.
         public static Type FindType(string name)

@@ -111,11 +111,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public static Object[] FindObjectsOfTypeAll(Type type)
-        {
-            return new List<Object>(Engine.FindObjects(type, true)).ToArray();
-        }
-
         public static void UnloadAsset(Object assetToUnload) { }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
@@ -156,11 +151,6 @@ namespace UnityEngine
                 }
                 return m_text;
             }
-        }
-
-        public byte[] bytes
-        {
-            get { return m_bytes ?? Encoding.UTF8.GetBytes(m_text); }
         }
 
         public override string ToString() { return text; }
@@ -229,9 +219,6 @@ namespace UnityEngine
             return o;
         }
 
-        public T Load<T>(string name) where T : Object { return Load(name, typeof(T)) as T; }
-        public T LoadAsset<T>(string name) where T : Object { return Load(name, typeof(T)) as T; }
-
         // A piece bundle (unit/unit_N, monster/monster_N) holds its SpriteStudio animation root,
         // named as the piece (the file name without its CRC); other bundles list nothing.
         public Object[] LoadAll()
@@ -242,9 +229,6 @@ namespace UnityEngine
             root.GetComponent<Script_SpriteStudio_PartsRoot>();
             return new Object[] { root };
         }
-        public Object[] LoadAll(Type type) { return type.IsAssignableFrom(typeof(GameObject)) ? LoadAll() : new Object[0]; }
-
-        public bool Contains(string name) { return false; }
 
         public void Unload(bool unloadAllLoadedObjects)
         {

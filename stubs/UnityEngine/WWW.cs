@@ -25,7 +25,6 @@ namespace UnityEngine
         volatile bool m_done;
         string m_error;
         byte[] m_bytes = new byte[0];
-        string m_text;
         Dictionary<string, string> m_headers = new Dictionary<string, string>();
         long m_total = -1;
         long m_received;
@@ -33,10 +32,6 @@ namespace UnityEngine
         readonly string m_url;
 
         public WWW(string url) : this(url, (byte[])null, null) { }
-
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
-
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -145,8 +140,6 @@ namespace UnityEngine
             }
         }
 
-        public string url { get { return m_url; } }
-
         public bool isDone { get { return m_done; } }
 
         public float progress
@@ -160,30 +153,9 @@ namespace UnityEngine
             }
         }
 
-        public float uploadProgress { get { return m_done ? 1f : 0f; } }
-
-        public int bytesDownloaded { get { return (int)Interlocked.Read(ref m_received); } }
-
         public string error { get { return m_done ? m_error : null; } }
 
         public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
-
-        public int size { get { return bytes.Length; } }
-
-        public string text
-        {
-            get
-            {
-                if (!m_done) return string.Empty;
-                if (m_text == null)
-                {
-                    byte[] b = m_bytes;
-                    int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
-                    m_text = Encoding.UTF8.GetString(b, skip, b.Length - skip);
-                }
-                return m_text;
-            }
-        }
 
         // Keys upper-case as Unity gives them ("CONTENT-TYPE", "SERVER-TIME"), plus "STATUS".
         public Dictionary<string, string> responseHeaders
@@ -204,9 +176,6 @@ namespace UnityEngine
 
         public Texture2D texture { get { return m_done && m_error == null ? new Texture2D(4, 4) : null; } }
         public Texture2D textureNonReadable { get { return texture; } }
-        public AudioClip audioClip { get { return m_done && m_error == null ? new AudioClip() : null; } }
-        public AudioClip GetAudioClip(bool threeD) { return audioClip; }
-        public AudioClip GetAudioClip(bool threeD, bool stream) { return audioClip; }
 
         public void Dispose()
         {
@@ -228,15 +197,11 @@ namespace UnityEngine
             return Uri.EscapeDataString(s).Replace("%20", "+");
         }
 
-        public static string EscapeURL(string s, Encoding e) { return EscapeURL(s); }
-
         public static string UnEscapeURL(string s)
         {
             if (s == null) return null;
             return Uri.UnescapeDataString(s.Replace('+', ' '));
         }
-
-        public static string UnEscapeURL(string s, Encoding e) { return UnEscapeURL(s); }
     }
 
     // A form-urlencoded body (field order kept).
@@ -249,10 +214,6 @@ namespace UnityEngine
             m_fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty));
         }
 
-        public void AddField(string fieldName, string value, Encoding e) { AddField(fieldName, value); }
-
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
         public byte[] data
         {
             get
@@ -264,16 +225,6 @@ namespace UnityEngine
                     sb.Append(WWW.EscapeURL(kv.Key)).Append('=').Append(WWW.EscapeURL(kv.Value));
                 }
                 return Encoding.UTF8.GetBytes(sb.ToString());
-            }
-        }
-
-        public Dictionary<string, string> headers
-        {
-            get
-            {
-                Dictionary<string, string> h = new Dictionary<string, string>();
-                h["Content-Type"] = "application/x-www-form-urlencoded";
-                return h;
             }
         }
     }

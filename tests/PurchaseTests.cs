@@ -1,0 +1,45 @@
+using UnityEngine;
+using Xunit;
+
+public class PurchaseTests
+{
+    // Home → footer Menu → coin shop; the player answers the age question (16 to 19: 10,000 a month).
+    static string OpenShop(Common common)
+    {
+        var shop = UnitTests.OpenFromMenu(common, "ShopClick", "CoinShop");
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("Common/AgeSelectModal/AgeButton_16/Title: 16 to 19")));
+        Harness.Tap("Common/AgeSelectModal/AgeButton_16", "RowClick");
+        Assert.Contains("modal: C_AGECONFIRMOPENPARTS_TITLE_OPEN_AGE_CONF", Harness.Screen);
+        Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+        var rows = "Common/pageBaseTr/" + shop.name + "/List/grid/";
+        Assert.True(Harness.Until(() => Host.Find(rows + "0000/buy_button").GetComponent<UIImageButton>().isEnabled));
+        Assert.Equal(10000, PlayerPrefs.GetInt("SELECTED_AGE_LIMIT"));
+        return rows;
+    }
+
+    [Fact]
+    public void ACompletedPurchaseIsConfirmedWithTheServer()
+    {
+        var common = Harness.Home();
+        var rows = OpenShop(common);
+        PurchasePlugin.CompleteNextPurchaseForTest("{\"sku\":\"coin_60\",\"orderId\":\"GPA.0001\",\"purchaseTime\":\"1736600000\",\"originalJson\":\"{}\",\"signature\":\"sig\"}");
+        Harness.Tap(rows + "0000/buy_button");
+        Assert.True(Harness.Until(() => common.cache.Get("user_coin").i("amount") == 110));
+        Assert.Equal(string.Empty, PlayerPrefs.GetString("ProductId"));
+    }
+
+    [Fact]
+    public void WithoutBillingNothingIsCreditedAndOverTheLimitIsDisabled()
+    {
+        var common = Harness.Home();
+        var rows = OpenShop(common);
+        Assert.True(Host.Find(rows + "0001/buy_button").GetComponent<UIImageButton>().isEnabled);
+        // 12,000 is over the 10,000 monthly limit.
+        Assert.False(Host.Find(rows + "0002/buy_button").GetComponent<UIImageButton>().isEnabled);
+
+        Harness.Tap(rows + "0000/buy_button");
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: C_PURCHASEBUTTONPARTS_TITLE_PURCHASE_ERR")));
+        Assert.Equal(50, common.cache.Get("user_coin").i("amount"));
+        Assert.Equal(string.Empty, PlayerPrefs.GetString("ProductId"));
+    }
+}

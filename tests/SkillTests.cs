@@ -1,0 +1,49 @@
+using UnityEngine;
+using Xunit;
+
+public class SkillTests
+{
+    [Fact]
+    public void AUnitsSkillsAreSetAllFromItsDetail()
+    {
+        var common = Harness.Home();
+        UnitTests.OpenFromMenu(common, "UnitClick", "UserUnits");
+        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/List/grid/0000");
+        Assert.True(Harness.Until(() => common.currentPage is UserUnitDetail && common.currentPage.IsShown() && !common.isLoading));
+        var detail = "Common/pageBaseTr/" + common.currentPage.name;
+
+        Harness.Tap(detail, "SkillButtonPress");
+        Harness.Tap(detail, "SkillButtonRelease");
+        Assert.True(Harness.Until(() => common.currentPage.type == "UserSkillsWithUnit2" && common.currentPage.IsShown() && !common.isLoading));
+        var page = "Common/pageBaseTr/" + common.currentPage.name;
+        Assert.Contains(page + "/Buttons/unitNameLabel: Knight Aria", Harness.Screen);
+
+        // Aria holds Flame Rune in her first slot; Gale Rune goes into the second.
+        Harness.Tap(page + "/List/grid/0002");
+        Assert.Contains(page + "/Buttons/runeNameLabel: Gale Rune", Harness.Screen);
+        Assert.Contains(page + "/Buttons/runeLevelLabel: (28.00/atk)", Harness.Screen);
+        Harness.Tap(page + "/Buttons", "OkClick");
+        Assert.Contains("modal: COMMON_TITLE_CONFIRM / C_SKILLBUTTONSLISTCOMPONENT_CONFIRM_BODY", Harness.Screen);
+        Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+        Assert.True(Harness.Until(() => common.currentPage is UserUnitDetail && !common.isLoading));
+        Assert.Equal("11", common.cache.FindByKey("user_skills", "uuid", "s-3").s("unit_id"));
+    }
+
+    [Fact]
+    public void SkillPowerUpStopsAtTheSeedsHeld()
+    {
+        var common = Harness.Home();
+        var skills = UnitTests.OpenFromMenu(common, "SkillClick", "UserSkills");
+        var page = "Common/pageBaseTr/" + skills.name;
+
+        Harness.Tap(page + "/Buttons/powerupButton", "PowerupButton");
+        Harness.Tap(page + "/List/grid/0001");
+        Assert.Contains(page + "/Buttons/skillPowerupModal/nameLabel: Frost Rune", Harness.Screen);
+        Assert.Contains(page + "/Buttons/skillPowerupModal/maxItemCountLabel: 12", Harness.Screen);
+        var modal = skills.GetComponentInChildren<SkillPowerupModal>();
+        Assert.False(modal.upButton.isEnabled);
+        var next = modal.nextCountLabel.text;
+        modal.UpButton();
+        Assert.Equal(next, modal.nextCountLabel.text);
+    }
+}

@@ -1,0 +1,59 @@
+using UnityEngine;
+using Xunit;
+
+public class TakeOverTests
+{
+    // On the title screen the player opens the take-over form and sends a code and a password.
+    static void TakeOver(Common common, string code)
+    {
+        Assert.True(Harness.Until(() => common.top.touchCollider.activeInHierarchy));
+        Harness.Tap("Common/top", "TakeoverClick");
+        var form = common.top.takeOver.GetComponent<TakeOverParts>();
+        form.inputTakeOverCode.text = code;
+        form.inputUserPassword.text = "secret1";
+        Harness.Tap("Common/top/takeOver/inputUserPassword", "OnTextChange");
+        Harness.Tap("Common/top/takeOver/submitButton");
+        Harness.Tap("Common/top/takeOver");
+    }
+
+    [Fact]
+    public void TheTakeOverCodeMovesTheAccountToThisDeviceAndReachesHome()
+    {
+        var common = Harness.Boot(registered: true);
+        var before = UserInfo.Instance.UUID;
+        TakeOver(common, "ABCD1234");
+        Assert.True(Harness.Until(() =>
+        {
+            if (Host.Find("Common/HUD0/PopupParts") != null) Host.Tap("Common/HUD0/PopupParts", "PopupClose");
+            return common.currentPage != null && common.currentPage.type == "Home" && !common.isLoading;
+        }));
+        Assert.NotEqual(before, UserInfo.Instance.UUID);
+        Assert.StartsWith("5f0c7d2e-taken-over-device-0001", UserInfo.Instance.UUID);
+        Assert.Contains("tempTr/name: Player", Harness.Screen);
+    }
+
+    [Fact]
+    public void AWrongCodeKeepsTheAccountAndMismatchedPasswordsAreNotSent()
+    {
+        var common = Harness.Boot(registered: true);
+        var before = UserInfo.Instance.UUID;
+        TakeOver(common, "WRONG999");
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: Take-over failed / The code or the password is wrong.")));
+        Assert.Equal(before, UserInfo.Instance.UUID);
+        Assert.Same(common.top, common.currentPage);
+
+        common = Harness.Home();
+        var page = (UserPage)UnitTests.OpenFromMenu(common, "MyUserPageClick", "UserPage");
+        var modal = "Common/pageBaseTr/" + page.name + "/passwordModal";
+        Harness.Tap("Common/pageBaseTr/" + page.name, "PasswordButtonClick");
+        Assert.Contains(modal + "/takeOverCodeLabel: ABCD1234", Harness.Screen);
+        page.passwordModal.input.text = "secret1";
+        page.passwordModal.inputConfirm.text = "secret2";
+        Harness.Tap(modal + "/inputConfirm", "OnTextChange");
+        Assert.False(Host.Tap(modal + "/submitButton"));
+        page.passwordModal.input.text = page.passwordModal.inputConfirm.text = "";
+        Harness.Tap(modal + "/inputConfirm", "OnTextChange");
+        Assert.False(Host.Tap(modal + "/submitButton"));
+        Assert.True(page.passwordModal.gameObject.activeInHierarchy);
+    }
+}
