@@ -22,4 +22,22 @@ public class DeckTests
         Assert.True(Harness.Until(() => common.currentPage.type == "UserDecks" && !common.isLoading));
         Assert.Equal("15", common.cache.Get("user_decks").doc("parties").docs("1")[2].json.str);
     }
+
+    [Fact]
+    public void AFilledSlotOffersTheRemoveRowWhichEmptiesIt()
+    {
+        var common = Harness.Home();
+        var decks = UnitTests.OpenFromMenu(common, "DecksClick", "UserDecks");
+
+        // Bran fills party 1's second slot: the units open with the "remove" row on top.
+        var list = decks.GetComponentInChildren<UserDeckListParts>();
+        list.rows.Find(r => r.document.s("name") == "Archer Bran").RowAction("RowClick");
+        Assert.True(Harness.Until(() => common.currentPage.type == "UserUnits" && common.currentPage.IsShown() && !common.isLoading));
+        var remove = common.currentPage.GetComponentInChildren<UnitListParts>().rows.Find(r => r is RemoveDeckListRow);
+        Assert.NotNull(remove);
+        remove.RowAction("RowClick");
+        Assert.True(Harness.Until(() => common.currentPage.type == "UserDecks" && !common.isLoading));
+        Assert.Equal("", common.cache.Get("user_decks").doc("parties").docs("1")[1].json.str);
+        Assert.DoesNotContain(list.rows, r => r.document.s("name") == "Archer Bran");
+    }
 }

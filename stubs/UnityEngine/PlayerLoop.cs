@@ -58,6 +58,13 @@ namespace UnityEngine
             }
         }
 
+        // The app goes to the background (true) or comes back (false): OnApplicationPause to every active behaviour.
+        public static void SendApplicationPause(bool paused)
+        {
+            foreach (MonoBehaviour mb in Engine.s_behaviours.ToArray())
+                if (mb.m_onEnableCalled && !mb.m_destroyed) Messages.Call(mb, "OnApplicationPause", paused);
+        }
+
         // Runs frames for that many real seconds (stops early when the game quits).
         public static void Run(float seconds)
         {

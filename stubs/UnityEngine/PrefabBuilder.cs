@@ -102,8 +102,8 @@ namespace UnityEngine
                         .FindComponent(typeof(Script_SpriteStudio_PartsInstance))).ID = id;
             } },
             // The battle page: five unit panels, each with its seed panel, in both lists (the seed
-            // effect in a holder of its own), the drop icon prefab; the flag, story viewer and heal
-            // effect are made by the code while it runs.
+            // effect in a holder of its own), the drop icon prefab; the pause menu starts hidden; the
+            // flag, story viewer and heal effect are made by the code while it runs.
             { "Quest", go => {
                 var q = (Quest)go.FindComponent(typeof(Quest));
                 if (q == null) return;
@@ -120,6 +120,7 @@ namespace UnityEngine
                 q.flag = null;
                 q.storyViewer = null;
                 q.IyashiEffectPrefab = null;
+                q.menuPopup.gameObject.SetActive(false);
             } },
             // The skills-with-unit list: six rune slots (a unit holds up to six skills) and its
             // "remove" row.
@@ -157,6 +158,14 @@ namespace UnityEngine
                 typeof(ChangeBattleSettingModal).GetField("labels", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p.changeBattleSettingModal, labels);
                 p.changeNameModal.gameObject.SetActive(false);
                 p.changeBattleSettingModal.gameObject.SetActive(false);
+            } },
+            // The guild deck: its practice modal holds the help and pray choice lists and starts hidden.
+            { "GuildDeck", go => {
+                var p = (GuildDeck)go.FindComponent(typeof(GuildDeck));
+                if (p == null) return;
+                foreach (Component c in new Component[] { p.helpList, p.prayList, p.helpTitle, p.prayTitle }) c.transform.parent = p.modalGo.transform;
+                p.modalGo.SetActive(false);
+                p.overlayGo.SetActive(false);
             } },
             // The guild deck list: its page dots sit in a holder of their own, which the list hides.
             { "GuildDeckListParts", go => {
