@@ -32,7 +32,9 @@ public static class Host
             common.top.type = "Top";
             // The scene marks the shared page parts so that pages don't take them along when they go.
             foreach (PagePartsBase shared in new PagePartsBase[] { common.header, common.footer, common.message, common.background, common.storyTrigger }) shared.sharedParts = true;
+            // The terms panel waits hidden too, until its button (or the tutorial) opens it.
             common.top.termGo.GetComponent<TermParts>();
+            common.top.termGo.SetActive(false);
             common.top.mailButton.GetComponent<MailButton>();
             // The cloud save modal waits hidden in the title screen until its button opens it.
             common.top.googlePlusModalGo.GetComponent<GooglePlusModal>();

@@ -40,4 +40,27 @@ public class DeckTests
         Assert.Equal("", common.cache.Get("user_decks").doc("parties").docs("1")[1].json.str);
         Assert.DoesNotContain(list.rows, r => r.document.s("name") == "Archer Bran");
     }
+
+    [Fact]
+    public void TheQuestKeepsThePartyCenteredInTheDecksAsTheLastActiveOne()
+    {
+        var common = Harness.Home();
+        Harness.Tap("Common/footer/buttonsGo", "QuestButton");
+        QuestSelectTests.WaitFor(common, "StageSelect");
+        Harness.Tap(QuestSelectTests.Page(common) + "/List/grid/0000");
+        QuestSelectTests.WaitFor(common, "AreaSelect");
+        Harness.Tap(QuestSelectTests.Page(common) + "/AreaSelect/grid/002/QuestGrid/99998", "RowClick");
+        QuestSelectTests.WaitFor(common, "QuestSelect");
+        var quest = QuestSelectTests.Page(common);
+        Assert.Contains(quest + "/Deck/grid/002/TabLabel: C_USERDECKSELECTPARTS_CONST_PARTY2", Harness.Screen);
+
+        // Party 2's button opens the decks on it; back on the quest, starting keeps it.
+        Harness.Tap(quest + "/Deck/grid/002/changeButton");
+        QuestSelectTests.WaitFor(common, "UserDecks");
+        Harness.Tap("Common/header/backButtonGo", "HeaderBackButton");
+        QuestSelectTests.WaitFor(common, "QuestSelect");
+        Harness.Tap(quest + "/QuestSelect/startButton", "StartClick");
+        Assert.Equal("002", common.loadingPage.pageMessage.data["party_id"]);
+        Assert.Equal("002", PlayerPrefs.GetString("lastActivePartyId"));
+    }
 }

@@ -29,6 +29,11 @@ public class GuildTests
             Assert.Contains("guildNameLabel: Dawn", screen);
             Assert.Contains("masterNameLabel: Player", screen);
             Assert.Contains("ratingLabel: 1,200(B)", screen);
+            // The cooperative battle's monster walks the field; once the battle room has fetched
+            // the messages, the last minute's attacks run between the homes.
+            Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/battleMessageButton", "BattleMessageButtonClick");
+            Assert.True(Harness.Until(() => UnityEngine.Object.FindObjectsOfType<GuildMapMonster>().Length == 1
+                && UnityEngine.Object.FindObjectsOfType<GuildMapUnit>().Length == 2));
         }
         finally { Harness.Server.UserLevel = 0; }
     }

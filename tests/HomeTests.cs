@@ -36,4 +36,17 @@ public class HomeTests
         Assert.DoesNotContain("Summer event", screen);
         Assert.Contains("pickupInfoPanel/titleLabel: New gacha", screen);
     }
+
+    [Fact]
+    public void ResumingTheAppFetchesTheMessagesAtOnce()
+    {
+        var common = Harness.Home();
+        Assert.DoesNotContain("footerLabels/TextLabel", Harness.Screen);
+
+        // Back from the background: messages come in without waiting for the next interval.
+        PlayerLoop.SendApplicationPause(true);
+        PlayerLoop.SendApplicationPause(false);
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("message/footerLabels/TextLabel: [008bd1]Guild battle at nine"), 10f));
+        Assert.Equal("Home", common.currentPage.type);
+    }
 }

@@ -56,4 +56,16 @@ public class TakeOverTests
         Assert.False(Host.Tap(modal + "/submitButton"));
         Assert.True(page.passwordModal.gameObject.activeInHierarchy);
     }
+
+    [Fact]
+    public void TheAppStateCheckPageOnADeviceWithoutPlayServicesOffersTheLocalUuid()
+    {
+        var common = Harness.Home();
+        // Nothing in the game links to this check page; it opens by its page message.
+        common.ShowPage("name=DummyUiForAppState&base=Common/Pages/DummyUiForAppState&method=Stack");
+        Assert.True(Harness.Until(() => common.currentPage.type == "DummyUiForAppState" && !common.isLoading && common.modal.IsShow()));
+        // The connection fails with ServiceMissing, which allows a local UUID instead of an error.
+        Assert.Contains("modal: message / can force local uuid.", Harness.Screen);
+        Assert.False(PlayerLoop.QuitRequested);
+    }
 }

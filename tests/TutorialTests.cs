@@ -47,9 +47,10 @@ public class TutorialTests
                     lines.Add(Host.Find(viewer).GetComponent<StoryViewer>().textLabel.text);
                     Harness.Tap(viewer);
                 }
-            if (Shown("Common/HUD0/InputName"))
+            if (Shown("Common/HUD0/InputName/InputName"))
             {
                 Host.Find("Common/HUD0/InputName/InputName").GetComponent<UIInput>().text = "Hana";
+                PlayerLoop.Frame();
                 Harness.Tap("Common/HUD0/InputName/InputNameSelectImageButton", "InputNameFinish");
             }
             if (common.currentPage is IntroduceText && Shown(PagePath + "/swfPrologue/touchGo"))
@@ -80,10 +81,11 @@ public class TutorialTests
         Assert.True(Harness.Until(() =>
         {
             if (Shown("Common/HUD6/StoryViewer/nextIconGo")) Harness.Tap("Common/HUD6/StoryViewer");
-            return Shown("Common/HUD0/InputName");
+            return Shown("Common/HUD0/InputName/InputName");
         }));
 
         Host.Find("Common/HUD0/InputName/InputName").GetComponent<UIInput>().text = "123456789";
+        PlayerLoop.Frame();
         Harness.Tap("Common/HUD0/InputName/InputNameSelectImageButton", "InputNameFinish");
         Harness.Until(() => false, 0.5f);
 

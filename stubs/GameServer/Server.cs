@@ -92,6 +92,18 @@ namespace GameServer
                 doc["data"]["user"]["int_ap_updated_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 text = doc.ToJsonString();
             }
+            // A message's negative created_at or helped_at counts seconds before now (the guild
+            // field animates only attacks under a minute old, a help call is open three minutes).
+            if (path.StartsWith("/users/messages") && text.Contains("_at\": -"))
+            {
+                var doc = JsonNode.Parse(text);
+                foreach (var kv in doc["data"]["messages"].AsObject())
+                    foreach (var m in kv.Value.AsArray())
+                        foreach (var key in new[] { "created_at", "helped_at" })
+                            if (m[key] != null && (long)m[key] < 0)
+                                m[key] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (long)m[key];
+                text = doc.ToJsonString();
+            }
             Write(ctx, Encoding.UTF8.GetBytes(text), "application/json");
         }
 

@@ -35,6 +35,8 @@ public class Script_SpriteStudio_PartsRoot : MonoBehaviour
 	int frameNoEnd;
 	int animationNoPlaying = -1;
 	int countPlayed;
+	// The play count of the play running: a count given to AnimationPlay holds for that play only.
+	int playTimesNow;
 	float timeElapsed;
 	bool started;
 	bool playing;
@@ -96,7 +98,7 @@ public class Script_SpriteStudio_PartsRoot : MonoBehaviour
 			return;
 		}
 		countPlayed++;
-		if (PlayTimes <= 0 || countPlayed < PlayTimes) {
+		if (playTimesNow <= 0 || countPlayed < playTimesNow) {
 			FrameNoNow = FrameNoStart;
 			return;
 		}
@@ -115,9 +117,7 @@ public class Script_SpriteStudio_PartsRoot : MonoBehaviour
 		if (_no >= 0) {
 			AnimationNo = _no;
 		}
-		if (_playTimes >= 0) {
-			PlayTimes = _playTimes;
-		}
+		playTimesNow = _playTimes >= 0 ? _playTimes : PlayTimes;
 		if (_rateTime != 0f) {
 			RateTimeAnimation = _rateTime;
 		}

@@ -63,6 +63,7 @@ namespace UnityEngine
             { "Common/Piece/GuildMonsterListRow", "MonsterListRow" },
             { "Common/Piece/UserSkillListRow", "ListRowBase" },
             { "Common/Piece/UserDeckPartyRow", "UIPanel" },
+            { "Common/Piece/UserDeckSelectRow", "UIPanel" },
             { "Common/PageParts/MessageModal", "UserMessageParts" },
             { "Common/PageParts/List/PurchaseListRow", "ListRowBase" },
             { "Common/PageParts/List/IndicatorIcon", "UISprite" },
@@ -102,8 +103,9 @@ namespace UnityEngine
                         .FindComponent(typeof(Script_SpriteStudio_PartsInstance))).ID = id;
             } },
             // The battle page: five unit panels, each with its seed panel, in both lists (the seed
-            // effect in a holder of its own), the drop icon prefab; the pause menu starts hidden; the
-            // flag, story viewer and heal effect are made by the code while it runs.
+            // effect in a holder of its own), the drop icon prefab; the pause menu starts hidden, with
+            // its escape and close buttons; the flag, story viewer and heal effect are made by the
+            // code while it runs.
             { "Quest", go => {
                 var q = (Quest)go.FindComponent(typeof(Quest));
                 if (q == null) return;
@@ -120,6 +122,8 @@ namespace UnityEngine
                 q.flag = null;
                 q.storyViewer = null;
                 q.IyashiEffectPrefab = null;
+                BuildObject("EscapeButton", typeof(EscapeButton), q.menuPopup.transform, 2, true);
+                BuildObject("CloseButton", typeof(MenuPopupCloseButton), q.menuPopup.transform, 2, true);
                 q.menuPopup.gameObject.SetActive(false);
             } },
             // The skills-with-unit list: six rune slots (a unit holds up to six skills) and its
@@ -131,6 +135,8 @@ namespace UnityEngine
             } },
             // The unit list picks a unit for a party slot, with a "remove" row.
             { "UnitButtonsListComponent", go => AddMissing(((ButtonsListComponentBase)go.FindComponent(typeof(UnitButtonsListComponent))).removeDeckListRowPrefab, typeof(RemoveDeckListRow)) },
+            // The guild monster picker: its "remove from the deck" row.
+            { "GuildMonsterButtonsListComponent", go => AddMissing(((ButtonsListComponentBase)go.FindComponent(typeof(GuildMonsterButtonsListComponent))).removeDeckListRowPrefab, typeof(RemoveDeckListRow)) },
             // The user page: its modals start hidden, the change-name modal holds its request
             // address, the search modal sits on its own object.
             { "UserPage", go => {
@@ -216,11 +222,26 @@ namespace UnityEngine
             // An album page: twelve unit (or monster) pieces, one per album entry on the page.
             { "AlbumListRow", go => AlbumPieces(go, typeof(UnitListRow)) },
             { "MonsterAlbumListRow", go => AlbumPieces(go, typeof(MonsterListRow)) },
+            // A community topics page: twelve topic pieces, each with its congestion sprite.
+            { "CommunityListRow", go => {
+                AlbumPieces(go, typeof(UnitListRow));
+                var row = (CommunityListRow)go.FindComponent(typeof(CommunityListRow));
+                for (int i = 0; i < 12; i++)
+                    row.congestionLists.Add((UISprite)BuildObject("congestion" + i, typeof(UISprite), go.m_transform, 1, true).FindComponent(typeof(UISprite)));
+            } },
             // The filter and sort modal and its sort choices start hidden.
             { "MultiFilterAndSorterButtonListComponent", go => {
                 var f = (MultiFilterAndSorterButtonListComponent)go.FindComponent(typeof(MultiFilterAndSorterButtonListComponent));
                 f.modalBaseGo.SetActive(false);
                 f.sortSelectModal.gameObject.SetActive(false);
+            } },
+            // A party of the quest's deck selector: its "change party" button.
+            { "UserDeckSelectRow", go => ((UIButtonMessage)BuildObject("changeButton", typeof(UIButtonMessage), go.m_transform, 1, true).FindComponent(typeof(UIButtonMessage))).functionName = "ChangePartyClick" },
+            // Quest select: the four quest limit labels (a raid fills the first three).
+            { "QuestSelectParts", go => {
+                var q = (QuestSelectPartsBase)go.FindComponent(typeof(QuestSelectPartsBase));
+                for (int i = 0; i < 4; i++)
+                    q.questLimitLabels.Add((UILabel)BuildObject("questLimitLabel" + i, typeof(UILabel), go.m_transform, 1, true).FindComponent(typeof(UILabel)));
             } },
             // The gallery: its row template holds a gallery row and starts hidden.
             { "GalleryParts", go => {
@@ -593,6 +614,9 @@ namespace UnityEngine
                 }
                 return copy;
             }
+            // Unity serializes no other generic collection (a Dictionary, HashSet ...): the copy
+            // keeps its own, as a non-serialized field does.
+            if (t.IsGenericType) return Keep;
             return v;
         }
     }

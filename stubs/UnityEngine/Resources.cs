@@ -220,14 +220,20 @@ namespace UnityEngine
         }
 
         // A piece bundle (unit/unit_N, monster/monster_N) holds its SpriteStudio animation root,
-        // named as the piece (the file name without its CRC); other bundles list nothing.
+        // named as the piece (the file name without its CRC), a monster also its field runner
+        // (monster_N_r_ssa); other bundles list nothing.
         public Object[] LoadAll()
         {
             Match m = Regex.Match(m_url, @"/(?:unit|monster)/((?:unit|monster)_\d+)_\d+\.");
             if (!m.Success) return new Object[0];
-            GameObject root = (GameObject)Load(m.Groups[1].Value, typeof(GameObject));
-            root.GetComponent<Script_SpriteStudio_PartsRoot>();
-            return new Object[] { root };
+            var roots = new List<Object>();
+            foreach (string n in m.Groups[1].Value.StartsWith("monster") ? new[] { m.Groups[1].Value, m.Groups[1].Value + "_r_ssa" } : new[] { m.Groups[1].Value })
+            {
+                GameObject root = (GameObject)Load(n, typeof(GameObject));
+                root.GetComponent<Script_SpriteStudio_PartsRoot>();
+                roots.Add(root);
+            }
+            return roots.ToArray();
         }
 
         public void Unload(bool unloadAllLoadedObjects)
