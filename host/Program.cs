@@ -58,6 +58,9 @@ public static class Host
                 Tap(words[1], words.Length > 2 ? words[2] : "OnClick");
                 PlayerLoop.Frame();
                 return true;
+            case "hold":
+                Hold(words[1], float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture));
+                return !PlayerLoop.QuitRequested;
             case "type":
                 var input = Find(words[1])?.GetComponents<UIInput>().FirstOrDefault();
                 if (input == null) Console.WriteLine("type: no input at " + words[1]);
@@ -98,7 +101,7 @@ public static class Host
         var tapped = go;
         for (var tr = go.transform; message != "OnClick" && tr != null; tr = tr.parent)
         {
-            if (tr.GetComponents<MonoBehaviour>().Any(c => c.GetType().GetMethods(Flags).Any(m => m.Name == message)))
+            if (tr.GetComponents<MonoBehaviour>().Any(c => HasMethod(c.GetType(), message)))
             {
                 go = tr.gameObject;
                 break;
@@ -117,6 +120,29 @@ public static class Host
     const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Instance
         | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
 
+    // Private handlers of base classes count too, as Unity's messages reach them.
+    static bool HasMethod(Type type, string name)
+    {
+        for (; type != null; type = type.BaseType)
+            if (type.GetMethods(Flags | System.Reflection.BindingFlags.DeclaredOnly).Any(m => m.Name == name)) return true;
+        return false;
+    }
+
+    // A long press: the finger stays down on the object for that long, then lifts.
+    public static bool Hold(string path, float seconds)
+    {
+        var go = Find(path);
+        if (go == null || !go.activeInHierarchy)
+        {
+            Console.WriteLine("hold: no active object at " + path);
+            return false;
+        }
+        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        PlayerLoop.Run(seconds);
+        if (go != null) go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        return true;
+    }
+
     public static GameObject Find(string path)
     {
         var parts = path.Split(new[] { '/' }, 2);
@@ -130,15 +156,19 @@ public static class Host
         return null;
     }
 
-    // Like Transform.Find, but prefers an active child where names repeat, and never makes one.
+    // Like Transform.Find, but prefers an active child where names repeat, and never makes one;
+    // "name#2" is the second active child of that name.
     static Transform FindActive(Transform tr, string path)
     {
         var parts = path.Split(new[] { '/' }, 2);
+        var name = parts[0].Split('#');
+        int nth = name.Length > 1 ? int.Parse(name[1]) : 0;
         Transform found = null;
         foreach (Transform child in tr)
         {
-            if (child.name != parts[0]) continue;
+            if (child.name != name[0] || nth > 0 && (!child.gameObject.activeInHierarchy || --nth > 0)) continue;
             var t = parts.Length == 1 ? child : FindActive(child, parts[1]);
+            if (name.Length > 1) return t;
             if (t != null && (found == null || (!found.gameObject.activeInHierarchy && t.gameObject.activeInHierarchy))) found = t;
         }
         return found;

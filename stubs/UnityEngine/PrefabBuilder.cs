@@ -69,6 +69,7 @@ namespace UnityEngine
             { "Common/PageParts/List/IndicatorIcon", "UISprite" },
             { "Common/PageParts/List/QuestAreaButtonListRow", "AreaListButton" },
             { "Common/PageParts/List/StageListRow", "ListRowBase" },
+            { "Common/PageParts/List/StoryChapterListRow", "ListRowBase" },
             { "Common/PageParts/List/GuildListRow", "ListRowBase" },
             { "Common/PageParts/ModalScrollableLabel", "UILabel" },
             { "Common/PageParts/ModalScrollableInput", "UIInput" },
@@ -221,6 +222,7 @@ namespace UnityEngine
             } },
             // An album page: twelve unit (or monster) pieces, one per album entry on the page.
             { "AlbumListRow", go => AlbumPieces(go, typeof(UnitListRow)) },
+            { "StoryListRow", go => AlbumPieces(go, typeof(UnitListRow)) },
             { "MonsterAlbumListRow", go => AlbumPieces(go, typeof(MonsterListRow)) },
             // A community topics page: twelve topic pieces, each with its congestion sprite.
             { "CommunityListRow", go => {
@@ -249,7 +251,29 @@ namespace UnityEngine
                 AddMissing(g.rowPrefab, typeof(GalleryListRow));
                 g.rowPrefab.SetActive(false);
             } },
+            // Pages with a settings popup (SettingParts).
+            { "Menu", SettingRows }, { "Messages", SettingRows }, { "BattleMessages", SettingRows },
+            { "CommunityMessages", SettingRows }, { "Lobi", SettingRows },
         };
+
+        // A settings row template holds its Title and Description labels, its checkbox (Button),
+        // slider, the Dummy backing and the RedButton with its ButtonText; the row, title and line
+        // templates start hidden.
+        static void SettingRows(GameObject go)
+        {
+            foreach (SettingParts s in go.GetComponentsInChildren<SettingParts>(true))
+            {
+                Func<string, GameObject> template = n => (GameObject)typeof(SettingParts).GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(s);
+                Transform row = template("mainPrefab").m_transform;
+                BuildObject("Title", typeof(UILabel), row, 2, true);
+                BuildObject("Description", typeof(UILabel), row, 2, true);
+                BuildObject("Button", typeof(UICheckbox), row, 2, true);
+                BuildObject("Slider", typeof(UISlider), row, 2, true);
+                BuildObject("Dummy", null, row, 2, true);
+                BuildObject("ButtonText", typeof(UILabel), BuildObject("RedButton", typeof(UIButtonMessage), row, 2, true).m_transform, 3, true);
+                foreach (string n in new[] { "labelPrefab", "mainPrefab", "linePrefab" }) template(n).SetActive(false);
+            }
+        }
 
         static void AlbumPieces(GameObject go, Type piece)
         {

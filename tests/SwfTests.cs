@@ -1,0 +1,46 @@
+// SWF effects and the opening movie (issue 40): the effects the program plays end and remove
+// themselves.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SwfTests
+{
+    [Fact]
+    public void TheRaidBossAppearancePausesTheBattleUntilItsLastFrameAndIsThenGone()
+    {
+        // The raid battle as the raid page's Start opens it; its appear table opens with a boss
+        // appearance.
+        var common = Harness.Home();
+        common.ShowPage("name=Quest&base=Quest/Quest&tipsLoading=true&difficulty_id=normal&mode=raid&id=501");
+        Assert.True(Harness.Until(() => common.loading.touchGo.activeInHierarchy));
+        Harness.Tap("Common/loading/touchGo", "TipsClicked");
+        Assert.True(Harness.Until(() => common.currentPage is Quest q && q.IsPlaying()));
+        var quest = (Quest)common.currentPage;
+
+        SWFBasic boss = null;
+        Assert.True(Harness.Until(() => (boss = quest.GetComponentsInChildren<SWFBasic>().FirstOrDefault(s => s.swfName == "uniSWF/SWF/bossAppear.swf")) != null, 10));
+        Assert.False(boss.looping);
+        Assert.False(quest.IsPlaying());
+
+        // Its last frame (48) ends it: the object is gone and frame 47 has resumed the battle.
+        Assert.True(Harness.Until(() => boss.isEnd && boss.hasBeenDestroyed, 10));
+        Assert.True(Harness.Until(() => quest.IsPlaying(), 2));
+        Assert.Null(Host.Find("Common/pageBaseTr/" + quest.name + "/SWFBasic(Clone)"));
+    }
+
+    [Fact]
+    public void TheOpeningFallsBackToTheMoviePlayerAndIsGoneAfterItsEnd()
+    {
+        // Nothing in the program calls Common.ShowOpening: it is started through its own entry.
+        var common = Harness.Boot(registered: true);
+        var opening = common.ShowOpening();
+        Assert.True(Opening.isShowing);
+        Assert.NotNull(Host.Find("Common/HUD0/Opening(Clone)"));
+
+        Assert.True(Harness.Until(() => opening == null, 5));
+        Assert.False(Opening.isShowing);
+        Assert.Null(Host.Find("Common/HUD0/Opening(Clone)"));
+        Assert.Same(common.top, common.currentPage);
+    }
+}
