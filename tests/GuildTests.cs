@@ -34,6 +34,19 @@ public class GuildTests
             Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/battleMessageButton", "BattleMessageButtonClick");
             Assert.True(Harness.Until(() => UnityEngine.Object.FindObjectsOfType<GuildMapMonster>().Length == 1
                 && UnityEngine.Object.FindObjectsOfType<GuildMapUnit>().Length == 2));
+
+            // The master holds the deck's second monster down and removes it from the guild deck.
+            Harness.Tap("Common/pageBaseTr/" + UnityEngine.Object.FindObjectOfType<GuildTop>().name, "SeedButtonClick");
+            Assert.True(Harness.Until(() => common.currentPage.type == "GuildDeck" && !common.isLoading));
+            Harness.Tap("Common/pageBaseTr/" + common.currentPage.name, "ChangePartyClick");
+            Assert.True(Harness.Until(() => common.currentPage.type == "GuildDefenceDecks" && !common.isLoading));
+            var deck = "Common/pageBaseTr/" + common.currentPage.name + "/List/grid/001/";
+            Assert.Contains(deck + "GuildMonsterListRow(Clone)/nameLabel: Goblin", Harness.Screen);
+            Host.Hold(deck + "GuildMonsterListRow(Clone)#2", 0.7f);
+            Assert.Contains("modal: COMMON_TITLE_CONFIRM / C_GUILDDECKBUTONSLISTCOMPONENT_INFO_REMOVE_FROM_GUILD_DECK_CONF", Harness.Screen);
+            Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+            Assert.True(Harness.Until(() => Harness.Screen.Contains(deck + "TotalHpLabel: 500")));
+            Assert.DoesNotContain(deck + "GuildMonsterListRow(Clone)/nameLabel: Goblin", Harness.Screen);
         }
         finally { Harness.Server.UserLevel = 0; }
     }

@@ -22,6 +22,13 @@ public class MenuTests
         Harness.Until(() => false, 0.5f);
         Assert.Contains("settingParts/TitleLabel: MENU_TITLE_VARIOUS_SETTING", Harness.Screen);
         Assert.Contains("MENU_TITLE_NOTIFICATION_SETTING", Harness.Screen);
+        // Each row shows its title; tapping the tap-effect row's checkbox turns the effect off.
+        var panel = "Common/pageBaseTr/" + menu.name + "/settingParts/panel/";
+        Assert.Contains(panel + "0302/Title: MENU_LABEL_OFF_TAP_EFFECT", Harness.Screen);
+        Assert.True(UserInfo.Instance.TapEffect);
+        Harness.Tap(panel + "0302/");
+        Assert.False(UserInfo.Instance.TapEffect);
+        Harness.Tap("Common/pageBaseTr/" + menu.name + "/settingParts", "Hide");
 
         Harness.Tap("Common/pageBaseTr/" + menu.name, "ItemClick");
         Assert.True(Harness.Until(() => common.currentPage.type == "UserItemsV2" && common.currentPage.IsShown()));

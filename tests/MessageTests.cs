@@ -17,6 +17,11 @@ public class MessageTests
         var screen = Harness.Screen;
         Assert.Contains("textLabel: Guild battle at nine tonight", screen);
         Assert.Contains("nameLabel: Mika", screen);
+        // A long press on a comment copies it.
+        Host.Hold("Common/pageBaseTr/" + messages.name + "/grid/410883647/textLabel", 1.6f);
+        Assert.Equal("Guild battle at nine tonight", NativeUtils.clipboard);
+        Assert.Contains("modal: C_COMMON_TITLE_COPIED / Guild battle at nine tonight", Harness.Screen);
+        Harness.Tap("Common/modal/panelGo/okButton", "OkClicked");
         // The ticker shows the guild's comments on every page as they come in.
         Assert.True(Harness.Until(() => Harness.Screen.Contains("message/footerLabels/TextLabel: [008bd1]")));
 

@@ -30,6 +30,27 @@ public class SwfTests
     }
 
     [Fact]
+    public void APickupInfosSwfPagePlaysItsClipAndClosesItselfWithAutoClose()
+    {
+        // Home's pickup info comes one a visit; the third one's tap opens its swf page.
+        var data = Harness.NewDataFolder();
+        Harness.Home(data);
+        Harness.Home(data);
+        var common = Harness.Home(data);
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("pickupInfoPanel/titleLabel: Campaign"), 5));
+        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/pickupInfoPanel");
+
+        SWFParts swf = null;
+        Assert.True(Harness.Until(() => common.currentPage is AssetSwfPage && (swf = common.currentPage.GetComponentInChildren<SWFParts>()) != null && swf.movieClipBehaviour.stage.numChildren > 1, 5));
+        Assert.Equal("Resources/campaign.swf:CampaignIntro", swf.movieClipBehaviour.stage.getChildAt<pumpkin.display.MovieClip>(1).getSymbolName());
+
+        // autoClose=true: its last frame goes back to Home and the page is gone.
+        var page = common.currentPage;
+        Assert.True(Harness.Until(() => common.currentPage.type == "Home" && !common.isLoading, 5));
+        Assert.True(page.hasBeenDestroyed);
+    }
+
+    [Fact]
     public void TheOpeningFallsBackToTheMoviePlayerAndIsGoneAfterItsEnd()
     {
         // Nothing in the program calls Common.ShowOpening: it is started through its own entry.

@@ -174,10 +174,12 @@ namespace UnityEngine
                 p.modalGo.SetActive(false);
                 p.overlayGo.SetActive(false);
             } },
-            // The guild deck list: its page dots sit in a holder of their own, which the list hides.
+            // The guild deck list: its page dots sit in a holder of their own, which the list hides;
+            // the deck it clears on a reload is the one in its grid.
             { "GuildDeckListParts", go => {
                 var l = (GuildDeckListParts)go.FindComponent(typeof(GuildDeckListParts));
                 l.indicatorsTransform.parent = BuildObject("indicatorsBase", null, go.m_transform, 1, true).m_transform;
+                l.gridTr = l.grid.transform;
             } },
             // A row of guild equipment: four cells, each with its labels, ribbon, background and
             // texture, every cell knowing its row.

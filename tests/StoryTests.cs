@@ -1,0 +1,109 @@
+// Reading stories (issue 20): Menu → stories → a chapter → a story, and the page story shown once.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StoryTests
+{
+    const string Viewer = "Common/HUD6/StoryViewer";
+    const string TriggerViewer = "Common/HUD3/StoryViewer";
+
+    static string PagePath => "Common/pageBaseTr/" + Common.instance.currentPage.name;
+
+    static bool Shown(string path)
+    {
+        var go = Host.Find(path);
+        return go != null && go.activeInHierarchy;
+    }
+
+    static string Text(string viewer) => Host.Find(viewer).GetComponent<StoryViewer>().textLabel.text;
+
+    // Taps the viewer until the line is shown whole and waits for the tap.
+    static string Line(string viewer)
+    {
+        Assert.True(Harness.Until(() => Shown(viewer + "/nextIconGo")), Harness.Screen);
+        return Text(viewer);
+    }
+
+    static void OpenStories(Common common)
+    {
+        Harness.Tap("Common/footer/buttonsGo", "MenuButton");
+        Assert.True(Harness.Until(() => common.currentPage is Menu && !common.isLoading));
+        Harness.Tap(PagePath, "StoryClick");
+        Assert.True(Harness.Until(() => common.currentPage.type == "ChaptersAndStories" && !common.isLoading));
+    }
+
+    static string[] Rows(Common common) =>
+        common.currentPage.GetComponentInChildren<StoryListParts>().rows.Select(r => r.document.s("title")).ToArray();
+
+    [Fact]
+    public void AStoryFromTheListPlaysLineByLineAndOffersTheNext()
+    {
+        var common = Harness.Home();
+        OpenStories(common);
+        Assert.Contains("header/titleRightLabel: MENU_STORY", Harness.Screen);
+        // The page's own story comes first, the first time.
+        Assert.Equal("Here you can read the stories again.", Line(TriggerViewer));
+        Harness.Tap(TriggerViewer);
+        Assert.Equal("Pick a chapter, then a story.", Line(TriggerViewer));
+        Harness.Tap(TriggerViewer);
+        Assert.True(Harness.Until(() => Host.Find(TriggerViewer) == null));
+
+        Assert.Equal(new[] { "Chapter 1", "Chapter 2" }, Rows(common));
+        Harness.Tap(PagePath + "/List/grid/0001");
+        Assert.Equal(new[] { "The Old Fort" }, Rows(common));
+        Harness.Tap(PagePath + "/StoryButtons/backButton", "BackButton");
+        Assert.Equal(new[] { "Chapter 1", "Chapter 2" }, Rows(common));
+        Harness.Tap(PagePath + "/List/grid/0000");
+        Assert.Equal(new[] { "The Journey Begins", "The Forest Road" }, Rows(common));
+
+        Harness.Tap(PagePath + "/List/grid/0000");
+        Assert.True(Harness.Until(() => common.currentPage.type == "Story" && !common.isLoading));
+        Assert.Equal("Player, someone is waiting at the gate.", Line(Viewer));
+        Assert.Contains("NaviActressPanel(Clone)/nameLabel: Navi", Harness.Screen);
+        Harness.Tap(Viewer);
+        Assert.Equal("Who goes there?", Line(Viewer));
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("Actress(Clone)/nameLabel: Aria")), Harness.Screen);
+        // Back shows the line before again; skip runs to the end.
+        Harness.Tap(Viewer + "/prevButtonGo");
+        Assert.Equal("Player, someone is waiting at the gate.", Line(Viewer));
+        Harness.Tap(Viewer + "/skipButtonGo");
+
+        Assert.True(Harness.Until(() => common.modal.IsShow()));
+        Assert.Contains("modal: C_STORY_TITLE_STORY_CONF / C_STORY_INFO_STORY_CONF", Harness.Screen);
+        Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+        Assert.Equal("The forest is quiet today.", Line(Viewer));
+        Harness.Tap(Viewer);
+        Assert.Equal("Too quiet. Stay close.", Line(Viewer));
+        Harness.Tap(Viewer);
+
+        // The chapter's last story offers nothing more and goes back to the list.
+        Assert.True(Harness.Until(() => common.currentPage.type == "ChaptersAndStories" && !common.isLoading));
+        Assert.False(common.modal.IsShow());
+        Assert.Equal(new[] { "The Journey Begins", "The Forest Road" }, Rows(common));
+    }
+
+    [Fact]
+    public void ThePageStoryIsShownOnlyOnce()
+    {
+        var data = Harness.NewDataFolder();
+        var common = Harness.Home(data);
+        OpenStories(common);
+        Assert.Equal("Here you can read the stories again.", Line(TriggerViewer));
+        Harness.Tap(TriggerViewer);
+        Line(TriggerViewer);
+        Harness.Tap(TriggerViewer);
+        Assert.True(Harness.Until(() => Host.Find(TriggerViewer) == null));
+
+        OpenStories(common);
+        Harness.Until(() => false, 1f);
+        Assert.Null(Host.Find(TriggerViewer));
+
+        // Nor after the app starts again on this device.
+        common = Harness.Home(data);
+        OpenStories(common);
+        Harness.Until(() => false, 1f);
+        Assert.Null(Host.Find(TriggerViewer));
+        Assert.Equal(new[] { "Chapter 1", "Chapter 2" }, Rows(common));
+    }
+}
