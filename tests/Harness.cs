@@ -81,6 +81,12 @@ public static class Harness
 
     public static string Screen => Host.Screen();
 
+    public static bool Shown(string path)
+    {
+        var go = Host.Find(path);
+        return go != null && go.activeInHierarchy;
+    }
+
     // A registered player taps start on the title screen and reaches a loaded Home, closing the
     // day's login stamp popup on the way as the player would (it shows once a day per device).
     public static Common Home(string data = null, string baseUrl = null)
@@ -88,11 +94,79 @@ public static class Harness
         var common = Boot(registered: true, data: data, baseUrl: baseUrl);
         Until(() => common.top.touchCollider.activeInHierarchy);
         Tap("Common/top/touchCollider", "GameStartClick");
-        Until(() =>
+        UntilHome(common);
+        return common;
+    }
+
+    // Until Home is loaded, closing the login stamp popup if it shows on the way.
+    public static bool UntilHome(Common common)
+    {
+        return Until(() =>
         {
             if (Host.Find("Common/HUD0/PopupParts") != null) Host.Tap("Common/HUD0/PopupParts", "PopupClose");
             return common.currentPage != null && common.currentPage.type == "Home" && !common.isLoading;
         });
-        return common;
+    }
+
+    // The shown page's object path, for tapping what it holds.
+    public static string Page(Common common) => "Common/pageBaseTr/" + common.currentPage.name;
+
+    // Waits for the page of that type (and, when asked, for its showing to end) with loading done.
+    public static void WaitFor(Common common, string type, bool shown = false)
+    {
+        Assert.True(Until(() => common.currentPage != null && common.currentPage.type == type && (!shown || common.currentPage.IsShown()) && !common.isLoading), "page " + type);
+    }
+
+    public static Menu OpenMenu(Common common)
+    {
+        Tap("Common/footer/buttonsGo", "MenuButton");
+        Assert.True(Until(() => common.currentPage is Menu && common.currentPage.IsShown() && !common.isLoading));
+        return (Menu)common.currentPage;
+    }
+
+    // Footer Menu → the Menu's button for a page (its click handler) → that page, shown and settled.
+    public static PageBase OpenFromMenu(Common common, string click, string type)
+    {
+        OpenMenu(common);
+        Tap(Page(common), click);
+        Assert.True(Until(() => common.currentPage.type == type && common.currentPage.IsShown() && !common.isLoading));
+        Until(() => false, 0.5f);
+        return common.currentPage;
+    }
+
+    // Footer Quest → a stage row → the quest row in an area, up to that quest's select page.
+    public static void ToQuestSelect(Common common, string stage, string area, string quest)
+    {
+        Tap("Common/footer/buttonsGo", "QuestButton");
+        WaitFor(common, "StageSelect");
+        Tap(Page(common) + "/List/grid/" + stage);
+        WaitFor(common, "AreaSelect");
+        Tap(Page(common) + "/AreaSelect/grid/" + area + "/QuestGrid/" + quest, "RowClick");
+        WaitFor(common, "QuestSelect");
+    }
+
+    // The loading tips wait for a tap once the battle is ready; then the battle plays.
+    public static Quest PastTips(Common common)
+    {
+        Assert.True(Until(() => common.loading.touchGo.activeInHierarchy));
+        Tap("Common/loading/touchGo", "TipsClicked");
+        Assert.True(Until(() => common.currentPage is Quest q && q.IsPlaying()));
+        return (Quest)common.currentPage;
+    }
+
+    // Taps the screen whenever the clear effect waits for a tap, until the condition holds.
+    public static bool TapThrough(Quest quest, Func<bool> condition, float seconds)
+    {
+        float next = 0f;
+        return Until(() =>
+        {
+            var clear = quest.swfQuestClear;
+            if (clear != null && !clear.hasBeenDestroyed && clear.onClick != null && Time.realtimeSinceStartup > next)
+            {
+                next = Time.realtimeSinceStartup + 0.5f;
+                Host.Tap("Common/pageBaseTr/" + quest.name + "/SWFQuestClear(Clone)", "ScreenClick");
+            }
+            return condition();
+        }, seconds);
     }
 }

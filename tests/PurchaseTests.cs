@@ -29,7 +29,7 @@ public class PurchaseTests
     }
 
     [Fact]
-    public void WithoutBillingNothingIsCreditedAndOverTheLimitIsDisabled()
+    public void AnUnpaidPurchaseIsCancelledWithNothingCreditedAndOverTheLimitIsDisabled()
     {
         var common = Harness.Home();
         var rows = OpenShop(common);
@@ -38,7 +38,7 @@ public class PurchaseTests
         Assert.False(Host.Find(rows + "0002/buy_button").GetComponent<UIImageButton>().isEnabled);
 
         Harness.Tap(rows + "0000/buy_button");
-        Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: C_PURCHASEBUTTONPARTS_TITLE_PURCHASE_ERR")));
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: C_PURCHASEBUTTONPARTS_TITLE_PURCHASE_CANCEL")));
         Assert.Equal(50, common.cache.Get("user_coin").i("amount"));
         Assert.Equal(string.Empty, PlayerPrefs.GetString("ProductId"));
     }

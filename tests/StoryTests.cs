@@ -106,4 +106,64 @@ public class StoryTests
         Assert.Null(Host.Find(TriggerViewer));
         Assert.Equal(new[] { "Chapter 1", "Chapter 2" }, Rows(common));
     }
+
+    // Home → footer Quest → the second stage → Dune Road → Start, as the player goes.
+    static void StartDuneRoad(Common common)
+    {
+        Harness.Tap("Common/footer/buttonsGo", "QuestButton");
+        QuestSelectTests.WaitFor(common, "StageSelect");
+        Harness.Tap(QuestSelectTests.Page(common) + "/List/grid/0001");
+        QuestSelectTests.WaitFor(common, "AreaSelect");
+        Harness.Tap(QuestSelectTests.Page(common) + "/AreaSelect/grid/001/QuestGrid/99994", "RowClick");
+        QuestSelectTests.WaitFor(common, "QuestSelect");
+        Harness.Tap(QuestSelectTests.Page(common) + "/QuestSelect/startButton", "StartClick");
+    }
+
+    static Quest Battle(Common common)
+    {
+        Assert.True(Harness.Until(() => common.loading.touchGo.activeInHierarchy || common.currentPage is Quest q && q.IsPlaying()));
+        if (common.loading.touchGo.activeInHierarchy) Harness.Tap("Common/loading/touchGo", "TipsClicked");
+        Assert.True(Harness.Until(() => common.currentPage is Quest q && q.IsPlaying()), Harness.Screen);
+        return (Quest)common.currentPage;
+    }
+
+    [Fact]
+    public void AQuestsStoriesPlayBeforeAndAfterItsFirstClearAndNotAgainOnceRead()
+    {
+        var common = Harness.Home();
+        StartDuneRoad(common);
+        Assert.Equal("The road ahead is buried in sand.", Line(Viewer));
+        Assert.Equal("Story", common.currentPage.type);
+        Harness.Tap(Viewer);
+        Assert.Equal("Watch for the worm.", Line(Viewer));
+        Harness.Tap(Viewer);
+
+        var quest = Battle(common);
+        var panels = "Common/pageBaseTr/" + quest.name + "/L4/";
+        Harness.Tap(panels + "UnitControllerPanel1");
+        Harness.Tap(panels + "UnitControllerPanel2");
+        // Tapping through the clear screen brings the after story.
+        float next = 0f;
+        Assert.True(Harness.Until(() =>
+        {
+            var clear = quest.swfQuestClear;
+            if (clear != null && !clear.hasBeenDestroyed && clear.onClick != null && Time.realtimeSinceStartup > next)
+            {
+                next = Time.realtimeSinceStartup + 0.5f;
+                Host.Tap("Common/pageBaseTr/" + quest.name + "/SWFQuestClear(Clone)", "ScreenClick");
+            }
+            return common.currentPage.type == "Story" && Shown(Viewer + "/nextIconGo");
+        }, 60), Harness.Screen);
+        Assert.Equal("We made it across.", Text(Viewer));
+        Harness.Tap(Viewer);
+        Assert.Equal("The oasis is near.", Line(Viewer));
+        Harness.Tap(Viewer);
+        Assert.True(Harness.Until(() => common.currentPage.type == "Home" && !common.isLoading));
+
+        // Read once, the before story is passed by: Start goes straight to the battle.
+        StartDuneRoad(common);
+        Battle(common);
+        Assert.Null(Object.FindObjectOfType<Story>());
+        Assert.Contains("waveLabel: WAVE 1/1", Harness.Screen);
+    }
 }

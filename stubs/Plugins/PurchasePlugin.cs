@@ -1,10 +1,10 @@
-// Device stand-in: the Google Play billing plugin on a device without billing: every purchase is answered unpaid (billing unavailable) through PurchaseManager's callbacks.
+// Device stand-in: the Google Play billing plugin: every purchase is answered unpaid (the player cancels) through PurchaseManager's callbacks.
 using UnityEngine;
 
 public class PurchasePlugin
 {
-	// BILLING_RESPONSE_RESULT_BILLING_UNAVAILABLE as PurchaseButtonParts names it.
-	const int BillingUnavailable = 3;
+	// IABHELPER_USER_CANCELLED as PurchaseButtonParts names it.
+	const int UserCancelled = -1005;
 
 	static PurchasePlugin instance;
 
@@ -50,8 +50,8 @@ public class PurchasePlugin
 			NativeMessageQueue.Send(objectName, "OnPurchaseSuccess", _receipt);
 			return true;
 		}
-		Debug.Log("PurchasePlugin.Purchase(" + _productId + "): billing unavailable");
-		NativeMessageQueue.Send(objectName, "OnPurchaseFailed", "{\"response\":" + BillingUnavailable + "}");
+		Debug.Log("PurchasePlugin.Purchase(" + _productId + "): not paid, cancelled");
+		NativeMessageQueue.Send(objectName, "OnPurchaseFailed", "{\"response\":" + UserCancelled + "}");
 		return true;
 	}
 
