@@ -7,7 +7,7 @@ public class AlbumTests
     public void TheAlbumShowsAWaitingUnitsDetailAndTheGalleryKeepsItsBackground()
     {
         var common = Harness.Home();
-        var album = UnitTests.OpenFromMenu(common, "AlbumClick", "UserAlbum");
+        var album = Harness.OpenFromMenu(common, "AlbumClick", "UserAlbum");
         var page = "Common/pageBaseTr/" + album.name;
         var grid = page + "/List/grid/00001/00001/";
         Assert.Contains(grid + "piece1/namePrefixNameLabelSpace: Archer Bran", Harness.Screen);
@@ -29,7 +29,7 @@ public class AlbumTests
         Harness.Tap(page + "/Buttons", "IndexButton");
         Harness.Tap(grid + "piece3");
         Assert.True(Harness.Until(() => common.currentPage is AlbumUnitDetail && common.currentPage.IsShown() && !common.isLoading));
-        var detail = "Common/pageBaseTr/" + common.currentPage.name;
+        var detail = Harness.Page(common);
         Assert.Contains(detail + "/rightpanelNameLabel: Sage Gale", Harness.Screen);
         Assert.Contains(detail + "/summaryLabel7: 8", Harness.Screen);
         Harness.Tap(detail, "BackButton");
@@ -42,7 +42,7 @@ public class AlbumTests
     public void TheLeaderAndTheHelperCannotBeSentToWait()
     {
         var common = Harness.Home();
-        var album = UnitTests.OpenFromMenu(common, "AlbumClick", "UserAlbum");
+        var album = Harness.OpenFromMenu(common, "AlbumClick", "UserAlbum");
         var page = "Common/pageBaseTr/" + album.name;
         var grid = page + "/List/grid/00001/00001/";
         var buttons = album.GetComponentInChildren<AlbumButtonsListComponent>();

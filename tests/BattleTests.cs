@@ -15,39 +15,14 @@ public class BattleTests
 
     static string Path(Quest quest, string child) { return "Common/pageBaseTr/" + quest.name + "/" + child; }
 
-    // Taps the screen whenever the clear effect waits for a tap, until the condition holds.
-    static bool TapThrough(Quest quest, System.Func<bool> condition, float seconds)
-    {
-        float next = 0f;
-        return Harness.Until(() =>
-        {
-            var clear = quest.swfQuestClear;
-            if (clear != null && !clear.hasBeenDestroyed && clear.onClick != null && Time.realtimeSinceStartup > next)
-            {
-                next = Time.realtimeSinceStartup + 0.5f;
-                Host.Tap(Path(quest, "SWFQuestClear(Clone)"), "ScreenClick");
-            }
-            return condition();
-        }, seconds);
-    }
-
     [Fact]
     public void UnitsPlacedFromThePanelsClearBothWavesAndTheResultShowsGpAndExp()
     {
         // Home → footer Quest → the first stage → Forest Path → Start, as the player goes.
         var common = Harness.Home();
-        Harness.Tap("Common/footer/buttonsGo", "QuestButton");
-        QuestSelectTests.WaitFor(common, "StageSelect");
-        Harness.Tap(QuestSelectTests.Page(common) + "/List/grid/0000");
-        QuestSelectTests.WaitFor(common, "AreaSelect");
-        Harness.Tap(QuestSelectTests.Page(common) + "/AreaSelect/grid/002/QuestGrid/99998", "RowClick");
-        QuestSelectTests.WaitFor(common, "QuestSelect");
-        Harness.Tap(QuestSelectTests.Page(common) + "/QuestSelect/startButton", "StartClick");
-        // The loading tips wait for a tap once the battle is ready.
-        Assert.True(Harness.Until(() => common.loading.touchGo.activeInHierarchy));
-        Harness.Tap("Common/loading/touchGo", "TipsClicked");
-        Assert.True(Harness.Until(() => common.currentPage is Quest q && q.IsPlaying()));
-        var quest = (Quest)common.currentPage;
+        Harness.ToQuestSelect(common, "0000", "002", "99998");
+        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton", "StartClick");
+        var quest = Harness.PastTips(common);
         Assert.Contains("waveLabel: WAVE 1/2", Harness.Screen);
         Assert.Contains("DifficultyLabel: Normal", Harness.Screen);
 
@@ -60,12 +35,12 @@ public class BattleTests
         Assert.Contains("waveLabel: WAVE 2/2", Harness.Screen);
         Assert.True(Harness.Until(() => quest.IsCleared() && quest.swfQuestClear != null, 60));
 
-        Assert.True(TapThrough(quest, () => Harness.Screen.Contains("SWFQuestClear(Clone)/expLabel: 120"), 30));
+        Assert.True(Harness.TapThrough(quest, () => Harness.Screen.Contains("SWFQuestClear(Clone)/expLabel: 120"), 30));
         var screen = Harness.Screen;
         Assert.Contains("SWFQuestClear(Clone)/gachaPointLabel: 120", screen);
         Assert.Contains("seedIconTarget/Label: 1", screen);
 
-        Assert.True(TapThrough(quest, () => common.currentPage.type == "Home" && !common.isLoading, 30));
+        Assert.True(Harness.TapThrough(quest, () => common.currentPage.type == "Home" && !common.isLoading, 30));
     }
 
     [Fact]

@@ -5,11 +5,8 @@ public class CampaignTests
 {
     static string OpenCampaigns(Common common)
     {
-        Harness.Tap("Common/footer/buttonsGo", "MenuButton");
-        Assert.True(Harness.Until(() => common.currentPage is Menu && common.currentPage.IsShown() && !common.isLoading));
-        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name, "InviteClick");
-        Assert.True(Harness.Until(() => common.currentPage.type == "Campaigns" && common.currentPage.IsShown() && !common.isLoading));
-        return "Common/pageBaseTr/" + common.currentPage.name;
+        Harness.OpenFromMenu(common, "InviteClick", "Campaigns");
+        return Harness.Page(common);
     }
 
     [Fact]

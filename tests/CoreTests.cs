@@ -33,4 +33,17 @@ public class CoreTests
         Assert.Equal(body, CryptManager.Decrypt(key, iv, sealedBody));
         Assert.NotEqual(CryptManager.Encrypt("k1", "secret"), CryptManager.Encrypt("k2", "secret"));
     }
+
+    [Fact]
+    public void ShowPageReadsItsMessageWithEscapedValuesAndMissingKeys()
+    {
+        var common = Harness.Home();
+        // No base (Home's own prefab by name), no method (Show), and an escaped path holding '&'.
+        var page = common.ShowPage("name=Home&additional_require_data_path=" + WWW.EscapeURL("/users/stamp.json?a=1&b=2"));
+        Assert.True(Harness.Until(() => common.currentPage == page));
+        Assert.IsType<Home>(page);
+        Assert.Equal("Show", page.methodMessage);
+        Assert.Null(page.pageMessage.Get("base"));
+        Assert.Equal("/users/stamp.json?a=1&b=2", WWW.UnEscapeURL(page.pageMessage.Get("additional_require_data_path")));
+    }
 }

@@ -7,7 +7,7 @@ public class DeckTests
     public void APartySlotTakesAUnitPickedFromTheUnits()
     {
         var common = Harness.Home();
-        var decks = UnitTests.OpenFromMenu(common, "DecksClick", "UserDecks");
+        var decks = Harness.OpenFromMenu(common, "DecksClick", "UserDecks");
         var party = "Common/pageBaseTr/" + decks.name + "/List/grid/001/";
         Assert.Contains(party + "UserUnitListRow(Clone)/namePrefixNameLabelSpace: Archer Bran", Harness.Screen);
         Assert.Contains("List/grid/002/UserUnitListRow(Clone)/namePrefixNameLabelSpace: Lancer Dain", Harness.Screen);
@@ -16,10 +16,10 @@ public class DeckTests
         var list = decks.GetComponentInChildren<UserDeckListParts>();
         var empty = list.rows.Find(r => r.document.Count == 0);
         empty.RowAction("RowClick");
-        Assert.True(Harness.Until(() => common.currentPage.type == "UserUnits" && common.currentPage.IsShown() && !common.isLoading));
+        Harness.WaitFor(common, "UserUnits", shown: true);
         Assert.DoesNotContain(common.currentPage.GetComponentInChildren<UnitListParts>().rows, r => r is RemoveDeckListRow);
-        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/List/grid/0004");
-        Assert.True(Harness.Until(() => common.currentPage.type == "UserDecks" && !common.isLoading));
+        Harness.Tap(Harness.Page(common) + "/List/grid/0004");
+        Harness.WaitFor(common, "UserDecks");
         Assert.Equal("15", common.cache.Get("user_decks").doc("parties").docs("1")[2].json.str);
     }
 
@@ -27,16 +27,16 @@ public class DeckTests
     public void AFilledSlotOffersTheRemoveRowWhichEmptiesIt()
     {
         var common = Harness.Home();
-        var decks = UnitTests.OpenFromMenu(common, "DecksClick", "UserDecks");
+        var decks = Harness.OpenFromMenu(common, "DecksClick", "UserDecks");
 
         // Bran fills party 1's second slot: the units open with the "remove" row on top.
         var list = decks.GetComponentInChildren<UserDeckListParts>();
         list.rows.Find(r => r.document.s("name") == "Archer Bran").RowAction("RowClick");
-        Assert.True(Harness.Until(() => common.currentPage.type == "UserUnits" && common.currentPage.IsShown() && !common.isLoading));
+        Harness.WaitFor(common, "UserUnits", shown: true);
         var remove = common.currentPage.GetComponentInChildren<UnitListParts>().rows.Find(r => r is RemoveDeckListRow);
         Assert.NotNull(remove);
         remove.RowAction("RowClick");
-        Assert.True(Harness.Until(() => common.currentPage.type == "UserDecks" && !common.isLoading));
+        Harness.WaitFor(common, "UserDecks");
         Assert.Equal("", common.cache.Get("user_decks").doc("parties").docs("1")[1].json.str);
         Assert.DoesNotContain(list.rows, r => r.document.s("name") == "Archer Bran");
     }
@@ -45,20 +45,15 @@ public class DeckTests
     public void TheQuestKeepsThePartyCenteredInTheDecksAsTheLastActiveOne()
     {
         var common = Harness.Home();
-        Harness.Tap("Common/footer/buttonsGo", "QuestButton");
-        QuestSelectTests.WaitFor(common, "StageSelect");
-        Harness.Tap(QuestSelectTests.Page(common) + "/List/grid/0000");
-        QuestSelectTests.WaitFor(common, "AreaSelect");
-        Harness.Tap(QuestSelectTests.Page(common) + "/AreaSelect/grid/002/QuestGrid/99998", "RowClick");
-        QuestSelectTests.WaitFor(common, "QuestSelect");
-        var quest = QuestSelectTests.Page(common);
+        Harness.ToQuestSelect(common, "0000", "002", "99998");
+        var quest = Harness.Page(common);
         Assert.Contains(quest + "/Deck/grid/002/TabLabel: C_USERDECKSELECTPARTS_CONST_PARTY2", Harness.Screen);
 
         // Party 2's button opens the decks on it; back on the quest, starting keeps it.
         Harness.Tap(quest + "/Deck/grid/002/changeButton");
-        QuestSelectTests.WaitFor(common, "UserDecks");
+        Harness.WaitFor(common, "UserDecks");
         Harness.Tap("Common/header/backButtonGo", "HeaderBackButton");
-        QuestSelectTests.WaitFor(common, "QuestSelect");
+        Harness.WaitFor(common, "QuestSelect");
         Harness.Tap(quest + "/QuestSelect/startButton", "StartClick");
         Assert.Equal("002", common.loadingPage.pageMessage.data["party_id"]);
         Assert.Equal("002", PlayerPrefs.GetString("lastActivePartyId"));

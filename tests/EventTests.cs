@@ -8,8 +8,8 @@ public class EventTests
     {
         var common = Harness.Home();
         Harness.Tap("Common/footer/buttonsGo", "QuestButton");
-        QuestSelectTests.WaitFor(common, "StageSelect");
-        Harness.Tap(QuestSelectTests.Page(common) + "/List", "ClickButton3");
+        Harness.WaitFor(common, "StageSelect");
+        Harness.Tap(Harness.Page(common) + "/List", "ClickButton3");
         return common;
     }
 
@@ -18,15 +18,15 @@ public class EventTests
     {
         var common = ToEvents();
         Assert.Contains("List/grid/0000/restLabel: C_COUNTDOWN_REST_TIME", Harness.Screen);
-        Harness.Tap(QuestSelectTests.Page(common) + "/List/grid/0000", "BannerClick");
-        QuestSelectTests.WaitFor(common, "ReleasedEventAreaSelect");
+        Harness.Tap(Harness.Page(common) + "/List/grid/0000", "BannerClick");
+        Harness.WaitFor(common, "ReleasedEventAreaSelect");
         Assert.Contains("areaLabel: Festival Square", Harness.Screen);
         Assert.Contains("questLabel: Lantern Walk", Harness.Screen);
 
-        Harness.Tap(QuestSelectTests.Page(common) + "/Ranking/tempTr/RankingButton", "Click");
-        QuestSelectTests.WaitFor(common, "EventRanking");
+        Harness.Tap(Harness.Page(common) + "/Ranking/tempTr/RankingButton", "Click");
+        Harness.WaitFor(common, "EventRanking");
         Assert.Contains("Ranking/grid/0000/rank_and_name: 1. Silver Wolves", Harness.Screen);
-        Harness.Tap(QuestSelectTests.Page(common) + "/Ranking", "ButtonRanking2Click");
+        Harness.Tap(Harness.Page(common) + "/Ranking", "ButtonRanking2Click");
         Assert.Contains("Ranking/grid/0000/rank_and_name: 101. Blue Herons", Harness.Screen);
     }
 
@@ -34,7 +34,7 @@ public class EventTests
     public void ALockedEventAsksBeforeItIsReleased()
     {
         var common = ToEvents();
-        var locked = QuestSelectTests.Page(common) + "/List/grid/0001";
+        var locked = Harness.Page(common) + "/List/grid/0001";
         Harness.Tap(locked, "BannerClick");
         Assert.Contains("modal: COMMON_TITLE_CONFIRM / C_EVENTLIST_RELEASE_CONF", Harness.Screen);
         Harness.Tap("Common/modal/panelGo/noButton", "NoClicked");
@@ -44,7 +44,7 @@ public class EventTests
 
         Harness.Tap(locked, "BannerClick");
         Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
-        QuestSelectTests.WaitFor(common, "ReleasedEventAreaSelect");
+        Harness.WaitFor(common, "ReleasedEventAreaSelect");
         Assert.Contains("areaLabel: Moon Lake", Harness.Screen);
     }
 }

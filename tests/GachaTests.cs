@@ -6,8 +6,8 @@ public class GachaTests
     static string OpenGacha(Common common)
     {
         Harness.Tap("Common/footer", "GachaButton");
-        Assert.True(Harness.Until(() => common.currentPage.type == "Gacha" && !common.isLoading));
-        return "Common/pageBaseTr/" + common.currentPage.name + "/GachaIndex";
+        Harness.WaitFor(common, "Gacha");
+        return Harness.Page(common) + "/GachaIndex";
     }
 
     [Fact]

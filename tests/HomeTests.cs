@@ -18,9 +18,9 @@ public class HomeTests
 
         // The footer's Menu stacks on Home; the header's back button returns to it.
         Harness.Tap("Common/footer/buttonsGo", "MenuButton");
-        Assert.True(Harness.Until(() => common.currentPage.type == "Menu" && !common.isLoading));
+        Harness.WaitFor(common, "Menu");
         Harness.Tap("Common/header/backButtonGo", "HeaderBackButton");
-        Assert.True(Harness.Until(() => common.currentPage.type == "Home" && !common.isLoading));
+        Harness.WaitFor(common, "Home");
     }
 
     [Fact]

@@ -3,21 +3,11 @@ using Xunit;
 
 public class ItemTests
 {
-    static PageBase OpenFromMenu(Common common, string click, string type)
-    {
-        Harness.Tap("Common/footer/buttonsGo", "MenuButton");
-        Assert.True(Harness.Until(() => common.currentPage is Menu && common.currentPage.IsShown() && !common.isLoading));
-        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name, click);
-        Assert.True(Harness.Until(() => common.currentPage.type == type && common.currentPage.IsShown() && !common.isLoading));
-        Harness.Until(() => false, 0.5f);
-        return common.currentPage;
-    }
-
     [Fact]
     public void ItemListUseLeadsToExchangeOfTheChosenCount()
     {
         var common = Harness.Home();
-        var page = OpenFromMenu(common, "ItemClick", "UserItemsV2");
+        var page = Harness.OpenFromMenu(common, "ItemClick", "UserItemsV2");
         var list = "Common/pageBaseTr/" + page.name + "/List/grid/";
         Assert.Contains(list + "0000/nameLabel: AP Potion", Harness.Screen);
         Assert.Contains(list + "0001/useButton/Label: Exchange", Harness.Screen);
@@ -38,7 +28,7 @@ public class ItemTests
     public void CountStaysWithinMinAndMaxAndUncoveredMedalExchangeIsRefused()
     {
         var common = Harness.Home();
-        var page = OpenFromMenu(common, "ItemClick", "UserItemsV2");
+        var page = Harness.OpenFromMenu(common, "ItemClick", "UserItemsV2");
         Harness.Tap("Common/pageBaseTr/" + page.name + "/List/grid/0000/useButton", "UseClick");
         Assert.True(Harness.Until(() => Host.Find("Common/HUD0/NumberSelectModal(Clone)") != null));
         var modal = "Common/HUD0/NumberSelectModal(Clone)";
@@ -51,7 +41,7 @@ public class ItemTests
 
         // The medal shop: 10 medals cover the 5-medal unit, not the 30-medal one.
         common = Harness.Home();
-        page = OpenFromMenu(common, "MedalClick", "MedalExchange");
+        page = Harness.OpenFromMenu(common, "MedalClick", "MedalExchange");
         var table = "Common/pageBaseTr/" + page.name + "/Body/BodyBase/BodyDefault/Base/Table/";
         Assert.True(Harness.Until(() => Host.Find(table + "0002/button1Label") != null));
         Assert.Contains(table + "0001/button1Label: COMMON_BTN_EXCHANGE", Harness.Screen);

@@ -4,18 +4,11 @@ using Xunit;
 
 public class MenuTests
 {
-    static Menu OpenMenu(Common common)
-    {
-        Harness.Tap("Common/footer/buttonsGo", "MenuButton");
-        Assert.True(Harness.Until(() => common.currentPage is Menu && common.currentPage.IsShown() && !common.isLoading));
-        return (Menu)common.currentPage;
-    }
-
     [Fact]
     public void FooterMenuOpensTheSettingsAndTheListPages()
     {
         var common = Harness.Home();
-        var menu = OpenMenu(common);
+        var menu = Harness.OpenMenu(common);
         Assert.Contains("header/titleRightLabel: MENU", Harness.Screen);
 
         Harness.Tap("Common/pageBaseTr/" + menu.name + "/settingButton", "ShowSetting");
@@ -41,7 +34,7 @@ public class MenuTests
         var data = Harness.NewDataFolder();
         var common = Harness.Home(data);
         Assert.True(common.audioManager.isPlayBGM);
-        var menu = OpenMenu(common);
+        var menu = Harness.OpenMenu(common);
         Harness.Tap("Common/pageBaseTr/" + menu.name + "/settingButton", "ShowSetting");
         // The first slider of the sound section is the BGM volume; the player drags it to the left.
         var bgmSlider = menu.settingParts.GetComponentsInChildren<UISlider>().First();
@@ -53,7 +46,7 @@ public class MenuTests
         Assert.Equal(0f, UserInfo.Instance.BGMVolume);
         Assert.False(common.audioManager.isPlayBGM);
         Assert.Null(common.audioManager.currentBgm);
-        menu = OpenMenu(common);
+        menu = Harness.OpenMenu(common);
         Harness.Tap("Common/pageBaseTr/" + menu.name + "/settingButton", "ShowSetting");
         Assert.Equal(0f, menu.settingParts.GetComponentsInChildren<UISlider>().First().sliderValue);
     }

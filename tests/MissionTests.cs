@@ -4,13 +4,13 @@ public class MissionTests
 {
     static string OpenQuestMissions(Common common)
     {
-        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/IconMission");
-        Assert.True(Harness.Until(() => common.currentPage.type == "Missions" && !common.isLoading));
+        Harness.Tap(Harness.Page(common) + "/IconMission");
+        Harness.WaitFor(common, "Missions");
         Assert.Contains("/summary0: 1 / 3", Harness.Screen);
         Assert.Contains("/cleared0: 1", Harness.Screen);
-        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name, "OpenQuest");
-        Assert.True(Harness.Until(() => common.currentPage.type == "MissionItems" && !common.isLoading));
-        return "Common/pageBaseTr/" + common.currentPage.name + "/List/grid";
+        Harness.Tap(Harness.Page(common), "OpenQuest");
+        Harness.WaitFor(common, "MissionItems");
+        return Harness.Page(common) + "/List/grid";
     }
 
     [Fact]

@@ -7,22 +7,22 @@ public class MonsterTests
     public void MonsterListOpensADetailThatAttachesItToAUnit()
     {
         var common = Harness.Home();
-        var monsters = UnitTests.OpenFromMenu(common, "MonsterClick", "UserMonsters");
+        var monsters = Harness.OpenFromMenu(common, "MonsterClick", "UserMonsters");
         var list = "Common/pageBaseTr/" + monsters.name + "/List/grid/";
         Assert.Contains(list + "0000/nameLabel: Slime", Harness.Screen);
         Assert.Contains(list + "0002/nameLabel: Wisp", Harness.Screen);
 
         Harness.Tap(list + "0002");
         Assert.True(Harness.Until(() => common.currentPage is UserMonsterDetail && common.currentPage.IsShown() && !common.isLoading));
-        var detail = "Common/pageBaseTr/" + common.currentPage.name;
+        var detail = Harness.Page(common);
         Assert.Contains("header/titleRightLabel: Wisp", Harness.Screen);
         Assert.Contains(detail + "/unitInfoCenterLabel: C_USERMONSTERDETAIL_STATE_MONSTER_NO_SET_UNIT", Harness.Screen);
 
         // A tap on the unit slot opens the units to pick one.
         Harness.Tap(detail, "UnitButtonPress");
         Harness.Tap(detail, "UnitButtonRelease");
-        Assert.True(Harness.Until(() => common.currentPage.type == "UserUnits" && common.currentPage.IsShown() && !common.isLoading));
-        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/List/grid/0001");
+        Harness.WaitFor(common, "UserUnits", shown: true);
+        Harness.Tap(Harness.Page(common) + "/List/grid/0001");
         Assert.Contains("modal: COMMON_TITLE_CONFIRM / COMMON_INFO_SET_CONF", Harness.Screen);
         Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
         Assert.True(Harness.Until(() => common.currentPage is UserMonsterDetail && Harness.Screen.Contains(detail + "/unitInfoLeftLabel: Archer Bran")));
@@ -32,7 +32,7 @@ public class MonsterTests
     public void PowerUpStopsAtTheSeedsHeldAndAProtectedMonsterIsNotSold()
     {
         var common = Harness.Home();
-        var monsters = UnitTests.OpenFromMenu(common, "MonsterClick", "UserMonsters");
+        var monsters = Harness.OpenFromMenu(common, "MonsterClick", "UserMonsters");
         var page = "Common/pageBaseTr/" + monsters.name;
 
         // Slime's power-up starts at the 12 fire seeds held and can't go higher.

@@ -7,9 +7,9 @@ public class NewsTests
     public void InfoIconListsNewsAndShowsADetail()
     {
         var common = Harness.Home();
-        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/IconInfo");
-        Assert.True(Harness.Until(() => common.currentPage.type == "Infos" && !common.isLoading));
-        var page = "Common/pageBaseTr/" + common.currentPage.name;
+        Harness.Tap(Harness.Page(common) + "/IconInfo");
+        Harness.WaitFor(common, "Infos");
+        var page = Harness.Page(common);
         var screen = Harness.Screen;
         Assert.Contains("table/0/InfoDetailButton/TitleLabel: Maintenance finished", screen);
         Assert.Contains("table/1/InfoDetailButton/TitleLabel: New scout started", screen);
@@ -24,12 +24,12 @@ public class NewsTests
     public void ReadingTheNewestInfoClearsTheHomeBadge()
     {
         var common = Harness.Home();
-        var home = "Common/pageBaseTr/" + common.currentPage.name;
+        var home = Harness.Page(common);
         Assert.True(Host.Find(home + "/IconInfo/noticeGo").activeInHierarchy);
         Harness.Tap(home + "/IconInfo");
-        Assert.True(Harness.Until(() => common.currentPage.type == "Infos" && !common.isLoading));
+        Harness.WaitFor(common, "Infos");
         Harness.Tap("Common/overlayModalGo", "OverlayModalCloseButton");
-        Assert.True(Harness.Until(() => common.currentPage.type == "Home" && !common.isLoading));
+        Harness.WaitFor(common, "Home");
         Assert.False(Host.Find(home + "/IconInfo/noticeGo").activeInHierarchy);
         Assert.Equal(7, PlayerPrefs.GetInt("info_last_read_id"));
     }

@@ -31,9 +31,7 @@ public class NotificationTests
         Assert.InRange(epoch, MaxApRecoveryTime - 5, MaxApRecoveryTime + 5);
 
         // The player turns the AP notification off in the Menu's settings.
-        Harness.Tap("Common/footer/buttonsGo", "MenuButton");
-        Assert.True(Harness.Until(() => common.currentPage is Menu && common.currentPage.IsShown() && !common.isLoading));
-        var menu = (Menu)common.currentPage;
+        var menu = Harness.OpenMenu(common);
         Harness.Tap("Common/pageBaseTr/" + menu.name + "/settingButton", "ShowSetting");
         var apCheckbox = menu.settingParts.GetComponentsInChildren<UICheckbox>().First(c => c.onStateChange == MenuSettingPopup.ApNotificationToggle);
         Assert.True(apCheckbox.isChecked);

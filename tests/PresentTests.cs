@@ -6,11 +6,11 @@ public class PresentTests
     public void PresentIconListsPresentsAndReceivesOne()
     {
         var common = Harness.Home();
-        var home = "Common/pageBaseTr/" + common.currentPage.name;
+        var home = Harness.Page(common);
         Assert.Contains("IconPresent/countLabel: 2", Harness.Screen);
         Harness.Tap(home + "/IconPresent");
-        Assert.True(Harness.Until(() => common.currentPage.type == "UserPresents" && !common.isLoading));
-        var list = "Common/pageBaseTr/" + common.currentPage.name + "/List/grid";
+        Harness.WaitFor(common, "UserPresents");
+        var list = Harness.Page(common) + "/List/grid";
         var screen = Harness.Screen;
         Assert.Contains("grid/0000/nameLabel: Knight", screen);
         Assert.Contains("grid/0000/countLabel: ×1", screen);
@@ -29,9 +29,9 @@ public class PresentTests
     public void LoginBonusReceivedOnceShowsTheRemainingTimeNext()
     {
         var common = Harness.Home();
-        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/IconSpring");
-        Assert.True(Harness.Until(() => common.currentPage.type == "LoginBonus" && !common.isLoading));
-        var page = "Common/pageBaseTr/" + common.currentPage.name;
+        Harness.Tap(Harness.Page(common) + "/IconSpring");
+        Harness.WaitFor(common, "LoginBonus");
+        var page = Harness.Page(common);
         Assert.Contains("contentsLabel: 35.0％", Harness.Screen);
 
         Harness.Tap(page, "ClickPage");

@@ -6,7 +6,7 @@ public class PurchaseTests
     // Home → footer Menu → coin shop; the player answers the age question (16 to 19: 10,000 a month).
     static string OpenShop(Common common)
     {
-        var shop = UnitTests.OpenFromMenu(common, "ShopClick", "CoinShop");
+        var shop = Harness.OpenFromMenu(common, "ShopClick", "CoinShop");
         Assert.True(Harness.Until(() => Harness.Screen.Contains("Common/AgeSelectModal/AgeButton_16/Title: 16 to 19")));
         Harness.Tap("Common/AgeSelectModal/AgeButton_16", "RowClick");
         Assert.Contains("modal: C_AGECONFIRMOPENPARTS_TITLE_OPEN_AGE_CONF", Harness.Screen);

@@ -4,24 +4,11 @@ using Xunit;
 
 public class QuestSelectTests
 {
-    // The shown page's object path, for tapping what it holds.
-    public static string Page(Common common) => "Common/pageBaseTr/" + common.currentPage.name;
-
-    public static void WaitFor(Common common, string type)
-    {
-        Assert.True(Harness.Until(() => common.currentPage != null && common.currentPage.type == type && !common.isLoading), "page " + type);
-    }
-
     // Home → footer Quest → the first stage → the first area's quest of that name, as the player goes.
     static Common ToQuest(string questRow)
     {
         var common = Harness.Home();
-        Harness.Tap("Common/footer/buttonsGo", "QuestButton");
-        WaitFor(common, "StageSelect");
-        Harness.Tap(Page(common) + "/List/grid/0000");
-        WaitFor(common, "AreaSelect");
-        Harness.Tap(Page(common) + "/AreaSelect/grid/002/QuestGrid/" + questRow, "RowClick");
-        WaitFor(common, "QuestSelect");
+        Harness.ToQuestSelect(common, "0000", "002", questRow);
         return common;
     }
 
@@ -33,7 +20,7 @@ public class QuestSelectTests
         Assert.Contains("QuestSelect/normalButton/apLabel: AP.5", Harness.Screen);
         Assert.Contains("QuestSelect/hardButton/apLabel: AP.10", Harness.Screen);
 
-        Harness.Tap(Page(common) + "/QuestSelect/startButton", "StartClick");
+        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton", "StartClick");
         Assert.Equal("Quest", common.loadingPage.type);
         Assert.Equal("1", common.loadingPage.pageMessage.data["id"]);
         Assert.Equal("normal", common.loadingPage.pageMessage.data["difficulty_id"]);
@@ -43,7 +30,7 @@ public class QuestSelectTests
     public void HardBeforeNormalIsClearedAsksFirstAndNoStaysOnTheQuest()
     {
         var common = ToQuest("99997");
-        var quest = Page(common) + "/QuestSelect";
+        var quest = Harness.Page(common) + "/QuestSelect";
         Harness.Tap(quest + "/hardButton", "DifficultyClick");
         Harness.Tap(quest + "/startButton", "StartClick");
         Assert.True(common.modal.IsShow());

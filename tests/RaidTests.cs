@@ -5,13 +5,6 @@ using Xunit;
 
 public class RaidTests
 {
-    static string Page(Common common) => "Common/pageBaseTr/" + common.currentPage.name;
-
-    static void WaitFor(Common common, string type)
-    {
-        Assert.True(Harness.Until(() => common.currentPage != null && common.currentPage.type == type && common.currentPage.IsShown() && !common.isLoading), "page " + type);
-    }
-
     static bool Active(Common common, string child) => common.currentPage.transform.Find(child).gameObject.activeSelf;
 
     [Fact]
@@ -19,34 +12,16 @@ public class RaidTests
     {
         // Home → footer Quest → the first stage → Forest Path on hard → Start, as the player goes.
         var common = Harness.Home();
-        Harness.Tap("Common/footer/buttonsGo", "QuestButton");
-        QuestSelectTests.WaitFor(common, "StageSelect");
-        Harness.Tap(QuestSelectTests.Page(common) + "/List/grid/0000");
-        QuestSelectTests.WaitFor(common, "AreaSelect");
-        Harness.Tap(QuestSelectTests.Page(common) + "/AreaSelect/grid/002/QuestGrid/99998", "RowClick");
-        QuestSelectTests.WaitFor(common, "QuestSelect");
-        Harness.Tap(QuestSelectTests.Page(common) + "/QuestSelect/hardButton", "DifficultyClick");
-        Harness.Tap(QuestSelectTests.Page(common) + "/QuestSelect/startButton", "StartClick");
-        Assert.True(Harness.Until(() => common.loading.touchGo.activeInHierarchy));
-        Harness.Tap("Common/loading/touchGo", "TipsClicked");
-        Assert.True(Harness.Until(() => common.currentPage is Quest q && q.IsPlaying()));
-        var quest = (Quest)common.currentPage;
-        var path = Page(common);
+        Harness.ToQuestSelect(common, "0000", "002", "99998");
+        Harness.Tap(Harness.Page(common) + "/QuestSelect/hardButton", "DifficultyClick");
+        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton", "StartClick");
+        var quest = Harness.PastTips(common);
+        var path = Harness.Page(common);
         Harness.Tap(path + "/L4/UnitControllerPanel1");
         Harness.Tap(path + "/L4/UnitControllerPanel2");
 
         // The clear screen waits for taps; then the raid animation waits for one more.
-        float next = 0f;
-        Assert.True(Harness.Until(() =>
-        {
-            var clear = quest.swfQuestClear;
-            if (clear != null && !clear.hasBeenDestroyed && clear.onClick != null && Time.realtimeSinceStartup > next)
-            {
-                next = Time.realtimeSinceStartup + 0.5f;
-                Host.Tap(path + "/SWFQuestClear(Clone)", "ScreenClick");
-            }
-            return Host.Find(path + "/HUD4/AnimBase(Clone)") != null;
-        }, 90));
+        Assert.True(Harness.TapThrough(quest, () => Host.Find(path + "/HUD4/AnimBase(Clone)") != null, 90));
         Assert.True(Harness.Until(() =>
         {
             Host.Tap(path + "/HUD4", "RaidAppearClick");
@@ -55,25 +30,23 @@ public class RaidTests
         Harness.Tap(path + "/HUD0/RaidAppearModal(Clone)/rightButton", "RightClick");
 
         // The appearance leads to the Raid page: the own raid and the guild's calls for help.
-        WaitFor(common, "Raid");
+        Harness.WaitFor(common, "Raid", shown: true);
         var screen = Harness.Screen;
         Assert.Contains("MyRaid/Has/Attr/LabelName: Troll King", screen);
         Assert.Contains("MyRaid/Has/Attr/Gauge/ValueLabel: 7,500", screen);
         Assert.Contains("grid/000/name: Stone Golem", screen);
         Assert.Contains("grid/001/time: RAID_CLEARED", screen);
-        Harness.Tap(Page(common), "ClickTab2");
+        Harness.Tap(Harness.Page(common), "ClickTab2");
         Assert.True(Harness.Until(() => Harness.Screen.Contains("grid/000/name: Ice Wyrm")));
         Assert.Equal("tab2", PlayerPrefs.GetString("raidTabPlayerPrefsKey"));
 
         // Fight it: the raid's quest select, then the raid battle.
-        Harness.Tap(Page(common), "BattleClick");
-        WaitFor(common, "RaidQuestSelect");
+        Harness.Tap(Harness.Page(common), "BattleClick");
+        Harness.WaitFor(common, "RaidQuestSelect", shown: true);
         Assert.Contains("titleRightLabel: Troll King Lv.12", Harness.Screen);
         Assert.Contains("QuestLimitBase/Gauge/ValueLabel: 7,500", Harness.Screen);
-        Harness.Tap(Page(common) + "/QuestSelect/startButton", "StartClick");
-        Assert.True(Harness.Until(() => common.loading.touchGo.activeInHierarchy));
-        Harness.Tap("Common/loading/touchGo", "TipsClicked");
-        Assert.True(Harness.Until(() => common.currentPage is Quest q && q.IsPlaying()));
+        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton", "StartClick");
+        Harness.PastTips(common);
         Assert.True(((Quest)common.currentPage).isRaidBattle);
         Assert.Contains("TitleBar/DifficultyLabel: Raid Normal", Harness.Screen);
     }
@@ -84,8 +57,8 @@ public class RaidTests
         var common = Harness.Home();
         // The page message the raid appearance sends.
         common.ShowPage("name=Raid&base=Common/Pages/Raid");
-        WaitFor(common, "Raid");
-        var raid = Page(common);
+        Harness.WaitFor(common, "Raid", shown: true);
+        var raid = Harness.Page(common);
         Assert.True(Active(common, "L5/MyRaid/Has/Buttons/ButtonHelpCall"));
         Assert.False(Active(common, "L5/MyRaid/Has/Buttons/ButtonMembers"));
 
@@ -106,11 +79,11 @@ public class RaidTests
 
         // Reloading the page keeps it so.
         Harness.Tap(raid, "ReloadClick");
-        Assert.True(Harness.Until(() => common.currentPage.type == "Raid" && Page(common) != raid && common.currentPage.IsShown() && !common.isLoading));
+        Assert.True(Harness.Until(() => common.currentPage.type == "Raid" && Harness.Page(common) != raid && common.currentPage.IsShown() && !common.isLoading));
         Assert.False(Active(common, "L5/MyRaid/Has/Buttons/ButtonHelpCall"));
 
-        Harness.Tap(Page(common), "HelpMemberClick");
-        WaitFor(common, "RaidMembers");
+        Harness.Tap(Harness.Page(common), "HelpMemberClick");
+        Harness.WaitFor(common, "RaidMembers", shown: true);
         Assert.Contains("member1: Tester  2,500", Harness.Screen);
     }
 }

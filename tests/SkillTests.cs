@@ -7,15 +7,15 @@ public class SkillTests
     public void AUnitsSkillsAreSetAllFromItsDetail()
     {
         var common = Harness.Home();
-        UnitTests.OpenFromMenu(common, "UnitClick", "UserUnits");
-        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/List/grid/0000");
+        Harness.OpenFromMenu(common, "UnitClick", "UserUnits");
+        Harness.Tap(Harness.Page(common) + "/List/grid/0000");
         Assert.True(Harness.Until(() => common.currentPage is UserUnitDetail && common.currentPage.IsShown() && !common.isLoading));
-        var detail = "Common/pageBaseTr/" + common.currentPage.name;
+        var detail = Harness.Page(common);
 
         Harness.Tap(detail, "SkillButtonPress");
         Harness.Tap(detail, "SkillButtonRelease");
-        Assert.True(Harness.Until(() => common.currentPage.type == "UserSkillsWithUnit2" && common.currentPage.IsShown() && !common.isLoading));
-        var page = "Common/pageBaseTr/" + common.currentPage.name;
+        Harness.WaitFor(common, "UserSkillsWithUnit2", shown: true);
+        var page = Harness.Page(common);
         Assert.Contains(page + "/Buttons/unitNameLabel: Knight Aria", Harness.Screen);
 
         // Aria holds Flame Rune in her first slot; Gale Rune goes into the second.
@@ -33,7 +33,7 @@ public class SkillTests
     public void SkillPowerUpStopsAtTheSeedsHeld()
     {
         var common = Harness.Home();
-        var skills = UnitTests.OpenFromMenu(common, "SkillClick", "UserSkills");
+        var skills = Harness.OpenFromMenu(common, "SkillClick", "UserSkills");
         var page = "Common/pageBaseTr/" + skills.name;
 
         Harness.Tap(page + "/Buttons/powerupButton", "PowerupButton");

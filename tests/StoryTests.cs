@@ -8,29 +8,18 @@ public class StoryTests
     const string Viewer = "Common/HUD6/StoryViewer";
     const string TriggerViewer = "Common/HUD3/StoryViewer";
 
-    static string PagePath => "Common/pageBaseTr/" + Common.instance.currentPage.name;
-
-    static bool Shown(string path)
-    {
-        var go = Host.Find(path);
-        return go != null && go.activeInHierarchy;
-    }
-
     static string Text(string viewer) => Host.Find(viewer).GetComponent<StoryViewer>().textLabel.text;
 
     // Taps the viewer until the line is shown whole and waits for the tap.
     static string Line(string viewer)
     {
-        Assert.True(Harness.Until(() => Shown(viewer + "/nextIconGo")), Harness.Screen);
+        Assert.True(Harness.Until(() => Harness.Shown(viewer + "/nextIconGo")), Harness.Screen);
         return Text(viewer);
     }
 
     static void OpenStories(Common common)
     {
-        Harness.Tap("Common/footer/buttonsGo", "MenuButton");
-        Assert.True(Harness.Until(() => common.currentPage is Menu && !common.isLoading));
-        Harness.Tap(PagePath, "StoryClick");
-        Assert.True(Harness.Until(() => common.currentPage.type == "ChaptersAndStories" && !common.isLoading));
+        Harness.OpenFromMenu(common, "StoryClick", "ChaptersAndStories");
     }
 
     static string[] Rows(Common common) =>
@@ -50,15 +39,15 @@ public class StoryTests
         Assert.True(Harness.Until(() => Host.Find(TriggerViewer) == null));
 
         Assert.Equal(new[] { "Chapter 1", "Chapter 2" }, Rows(common));
-        Harness.Tap(PagePath + "/List/grid/0001");
+        Harness.Tap(Harness.Page(common) + "/List/grid/0001");
         Assert.Equal(new[] { "The Old Fort" }, Rows(common));
-        Harness.Tap(PagePath + "/StoryButtons/backButton", "BackButton");
+        Harness.Tap(Harness.Page(common) + "/StoryButtons/backButton", "BackButton");
         Assert.Equal(new[] { "Chapter 1", "Chapter 2" }, Rows(common));
-        Harness.Tap(PagePath + "/List/grid/0000");
+        Harness.Tap(Harness.Page(common) + "/List/grid/0000");
         Assert.Equal(new[] { "The Journey Begins", "The Forest Road" }, Rows(common));
 
-        Harness.Tap(PagePath + "/List/grid/0000");
-        Assert.True(Harness.Until(() => common.currentPage.type == "Story" && !common.isLoading));
+        Harness.Tap(Harness.Page(common) + "/List/grid/0000");
+        Harness.WaitFor(common, "Story");
         Assert.Equal("Player, someone is waiting at the gate.", Line(Viewer));
         Assert.Contains("NaviActressPanel(Clone)/nameLabel: Navi", Harness.Screen);
         Harness.Tap(Viewer);
@@ -78,7 +67,7 @@ public class StoryTests
         Harness.Tap(Viewer);
 
         // The chapter's last story offers nothing more and goes back to the list.
-        Assert.True(Harness.Until(() => common.currentPage.type == "ChaptersAndStories" && !common.isLoading));
+        Harness.WaitFor(common, "ChaptersAndStories");
         Assert.False(common.modal.IsShow());
         Assert.Equal(new[] { "The Journey Begins", "The Forest Road" }, Rows(common));
     }
@@ -110,13 +99,8 @@ public class StoryTests
     // Home → footer Quest → the second stage → Dune Road → Start, as the player goes.
     static void StartDuneRoad(Common common)
     {
-        Harness.Tap("Common/footer/buttonsGo", "QuestButton");
-        QuestSelectTests.WaitFor(common, "StageSelect");
-        Harness.Tap(QuestSelectTests.Page(common) + "/List/grid/0001");
-        QuestSelectTests.WaitFor(common, "AreaSelect");
-        Harness.Tap(QuestSelectTests.Page(common) + "/AreaSelect/grid/001/QuestGrid/99994", "RowClick");
-        QuestSelectTests.WaitFor(common, "QuestSelect");
-        Harness.Tap(QuestSelectTests.Page(common) + "/QuestSelect/startButton", "StartClick");
+        Harness.ToQuestSelect(common, "0001", "001", "99994");
+        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton", "StartClick");
     }
 
     static Quest Battle(Common common)
@@ -143,22 +127,12 @@ public class StoryTests
         Harness.Tap(panels + "UnitControllerPanel1");
         Harness.Tap(panels + "UnitControllerPanel2");
         // Tapping through the clear screen brings the after story.
-        float next = 0f;
-        Assert.True(Harness.Until(() =>
-        {
-            var clear = quest.swfQuestClear;
-            if (clear != null && !clear.hasBeenDestroyed && clear.onClick != null && Time.realtimeSinceStartup > next)
-            {
-                next = Time.realtimeSinceStartup + 0.5f;
-                Host.Tap("Common/pageBaseTr/" + quest.name + "/SWFQuestClear(Clone)", "ScreenClick");
-            }
-            return common.currentPage.type == "Story" && Shown(Viewer + "/nextIconGo");
-        }, 60), Harness.Screen);
+        Assert.True(Harness.TapThrough(quest, () => common.currentPage.type == "Story" && Harness.Shown(Viewer + "/nextIconGo"), 60), Harness.Screen);
         Assert.Equal("We made it across.", Text(Viewer));
         Harness.Tap(Viewer);
         Assert.Equal("The oasis is near.", Line(Viewer));
         Harness.Tap(Viewer);
-        Assert.True(Harness.Until(() => common.currentPage.type == "Home" && !common.isLoading));
+        Harness.WaitFor(common, "Home");
 
         // Read once, the before story is passed by: Start goes straight to the battle.
         StartDuneRoad(common);

@@ -13,10 +13,7 @@ public class SwfTests
         // appearance.
         var common = Harness.Home();
         common.ShowPage("name=Quest&base=Quest/Quest&tipsLoading=true&difficulty_id=normal&mode=raid&id=501");
-        Assert.True(Harness.Until(() => common.loading.touchGo.activeInHierarchy));
-        Harness.Tap("Common/loading/touchGo", "TipsClicked");
-        Assert.True(Harness.Until(() => common.currentPage is Quest q && q.IsPlaying()));
-        var quest = (Quest)common.currentPage;
+        var quest = Harness.PastTips(common);
 
         SWFBasic boss = null;
         Assert.True(Harness.Until(() => (boss = quest.GetComponentsInChildren<SWFBasic>().FirstOrDefault(s => s.swfName == "uniSWF/SWF/bossAppear.swf")) != null, 10));
@@ -38,7 +35,7 @@ public class SwfTests
         Harness.Home(data);
         var common = Harness.Home(data);
         Assert.True(Harness.Until(() => Harness.Screen.Contains("pickupInfoPanel/titleLabel: Campaign"), 5));
-        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/pickupInfoPanel");
+        Harness.Tap(Harness.Page(common) + "/pickupInfoPanel");
 
         SWFParts swf = null;
         Assert.True(Harness.Until(() => common.currentPage is AssetSwfPage && (swf = common.currentPage.GetComponentInChildren<SWFParts>()) != null && swf.movieClipBehaviour.stage.numChildren > 1, 5));

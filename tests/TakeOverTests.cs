@@ -22,11 +22,7 @@ public class TakeOverTests
         var common = Harness.Boot(registered: true);
         var before = UserInfo.Instance.UUID;
         TakeOver(common, "ABCD1234");
-        Assert.True(Harness.Until(() =>
-        {
-            if (Host.Find("Common/HUD0/PopupParts") != null) Host.Tap("Common/HUD0/PopupParts", "PopupClose");
-            return common.currentPage != null && common.currentPage.type == "Home" && !common.isLoading;
-        }));
+        Assert.True(Harness.UntilHome(common));
         Assert.NotEqual(before, UserInfo.Instance.UUID);
         Assert.StartsWith("5f0c7d2e-taken-over-device-0001", UserInfo.Instance.UUID);
         Assert.Contains("tempTr/name: Player", Harness.Screen);
@@ -43,7 +39,7 @@ public class TakeOverTests
         Assert.Same(common.top, common.currentPage);
 
         common = Harness.Home();
-        var page = (UserPage)UnitTests.OpenFromMenu(common, "MyUserPageClick", "UserPage");
+        var page = (UserPage)Harness.OpenFromMenu(common, "MyUserPageClick", "UserPage");
         var modal = "Common/pageBaseTr/" + page.name + "/passwordModal";
         Harness.Tap("Common/pageBaseTr/" + page.name, "PasswordButtonClick");
         Assert.Contains(modal + "/takeOverCodeLabel: ABCD1234", Harness.Screen);

@@ -5,14 +5,6 @@ using Xunit;
 
 public class TutorialTests
 {
-    static bool Shown(string path)
-    {
-        var go = Host.Find(path);
-        return go != null && go.activeInHierarchy;
-    }
-
-    static string PagePath => "Common/pageBaseTr/" + Common.instance.currentPage.name;
-
     // A device that stopped at this tutorial step, booted to the title and tapped start.
     static Common StartAt(Common.TutorialStep step, System.Action beforeTap = null)
     {
@@ -33,7 +25,7 @@ public class TutorialTests
         var common = Harness.Boot();
         Assert.True(Harness.Until(() => common.top.touchCollider.activeInHierarchy));
         Harness.Tap("Common/top/touchCollider", "GameStartClick");
-        Assert.True(Harness.Until(() => Shown("Common/top/termGo/yesButton")));
+        Assert.True(Harness.Until(() => Harness.Shown("Common/top/termGo/yesButton")));
         Harness.Tap("Common/top/termGo/yesButton", "TermYesClick");
 
         // The player taps whatever the screen waits for, until Home.
@@ -42,26 +34,26 @@ public class TutorialTests
         {
             if (common.currentPage is Home) return true;
             foreach (var viewer in new[] { "Common/HUD6/StoryViewer", "Common/HUD3/StoryViewer" })
-                if (Shown(viewer + "/nextIconGo"))
+                if (Harness.Shown(viewer + "/nextIconGo"))
                 {
                     lines.Add(Host.Find(viewer).GetComponent<StoryViewer>().textLabel.text);
                     Harness.Tap(viewer);
                 }
-            if (Shown("Common/HUD0/InputName/InputName"))
+            if (Harness.Shown("Common/HUD0/InputName/InputName"))
             {
                 Host.Find("Common/HUD0/InputName/InputName").GetComponent<UIInput>().text = "Hana";
                 PlayerLoop.Frame();
                 Harness.Tap("Common/HUD0/InputName/InputNameSelectImageButton", "InputNameFinish");
             }
-            if (common.currentPage is IntroduceText && Shown(PagePath + "/swfPrologue/touchGo"))
-                Harness.Tap(PagePath + "/swfPrologue", "ScreenClick");
-            if (Shown("Common/cursor/touchPanelGO"))
+            if (common.currentPage is IntroduceText && Harness.Shown(Harness.Page(common) + "/swfPrologue/touchGo"))
+                Harness.Tap(Harness.Page(common) + "/swfPrologue", "ScreenClick");
+            if (Harness.Shown("Common/cursor/touchPanelGO"))
                 Harness.Tap("Common/cursor/touchPanelGO", "Release");
             var clear = Object.FindObjectOfType<SWFQuestClear>();
             if (clear != null && clear.gameObject.activeInHierarchy && clear.onClick != null)
-                Harness.Tap(PagePath + "/" + clear.name, "ScreenClick");
+                Harness.Tap(Harness.Page(common) + "/" + clear.name, "ScreenClick");
             var gacha = "Common/HUD3/GachaAnimation/New Game Object";
-            if (Shown(gacha) && Host.Find(gacha).GetComponents<UIButtonMessage>().First().functionName != "")
+            if (Harness.Shown(gacha) && Host.Find(gacha).GetComponents<UIButtonMessage>().First().functionName != "")
                 Harness.Tap(gacha);
             return false;
         }, 240);
@@ -80,8 +72,8 @@ public class TutorialTests
         StartAt(Common.TutorialStep.Story1);
         Assert.True(Harness.Until(() =>
         {
-            if (Shown("Common/HUD6/StoryViewer/nextIconGo")) Harness.Tap("Common/HUD6/StoryViewer");
-            return Shown("Common/HUD0/InputName/InputName");
+            if (Harness.Shown("Common/HUD6/StoryViewer/nextIconGo")) Harness.Tap("Common/HUD6/StoryViewer");
+            return Harness.Shown("Common/HUD0/InputName/InputName");
         }));
 
         Host.Find("Common/HUD0/InputName/InputName").GetComponent<UIInput>().text = "123456789";
@@ -90,7 +82,7 @@ public class TutorialTests
         Harness.Until(() => false, 0.5f);
 
         Assert.Contains("modal: COMMON_TITLE_CAUTION / COMMON_INFO_NAME_INPUT_VERIFY", Harness.Screen);
-        Assert.True(Shown("Common/HUD0/InputName"));
+        Assert.True(Harness.Shown("Common/HUD0/InputName"));
         Assert.NotEqual("123456789", UserInfo.Instance.NickName);
     }
 

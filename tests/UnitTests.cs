@@ -3,29 +3,18 @@ using Xunit;
 
 public class UnitTests
 {
-    // Home → footer Menu → units, as the player goes there.
-    internal static PageBase OpenFromMenu(Common common, string click, string type)
-    {
-        Harness.Tap("Common/footer/buttonsGo", "MenuButton");
-        Assert.True(Harness.Until(() => common.currentPage is Menu && common.currentPage.IsShown() && !common.isLoading));
-        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name, click);
-        Assert.True(Harness.Until(() => common.currentPage.type == type && common.currentPage.IsShown() && !common.isLoading));
-        Harness.Until(() => false, 0.3f);
-        return common.currentPage;
-    }
-
     [Fact]
     public void UnitListOpensADetailThatSetsTheLeader()
     {
         var common = Harness.Home();
-        var units = OpenFromMenu(common, "UnitClick", "UserUnits");
+        var units = Harness.OpenFromMenu(common, "UnitClick", "UserUnits");
         var list = "Common/pageBaseTr/" + units.name + "/List/grid/";
         Assert.Contains(list + "0000/namePrefixNameLabelSpace: Knight Aria", Harness.Screen);
         Assert.Contains(list + "0005/namePrefixNameLabelSpace: Rogue Finn", Harness.Screen);
 
         Harness.Tap(list + "0001");
         Assert.True(Harness.Until(() => common.currentPage is UserUnitDetail && common.currentPage.IsShown()));
-        var detail = "Common/pageBaseTr/" + common.currentPage.name;
+        var detail = Harness.Page(common);
         Assert.Contains("header/titleRightLabel: Archer Bran", Harness.Screen);
         Assert.Contains(detail + "/summaryRareTypeLabel: UC", Harness.Screen);
 
@@ -41,7 +30,7 @@ public class UnitTests
     public void LevelUpBeyondThePointsAndSellingBelowFiveAreRefused()
     {
         var common = Harness.Home();
-        var units = OpenFromMenu(common, "UnitClick", "UserUnits");
+        var units = Harness.OpenFromMenu(common, "UnitClick", "UserUnits");
         var page = "Common/pageBaseTr/" + units.name;
 
         // Cleo's next level costs 1,500 points; the player holds 1,200.

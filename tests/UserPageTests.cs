@@ -6,7 +6,7 @@ public class UserPageTests
     // Home → footer Menu → the player's own page, as the player goes there.
     static UserPage OwnPage(Common common)
     {
-        var page = (UserPage)UnitTests.OpenFromMenu(common, "MyUserPageClick", "UserPage");
+        var page = (UserPage)Harness.OpenFromMenu(common, "MyUserPageClick", "UserPage");
         Assert.Equal("Player", page.nameLabel.text);
         return page;
     }
@@ -26,7 +26,7 @@ public class UserPageTests
         var common = Harness.Home();
         Search(OwnPage(common), "MIKA2002");
         Assert.True(Harness.Until(() => common.currentPage is UserPage p && p.userId == "1002" && p.IsShown() && !common.isLoading));
-        var mika = "Common/pageBaseTr/" + common.currentPage.name;
+        var mika = Harness.Page(common);
         Assert.Contains(mika + "/nameLabel: Mika", Harness.Screen);
         Assert.Contains(mika + "/guildNameLabel: Dawn Knights", Harness.Screen);
         Assert.Contains(mika + "/buttonLabel: C_USERPAGE_BTN_FOLLOW_USER", Harness.Screen);
