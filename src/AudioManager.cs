@@ -6,8 +6,8 @@ using System.Collections.Generic;
 /// BGMと効果音の管理。
 /// Sound effects are built into the app (Resources) and registered by name at Awake; BGM and
 /// jingles come as "sound/..." asset bundles through AssetResources. Volumes come from UserInfo
-/// (a volume of 0 means that sound is off). There is no audio output here: what is playing, and
-/// how loud, is kept as state.
+/// (a volume of 0 means that sound is off). BGM plays on one AudioSource, sound effects as
+/// one-shots on another.
 /// </summary>
 public class AudioManager : MonoBehaviour
 {
@@ -40,21 +40,12 @@ public class AudioManager : MonoBehaviour
     public string recentBgmName;
 
     /// <summary>
-    /// Name, clip and settings of the BGM currently playing (null name when stopped).
+    /// Name of the BGM currently playing (null when stopped).
     /// </summary>
     public string currentBgmName;
-    public AudioClip currentBgmClip;
-    public bool currentBgmLoop;
-    public float currentBgmPitch = 1f;
-
-    /// <summary>
-    /// The last sound effect played, its clip and volume.
-    /// </summary>
-    public string lastSeName;
-    public AudioClip lastSeClip;
-    public float lastSeVolume;
 
     private AudioSource bgmSource;
+    private AudioSource seSource;
     private bool loaded;
 
     public bool isPlayBGM
@@ -76,7 +67,18 @@ public class AudioManager : MonoBehaviour
                 clips.Add(_name, Resources.Load(_name) as AudioClip);
             }
         }
+        bgmSource = gameObject.AddComponent<AudioSource>();
+        seSource = gameObject.AddComponent<AudioSource>();
         loaded = true;
+    }
+
+    void Update()
+    {
+        // BGM音量が0にされたら止める
+        if (currentBgm != null && !isPlayBGM)
+        {
+            StopBGM();
+        }
     }
 
     /// <summary>
@@ -113,22 +115,19 @@ public class AudioManager : MonoBehaviour
         }
 
         float _bgmVolume = UserInfo.Instance.BGMVolume * _volume;
-        if (currentBgm != null && currentBgmName == _name && currentBgmLoop && _loop)
+        if (currentBgm != null && currentBgmName == _name && currentBgm.loop && _loop)
         {
             currentBgm.volume = _bgmVolume;
             return;
         }
 
-        if (bgmSource == null)
-        {
-            bgmSource = gameObject.AddComponent<AudioSource>();
-        }
+        bgmSource.clip = GetClip(_name);
+        bgmSource.loop = _loop;
+        bgmSource.pitch = _pitch;
         bgmSource.volume = _bgmVolume;
+        bgmSource.PlayDelayed(_delay);
         currentBgm = bgmSource;
         currentBgmName = _name;
-        currentBgmClip = GetClip(_name);
-        currentBgmLoop = _loop;
-        currentBgmPitch = _pitch;
     }
 
     /// <summary>
@@ -162,9 +161,9 @@ public class AudioManager : MonoBehaviour
 
     public void StopBGM()
     {
+        bgmSource.Stop();
         currentBgm = null;
         currentBgmName = null;
-        currentBgmClip = null;
     }
 
     /// <summary>
@@ -179,9 +178,8 @@ public class AudioManager : MonoBehaviour
         {
             return;
         }
-        lastSeName = _name;
-        lastSeClip = GetClip(_name);
-        lastSeVolume = UserInfo.Instance.SoundVolume * _volume;
+        seSource.pitch = _pitch;
+        seSource.PlayOneShot(GetClip(_name), UserInfo.Instance.SoundVolume * _volume);
     }
 
     private AudioClip GetClip(string _name)

@@ -77,9 +77,18 @@ namespace UnityEngine
     {
     }
 
+    // Silent: keeps its clip and settings and whether it plays; a one-shot leaves it as it is.
     public class AudioSource : Behaviour
     {
+        public AudioClip clip;
+        public bool loop;
+        public float pitch = 1f;
         public float volume = 1f;
+        public bool isPlaying { get; private set; }
+
+        public void PlayDelayed(float delay) { isPlaying = true; }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        public void Stop() { isPlaying = false; }
     }
 
     public class ParticleSystem : Component
