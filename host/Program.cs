@@ -1,6 +1,6 @@
 // The program's start: does Unity's part and no more. It builds the first scene through the
 // engine stand-in's prefab builder, runs the player loop until Application.Quit, and reads
-// commands (tap, type, wait, screen, quit) from its arguments and standard input, one a line.
+// commands (tap, type, slide, wait, screen, quit) from its arguments and standard input, one a line.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -65,6 +65,12 @@ public static class Host
                 var input = Find(words[1])?.GetComponents<UIInput>().FirstOrDefault();
                 if (input == null) Console.WriteLine("type: no input at " + words[1]);
                 else input.text = string.Join(" ", words.Skip(2));
+                PlayerLoop.Frame();
+                return true;
+            case "slide":
+                var slider = Find(words[1])?.GetComponents<UISlider>().FirstOrDefault();
+                if (slider == null) Console.WriteLine("slide: no slider at " + words[1]);
+                else slider.sliderValue = float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture);
                 PlayerLoop.Frame();
                 return true;
             case "wait":

@@ -29,25 +29,27 @@ public class MenuTests
     }
 
     [Fact]
-    public void BgmVolumeZeroStopsTheBgmAndStaysAfterRestart()
+    public void BgmSliderAtZeroStopsTheBgmAndStaysAfterRestart()
     {
         var data = Harness.NewDataFolder();
         var common = Harness.Home(data);
-        Assert.True(common.audioManager.isPlayBGM);
-        var menu = Harness.OpenMenu(common);
-        Harness.Tap("Common/pageBaseTr/" + menu.name + "/settingButton", "ShowSetting");
-        // The first slider of the sound section is the BGM volume; the player drags it to the left.
-        var bgmSlider = menu.settingParts.GetComponentsInChildren<UISlider>().First();
-        bgmSlider.sliderValue = 0f;
-        Assert.False(common.audioManager.isPlayBGM);
-        Assert.Equal(0f, common.audioManager.currentBgm == null ? 0f : common.audioManager.currentBgm.volume);
+        Assert.True(Harness.Until(() => common.audioManager.currentBgm != null && common.audioManager.currentBgm.isPlaying));
+        var bgm = common.audioManager.currentBgm;
+        Harness.OpenMenu(common);
+        Harness.Tap(Harness.Page(common) + "/settingButton", "ShowSetting");
+        // The sound section's first row is the BGM volume; the player drags its slider to the left.
+        var slider = Harness.Page(common) + "/settingParts/panel/0100/Slider";
+        Host.Execute("slide " + slider + " 0");
+        Assert.False(bgm.isPlaying);
 
         common = Harness.Home(data);
-        Assert.Equal(0f, UserInfo.Instance.BGMVolume);
-        Assert.False(common.audioManager.isPlayBGM);
-        Assert.Null(common.audioManager.currentBgm);
-        menu = Harness.OpenMenu(common);
-        Harness.Tap("Common/pageBaseTr/" + menu.name + "/settingButton", "ShowSetting");
-        Assert.Equal(0f, menu.settingParts.GetComponentsInChildren<UISlider>().First().sliderValue);
+        Harness.OpenMenu(common);
+        Harness.Tap(Harness.Page(common) + "/settingButton", "ShowSetting");
+        slider = Harness.Page(common) + "/settingParts/panel/0100/Slider";
+        Assert.Equal(0f, Host.Find(slider).GetComponent<UISlider>().sliderValue);
+        Assert.DoesNotContain(common.audioManager.GetComponents<AudioSource>(), source => source.isPlaying);
+        Host.Execute("slide " + slider + " 0.5");
+        Assert.True(common.audioManager.currentBgm.isPlaying);
+        Assert.Equal(0.5f, common.audioManager.currentBgm.volume);
     }
 }
