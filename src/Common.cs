@@ -1588,7 +1588,7 @@ public class Common: SingletonAppMonoBehaviour<Common> {
                 int epoch = (int)((DateTime.Now - UNIX_EPOCH.ToLocalTime()).TotalSeconds + delay);
                 // The notification id is the hash of its key string, so registering the same key
                 // again replaces the earlier alarm. cancel must use the same hash.
-                jc.CallStatic ("register", n.s ("message"), epoch, n.s ("key").GetHashCode ());
+                jc.CallStatic ("register", n.s ("message"), epoch, NotificationId (n.s ("key")));
             }
         }
     }
@@ -1598,8 +1598,18 @@ public class Common: SingletonAppMonoBehaviour<Common> {
         AndroidJavaClass jc = new AndroidJavaClass ("jp.co.beltedor.unity_plugins.NotificationUtils");
 
         foreach(Document n in notifications) {
-            jc.CallStatic ("cancel", n.s ("key").GetHashCode ());
+            jc.CallStatic ("cancel", NotificationId (n.s ("key")));
         }
+    }
+
+    // The same in every launch (string.GetHashCode differs in each process), so a later launch
+    // cancels the alarm an earlier one registered.
+    static int NotificationId(string key){
+        int id = 0;
+        foreach (char c in key) {
+            id = id * 31 + c;
+        }
+        return id;
     }
 
     #endregion
