@@ -25,6 +25,21 @@ public class ItemTests
     }
 
     [Fact]
+    public void TheMusicBoxPickerListsTheServersTracksByTitle()
+    {
+        var common = Harness.Home();
+        var page = "Common/pageBaseTr/" + Harness.OpenFromMenu(common, "ItemClick", "UserItemsV2").name;
+        Harness.Tap(page + "/Buttons", "List2Button");
+        Assert.True(Harness.Until(() => Harness.Screen.Contains(page + "/List/grid/0000/nameLabel: Music Box")));
+        Harness.Tap(page + "/List/grid/0000/useButton", "UseClick");
+        // The first scene's row opens the picker of the server's options.
+        Harness.Tap(page + "/Buttons/bgmSettingModal/grid/000/Select", "ButtonClick");
+        var rows = page + "/Buttons/bgmSettingModal/selectModal/grid/rowPrefab(Clone)/Title: ";
+        Assert.True(Harness.Until(() => Harness.Screen.Contains(rows + "Morning Field")));
+        Assert.Contains(rows + "Night Castle", Harness.Screen);
+    }
+
+    [Fact]
     public void CountStaysWithinMinAndMaxAndUncoveredMedalExchangeIsRefused()
     {
         var common = Harness.Home();
