@@ -24,9 +24,16 @@ public class UserPageTests
     public void SearchByInvitationCodeOpensAPlayerToFollowAndBlock()
     {
         var common = Harness.Home();
-        Search(OwnPage(common), "MIKA2002");
+        var own = OwnPage(common);
+        // The own page shows the player's invitation code; its button copies it.
+        Assert.Contains(Harness.Page(common) + "/CopyValuePanel/label: PLAY1001", Harness.Screen);
+        Harness.Tap(Harness.Page(common) + "/CopyValuePanel", "CopyClicked");
+        Assert.Equal("PLAY1001", NativeUtils.clipboard);
+        Harness.Tap("Common/modal/panelGo/okButton", "OkClicked");
+        Search(own, "MIKA2002");
         Assert.True(Harness.Until(() => common.currentPage is UserPage p && p.userId == "1002" && p.IsShown() && !common.isLoading));
         var mika = Harness.Page(common);
+        Assert.DoesNotContain(mika + "/CopyValuePanel", Harness.Screen);
         Assert.Contains(mika + "/nameLabel: Mika", Harness.Screen);
         Assert.Contains(mika + "/guildNameLabel: Dawn Knights", Harness.Screen);
         Assert.Contains(mika + "/buttonLabel: C_USERPAGE_BTN_FOLLOW_USER", Harness.Screen);
