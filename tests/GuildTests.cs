@@ -15,16 +15,23 @@ public class GuildTests
         return common;
     }
 
+    // ... and creates the guild "Dawn", up to its top page.
+    static Common CreateGuild()
+    {
+        var common = OpenGuildCreate();
+        var page = "Common/pageBaseTr/" + common.currentPage.name;
+        Host.Execute("type " + page + "/guildNameInput Dawn");
+        Harness.Tap(page, "CreateClick");
+        Assert.True(Harness.Until(() => common.currentPage.type == "GuildTop" && !common.isLoading));
+        return common;
+    }
+
     [Fact]
     public void APlayerWithoutAGuildCreatesOneAndSeesItsTop()
     {
         try
         {
-            var common = OpenGuildCreate();
-            var page = "Common/pageBaseTr/" + common.currentPage.name;
-            Host.Execute("type " + page + "/guildNameInput Dawn");
-            Harness.Tap(page, "CreateClick");
-            Assert.True(Harness.Until(() => common.currentPage.type == "GuildTop" && !common.isLoading));
+            var common = CreateGuild();
             var screen = Harness.Screen;
             Assert.Contains("guildNameLabel: Dawn", screen);
             Assert.Contains("masterNameLabel: Player", screen);
@@ -32,6 +39,8 @@ public class GuildTests
             // The cooperative battle's monster walks the field; once the battle room has fetched
             // the messages, the last minute's attacks run between the homes.
             Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/battleMessageButton", "BattleMessageButtonClick");
+            // The battle room shows the battle's comments from the start.
+            Assert.True(Harness.Until(() => Harness.Screen.Contains("/textLabel: Dawn, hold the east gate")));
             Assert.True(Harness.Until(() => UnityEngine.Object.FindObjectsOfType<GuildMapMonster>().Length == 1
                 && UnityEngine.Object.FindObjectsOfType<GuildMapUnit>().Length == 2));
 
@@ -47,6 +56,24 @@ public class GuildTests
             Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
             Assert.True(Harness.Until(() => Harness.Screen.Contains(deck + "TotalHpLabel: 500")));
             Assert.DoesNotContain(deck + "GuildMonsterListRow(Clone)/nameLabel: Goblin", Harness.Screen);
+        }
+        finally { Harness.Server.UserLevel = 0; }
+    }
+
+    [Fact]
+    public void AfterLeavingTheGuildTheGuildButtonFindsNone()
+    {
+        try
+        {
+            var common = CreateGuild();
+            Harness.Tap(Harness.Page(common), "SettingButtonClick");
+            Harness.WaitFor(common, "GuildSettings");
+            Harness.Tap(Harness.Page(common), "DropoutClick");
+            Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+            // The answer leaves the player with no guild as the code reads it.
+            Assert.True(Harness.Until(() => common.user.s("guild_id") == string.Empty));
+            Harness.Tap("Common/footer/buttonsGo", "GuildButton");
+            Harness.WaitFor(common, "GuildTopNotJoined");
         }
         finally { Harness.Server.UserLevel = 0; }
     }
