@@ -53,7 +53,7 @@ public class BattleTests
         Assert.True(Harness.Until(() => Object.FindObjectOfType<NoApModal>() != null && Object.FindObjectOfType<NoApModal>().isShown && !common.isLoading));
         Assert.Same(home, common.currentPage);
         Assert.Null(Object.FindObjectOfType<Quest>());
-        Assert.Contains("labelBody: NOAPMODAL_BODY", Harness.Screen);
+        Assert.Contains("labelBody: " + Localization.instance.Get("NOAPMODAL_BODY"), Harness.Screen);
     }
 
     [Fact]

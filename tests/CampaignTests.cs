@@ -25,7 +25,7 @@ public class CampaignTests
         Harness.Tap(row + "/buttonReceive", "OnClickReceive");
         Assert.True(Harness.Until(() => common.modal.gameObject.activeInHierarchy));
         Assert.Contains("Coin x5", Harness.Screen);
-        Assert.Equal("C_CAMPAIGNSLISTROW_STATE_ALREADY_INPUT_SERIAL", Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text);
+        Assert.Equal(Localization.instance.Get("C_CAMPAIGNSLISTROW_STATE_ALREADY_INPUT_SERIAL"), Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text);
     }
 
     [Fact]
@@ -42,7 +42,7 @@ public class CampaignTests
         common = Harness.Home(data);
         var page = OpenCampaigns(common);
         row = page + "/List/grid/001";
-        Assert.Equal("C_CAMPAIGNSLISTROW_STATE_ALREADY_INPUT_SERIAL", Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text);
+        Assert.Equal(Localization.instance.Get("C_CAMPAIGNSLISTROW_STATE_ALREADY_INPUT_SERIAL"), Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text);
         Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text = "AGAIN";
         Harness.Tap(row + "/inputSerialNumber", "OnTextChange");
         Assert.False(Host.Tap(row + "/buttonReceive", "OnClickReceive"));

@@ -47,7 +47,7 @@ public class DeckTests
         var common = Harness.Home();
         Harness.ToQuestSelect(common, "0000", "002", "99998");
         var quest = Harness.Page(common);
-        Assert.Contains(quest + "/Deck/grid/002/TabLabel: C_USERDECKSELECTPARTS_CONST_PARTY2", Harness.Screen);
+        Assert.Contains(quest + "/Deck/grid/002/TabLabel: " + Localization.instance.Get("C_USERDECKSELECTPARTS_CONST_PARTY") + "2", Harness.Screen);
 
         // Party 2's button opens the decks on it; back on the quest, starting keeps it.
         Harness.Tap(quest + "/Deck/grid/002/changeButton");

@@ -17,7 +17,7 @@ public class EventTests
     public void AReleasedEventOpensItsAreasAndTheRanking()
     {
         var common = ToEvents();
-        Assert.Contains("List/grid/0000/restLabel: C_COUNTDOWN_REST_TIME", Harness.Screen);
+        Assert.Contains("List/grid/0000/restLabel: " + Localization.instance.Get("C_COUNTDOWN_REST_TIME").Split("{0}")[0], Harness.Screen);
         Harness.Tap(Harness.Page(common) + "/List/grid/0000", "BannerClick");
         Harness.WaitFor(common, "ReleasedEventAreaSelect");
         Assert.Contains("areaLabel: Festival Square", Harness.Screen);
@@ -36,7 +36,7 @@ public class EventTests
         var common = ToEvents();
         var locked = Harness.Page(common) + "/List/grid/0001";
         Harness.Tap(locked, "BannerClick");
-        Assert.Contains("modal: COMMON_TITLE_CONFIRM / C_EVENTLIST_RELEASE_CONF", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + string.Format(Localization.instance.Get("C_EVENTLIST_RELEASE_CONF"), "10"), Harness.Screen);
         Harness.Tap("Common/modal/panelGo/noButton", "NoClicked");
         Harness.Until(() => false, 0.5f);
         Assert.False(common.modal.IsShow());

@@ -20,7 +20,7 @@ public class GachaTests
         Harness.Tap(g + "/pageButton_2", "ClickPageButton2");
         Assert.Contains("GachaIndex/nameLabel: Friend Scout", Harness.Screen);
         Harness.Tap(g + "/singleExecuteButton", "ClickSingleExecute");
-        Assert.Contains("modal: COMMON_TITLE_CONFIRM / C_GACHAINDEXPARTS_INFO_GACHA_CONF", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + string.Format(Localization.instance.Get("C_GACHAINDEXPARTS_INFO_GACHA_CONF"), "Friend Scout", "200" + Localization.instance.Get("COMMON_LABEL_GOLD")), Harness.Screen);
         Harness.Tap("Common/modal", "YesClicked");
 
         // The scout plays over the result page; a tap on its background goes on.
@@ -54,8 +54,21 @@ public class GachaTests
         Harness.Tap(g + "/pageButton_1", "ClickPageButton1");
         Harness.Tap(g + "/singleExecuteButton", "ClickSingleExecute");
         Harness.Tap("Common/modal", "YesClicked");
-        Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: COMMON_TITLE_COMMUNICATION_ERR")));
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_COMMUNICATION_ERR"))));
         Assert.Equal("Gacha", common.currentPage.type);
         Assert.Null(Host.Find("Common/HUD3/GachaAnimation"));
+    }
+
+    [Fact]
+    public void TheMultiDrawConfirmationShowsTheScoutAndThePriceThePlayerCanPay()
+    {
+        var common = Harness.Home();
+        var g = OpenGacha(common);
+        // 1,200 gacha points pay for six of the Friend Scout's 200-point draws, not ten.
+        Harness.Tap(g + "/pageButton_2", "ClickPageButton2");
+        Assert.Contains("multiButtonLabel: " + string.Format(Localization.instance.Get("C_GACHAINDEXPARTS_LABEL_GACHA_COUNT"), 6), Harness.Screen);
+        Harness.Tap(g + "/multiExecuteButton", "ClickMultiExecute");
+        Assert.Contains("Friend Scout", common.modal.body);
+        Assert.Contains("1,200" + Localization.instance.Get("COMMON_LABEL_GOLD"), common.modal.body);
     }
 }

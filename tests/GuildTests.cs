@@ -43,7 +43,7 @@ public class GuildTests
             var deck = "Common/pageBaseTr/" + common.currentPage.name + "/List/grid/001/";
             Assert.Contains(deck + "GuildMonsterListRow(Clone)/nameLabel: Goblin", Harness.Screen);
             Host.Hold(deck + "GuildMonsterListRow(Clone)#2", 0.7f);
-            Assert.Contains("modal: COMMON_TITLE_CONFIRM / C_GUILDDECKBUTONSLISTCOMPONENT_INFO_REMOVE_FROM_GUILD_DECK_CONF", Harness.Screen);
+            Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + string.Format(Localization.instance.Get("C_GUILDDECKBUTONSLISTCOMPONENT_INFO_REMOVE_FROM_GUILD_DECK_CONF"), "Goblin"), Harness.Screen);
             Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
             Assert.True(Harness.Until(() => Harness.Screen.Contains(deck + "TotalHpLabel: 500")));
             Assert.DoesNotContain(deck + "GuildMonsterListRow(Clone)/nameLabel: Goblin", Harness.Screen);
@@ -59,7 +59,7 @@ public class GuildTests
             var common = OpenGuildCreate();
             Harness.Tap("Common/pageBaseTr/" + common.currentPage.name, "CreateClick");
             Harness.Until(() => false, 1f);
-            Assert.Contains("modal: COMMON_TITLE_CONFIRM / C_GUILDNOTJOINEDPAGEBASE_INFO_INPUT_GUILD_NAME_EMPTY_VERIFY", Harness.Screen);
+            Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + Localization.instance.Get("C_GUILDNOTJOINEDPAGEBASE_INFO_INPUT_GUILD_NAME_EMPTY_VERIFY"), Harness.Screen);
             Assert.Equal("GuildCreate", common.currentPage.type);
         }
         finally { Harness.Server.UserLevel = 0; }

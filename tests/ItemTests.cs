@@ -44,8 +44,8 @@ public class ItemTests
         page = Harness.OpenFromMenu(common, "MedalClick", "MedalExchange");
         var table = "Common/pageBaseTr/" + page.name + "/Body/BodyBase/BodyDefault/Base/Table/";
         Assert.True(Harness.Until(() => Host.Find(table + "0002/button1Label") != null));
-        Assert.Contains(table + "0001/button1Label: COMMON_BTN_EXCHANGE", Harness.Screen);
-        Assert.Contains(table + "0002/button1Label: COMMON_BTN_SHORT_MEDAL", Harness.Screen);
+        Assert.Contains(table + "0001/button1Label: " + Localization.instance.Get("COMMON_BTN_EXCHANGE"), Harness.Screen);
+        Assert.Contains(table + "0002/button1Label: " + Localization.instance.Get("COMMON_BTN_SHORT_MEDAL"), Harness.Screen);
         Assert.False(Host.Tap(table + "0002/button1"));
         Assert.False(common.modal.gameObject.activeInHierarchy);
     }

@@ -13,11 +13,11 @@ public class MenuTests
 
         Harness.Tap("Common/pageBaseTr/" + menu.name + "/settingButton", "ShowSetting");
         Harness.Until(() => false, 0.5f);
-        Assert.Contains("settingParts/TitleLabel: MENU_TITLE_VARIOUS_SETTING", Harness.Screen);
-        Assert.Contains("MENU_TITLE_NOTIFICATION_SETTING", Harness.Screen);
+        Assert.Contains("settingParts/TitleLabel: " + Localization.instance.Get("MENU_TITLE_VARIOUS_SETTING"), Harness.Screen);
+        Assert.Contains(Localization.instance.Get("MENU_TITLE_NOTIFICATION_SETTING"), Harness.Screen);
         // Each row shows its title; tapping the tap-effect row's checkbox turns the effect off.
         var panel = "Common/pageBaseTr/" + menu.name + "/settingParts/panel/";
-        Assert.Contains(panel + "0302/Title: MENU_LABEL_OFF_TAP_EFFECT", Harness.Screen);
+        Assert.Contains(panel + "0302/Title: " + Localization.instance.Get("MENU_LABEL_OFF_TAP_EFFECT"), Harness.Screen);
         Assert.True(UserInfo.Instance.TapEffect);
         Harness.Tap(panel + "0302/");
         Assert.False(UserInfo.Instance.TapEffect);

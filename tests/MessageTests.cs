@@ -20,7 +20,7 @@ public class MessageTests
         // A long press on a comment copies it.
         Host.Hold("Common/pageBaseTr/" + messages.name + "/grid/410883647/textLabel", 1.6f);
         Assert.Equal("Guild battle at nine tonight", NativeUtils.clipboard);
-        Assert.Contains("modal: C_COMMON_TITLE_COPIED / Guild battle at nine tonight", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("C_COMMON_TITLE_COPIED") + " / Guild battle at nine tonight", Harness.Screen);
         Harness.Tap("Common/modal/panelGo/okButton", "OkClicked");
         // The ticker shows the guild's comments on every page as they come in.
         Assert.True(Harness.Until(() => Harness.Screen.Contains("message/footerLabels/TextLabel: [008bd1]")));
@@ -40,7 +40,7 @@ public class MessageTests
         var common = Harness.Home();
         var messages = OpenMessages(common);
         Harness.Tap("Common/pageBaseTr/" + messages.name + "/submitButton", "SubmitButton");
-        Assert.Contains("modal: COMMON_TITLE_ERR / COMMON_INFO_INPUT_MESSAGE_EMPTY_VERIFY", Harness.Screen);
-        Assert.DoesNotContain("COMMON_TITLE_CONTRIBUTE_CONF", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_ERR") + " / " + Localization.instance.Get("COMMON_INFO_INPUT_MESSAGE_EMPTY_VERIFY"), Harness.Screen);
+        Assert.DoesNotContain(Localization.instance.Get("COMMON_TITLE_CONTRIBUTE_CONF"), Harness.Screen);
     }
 }

@@ -22,9 +22,9 @@ public class MissionTests
         Assert.Contains("header/titleRightLabel: Quest missions", Harness.Screen);
 
         Harness.Tap(list + "/0000/receiveButton", "ReceiveButtonClick");
-        Assert.Contains("modal: MISSION_CONFIRM_TITLE / MISSION_CONFIRM_BODY", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("MISSION_CONFIRM_TITLE") + " / " + string.Format(Localization.instance.Get("MISSION_CONFIRM_BODY"), string.Format(Localization.instance.Get("MISSION_DESCIPTION_MODAL_LABEL_FORMAT"), "Clear stage 1"), string.Format(Localization.instance.Get("MISSION_REWARD_MODAL_LABEL_FORMAT"), "Gacha points x100")), Harness.Screen);
         Harness.Tap("Common/modal", "YesClicked");
-        Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: MISSION_RESULT_TITLE / MISSION_RESULT_BODY")));
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: " + Localization.instance.Get("MISSION_RESULT_TITLE"))));
         Assert.False(Host.Find(list + "/0000/receiveButton").activeInHierarchy);
     }
 

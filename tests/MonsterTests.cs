@@ -16,14 +16,14 @@ public class MonsterTests
         Assert.True(Harness.Until(() => common.currentPage is UserMonsterDetail && common.currentPage.IsShown() && !common.isLoading));
         var detail = Harness.Page(common);
         Assert.Contains("header/titleRightLabel: Wisp", Harness.Screen);
-        Assert.Contains(detail + "/unitInfoCenterLabel: C_USERMONSTERDETAIL_STATE_MONSTER_NO_SET_UNIT", Harness.Screen);
+        Assert.Contains(detail + "/unitInfoCenterLabel: " + Localization.instance.Get("C_USERMONSTERDETAIL_STATE_MONSTER_NO_SET_UNIT"), Harness.Screen);
 
         // A tap on the unit slot opens the units to pick one.
         Harness.Tap(detail, "UnitButtonPress");
         Harness.Tap(detail, "UnitButtonRelease");
         Harness.WaitFor(common, "UserUnits", shown: true);
         Harness.Tap(Harness.Page(common) + "/List/grid/0001");
-        Assert.Contains("modal: COMMON_TITLE_CONFIRM / COMMON_INFO_SET_CONF", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + string.Format(Localization.instance.Get("COMMON_INFO_SET_CONF"), "Archer Bran", "Wisp"), Harness.Screen);
         Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
         Assert.True(Harness.Until(() => common.currentPage is UserMonsterDetail && Harness.Screen.Contains(detail + "/unitInfoLeftLabel: Archer Bran")));
     }
@@ -50,7 +50,7 @@ public class MonsterTests
         // Goblin is protected: a tap in sell mode leaves nothing selected to sell.
         Harness.Tap(page + "/Buttons/sellButton", "SellButton");
         Harness.Tap(page + "/List/grid/0001");
-        Assert.Contains(page + "/List/grid/0001/overlayLabel: C_MONSTERLISTROW_STATE_NOT_SELL_PROTECTED", Harness.Screen);
+        Assert.Contains(page + "/List/grid/0001/overlayLabel: " + Localization.instance.Get("C_MONSTERLISTROW_STATE_NOT_SELL_PROTECTED"), Harness.Screen);
         var buttons = monsters.GetComponentInChildren<MonsterButtonsListComponent>();
         Assert.False(buttons.decidedButton.isEnabled);
         Assert.Equal(3, common.cache.Get("user_monsters").Count);

@@ -13,6 +13,7 @@ public class NewsTests
         var screen = Harness.Screen;
         Assert.Contains("table/0/InfoDetailButton/TitleLabel: Maintenance finished", screen);
         Assert.Contains("table/1/InfoDetailButton/TitleLabel: New scout started", screen);
+        Assert.Contains("table/0/InfoDetailButton/DateLabel: 2025/01/12 10:00", screen);
 
         Harness.Tap(page + "/table/1/InfoDetailButton", "InfoClick");
         screen = Harness.Screen;

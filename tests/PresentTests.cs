@@ -2,6 +2,9 @@ using Xunit;
 
 public class PresentTests
 {
+    // The text of key with some value in its {0}, as a pattern.
+    static string Filled(string key) => System.Text.RegularExpressions.Regex.Escape(Localization.instance.Get(key)).Replace(@"\{0}", ".+");
+
     [Fact]
     public void PresentIconListsPresentsAndReceivesOne()
     {
@@ -35,9 +38,9 @@ public class PresentTests
         Assert.Contains("contentsLabel: 35.0％", Harness.Screen);
 
         Harness.Tap(page, "ClickPage");
-        Assert.Contains("modal: COMMON_TITLE_CONFIRM / C_MESSAGE_INFO_RECEIVE_LOGINBONUS_CONFIRM", Harness.Screen);
+        Assert.Matches("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + Filled("C_MESSAGE_INFO_RECEIVE_LOGINBONUS_CONFIRM"), Harness.Screen);
         Harness.Tap("Common/modal", "YesClicked");
-        Assert.True(Harness.Until(() => Harness.Screen.Contains("List(Clone)/titleLabel: C_LOGINBONUS_TITLE_LOGIN_BONUS_GET")));
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("List(Clone)/titleLabel: " + Localization.instance.Get("C_LOGINBONUS_TITLE_LOGIN_BONUS_GET"))));
         Assert.Contains("/Label: 30 gacha points", Harness.Screen);
         Harness.Tap("Common/modal", "OkClicked");
         Harness.Until(() => !common.modal.panelGo.activeInHierarchy);
@@ -45,7 +48,7 @@ public class PresentTests
         // Received: the next tap tells the time left instead of the contents.
         Harness.Tap(page, "ClickPage");
         var screen = Harness.Screen;
-        Assert.Contains("modal:  / C_MESSAGE_INFO_RECEIVE_LOGINBONUS_NONE", screen);
+        Assert.Matches("modal:  / " + Filled("C_MESSAGE_INFO_RECEIVE_LOGINBONUS_NONE"), screen);
         Assert.DoesNotContain("30 gacha points", screen);
     }
 }

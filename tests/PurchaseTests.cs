@@ -9,7 +9,7 @@ public class PurchaseTests
         var shop = Harness.OpenFromMenu(common, "ShopClick", "CoinShop");
         Assert.True(Harness.Until(() => Harness.Screen.Contains("Common/AgeSelectModal/AgeButton_16/Title: 16 to 19")));
         Harness.Tap("Common/AgeSelectModal/AgeButton_16", "RowClick");
-        Assert.Contains("modal: C_AGECONFIRMOPENPARTS_TITLE_OPEN_AGE_CONF", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("C_AGECONFIRMOPENPARTS_TITLE_OPEN_AGE_CONF"), Harness.Screen);
         Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
         var rows = "Common/pageBaseTr/" + shop.name + "/List/grid/";
         Assert.True(Harness.Until(() => Host.Find(rows + "0000/buy_button").GetComponent<UIImageButton>().isEnabled));
@@ -38,7 +38,7 @@ public class PurchaseTests
         Assert.False(Host.Find(rows + "0002/buy_button").GetComponent<UIImageButton>().isEnabled);
 
         Harness.Tap(rows + "0000/buy_button");
-        Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: C_PURCHASEBUTTONPARTS_TITLE_PURCHASE_CANCEL")));
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: " + Localization.instance.Get("C_PURCHASEBUTTONPARTS_TITLE_PURCHASE_CANCEL"))));
         Assert.Equal(50, common.cache.Get("user_coin").i("amount"));
         Assert.Equal(string.Empty, PlayerPrefs.GetString("ProductId"));
     }

@@ -34,7 +34,7 @@ public class QuestSelectTests
         Harness.Tap(quest + "/hardButton", "DifficultyClick");
         Harness.Tap(quest + "/startButton", "StartClick");
         Assert.True(common.modal.IsShow());
-        Assert.Contains("C_QUESTSELECTPARTS_INFO_OVER_DIFFICULTY_TRY_CONF", Harness.Screen);
+        Assert.Contains(string.Format(Localization.instance.Get("C_QUESTSELECTPARTS_INFO_OVER_DIFFICULTY_TRY_CONF"), Localization.instance.Get("C_QUESTSELECTPARTS_CONST_DIFFICULTY_HARD")), Harness.Screen);
 
         Harness.Tap("Common/modal/panelGo/noButton", "NoClicked");
         Harness.Until(() => false, 0.5f);

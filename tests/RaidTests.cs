@@ -35,7 +35,7 @@ public class RaidTests
         Assert.Contains("MyRaid/Has/Attr/LabelName: Troll King", screen);
         Assert.Contains("MyRaid/Has/Attr/Gauge/ValueLabel: 7,500", screen);
         Assert.Contains("grid/000/name: Stone Golem", screen);
-        Assert.Contains("grid/001/time: RAID_CLEARED", screen);
+        Assert.Contains("grid/001/time: " + Localization.instance.Get("RAID_CLEARED"), screen);
         Harness.Tap(Harness.Page(common), "ClickTab2");
         Assert.True(Harness.Until(() => Harness.Screen.Contains("grid/000/name: Ice Wyrm")));
         Assert.Equal("tab2", PlayerPrefs.GetString("raidTabPlayerPrefsKey"));

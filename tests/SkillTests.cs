@@ -23,7 +23,7 @@ public class SkillTests
         Assert.Contains(page + "/Buttons/runeNameLabel: Gale Rune", Harness.Screen);
         Assert.Contains(page + "/Buttons/runeLevelLabel: (28.00/atk)", Harness.Screen);
         Harness.Tap(page + "/Buttons", "OkClick");
-        Assert.Contains("modal: COMMON_TITLE_CONFIRM / C_SKILLBUTTONSLISTCOMPONENT_CONFIRM_BODY", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + Localization.instance.Get("C_SKILLBUTTONSLISTCOMPONENT_CONFIRM_BODY"), Harness.Screen);
         Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
         Assert.True(Harness.Until(() => common.currentPage is UserUnitDetail && !common.isLoading));
         Assert.Equal("11", common.cache.FindByKey("user_skills", "uuid", "s-3").s("unit_id"));

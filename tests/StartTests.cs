@@ -20,7 +20,7 @@ public class StartTests
     {
         var common = Harness.Boot(baseUrl: "http://localhost:" + GameServer.Server.FreePort());
         Assert.True(Harness.Until(() => common.modal.gameObject.activeInHierarchy));
-        Assert.Contains("COMMUNICATION_ERR", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_COMMUNICATION_ERR"), Harness.Screen);
         Assert.False(common.IsPrepared());
     }
 

@@ -59,7 +59,7 @@ public class StoryTests
         Harness.Tap(Viewer + "/skipButtonGo");
 
         Assert.True(Harness.Until(() => common.modal.IsShow()));
-        Assert.Contains("modal: C_STORY_TITLE_STORY_CONF / C_STORY_INFO_STORY_CONF", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("C_STORY_TITLE_STORY_CONF") + " / " + string.Format(Localization.instance.Get("C_STORY_INFO_STORY_CONF"), "Part 2 The Forest Road"), Harness.Screen);
         Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
         Assert.Equal("The forest is quiet today.", Line(Viewer));
         Harness.Tap(Viewer);

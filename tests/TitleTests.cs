@@ -30,8 +30,8 @@ public class TitleTests
     {
         var common = Harness.Boot(baseUrl: ServerWith("asset_info.json", d => d["android_version"] = 101));
         Assert.True(Harness.Until(() => common.modal.IsShow()));
-        Assert.Equal("C_COMMON_TITLE_VERSION_UP", common.modal.title);
-        Assert.Contains("yesButton/Label: MODAL_FORCE_UPDATE_TO_STORE", Harness.Screen);
+        Assert.Equal(Localization.instance.Get("C_COMMON_TITLE_VERSION_UP"), common.modal.title);
+        Assert.Contains("yesButton/Label: " + Localization.instance.Get("MODAL_FORCE_UPDATE_TO_STORE"), Harness.Screen);
         Assert.False(common.top.touchCollider.activeInHierarchy);
 
         // The store button opens the store and ends the app.
@@ -48,7 +48,7 @@ public class TitleTests
         Harness.Tap("Common/footer/buttonsGo", "GuildButton");
         Harness.Until(() => false, 1f);
         Assert.True(common.modal.IsShow());
-        Assert.Equal("C_COMMON_TITLE_REST_PAGE", common.modal.title);
+        Assert.Equal(Localization.instance.Get("C_COMMON_TITLE_REST_PAGE"), common.modal.title);
         Assert.Equal("Home", common.currentPage.type);
         Assert.DoesNotContain(common.pages.Values, p => p.type == "GuildTop");
     }

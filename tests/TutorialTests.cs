@@ -81,7 +81,7 @@ public class TutorialTests
         Harness.Tap("Common/HUD0/InputName/InputNameSelectImageButton", "InputNameFinish");
         Harness.Until(() => false, 0.5f);
 
-        Assert.Contains("modal: COMMON_TITLE_CAUTION / COMMON_INFO_NAME_INPUT_VERIFY", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CAUTION") + " / " + Localization.instance.Get("COMMON_INFO_NAME_INPUT_VERIFY"), Harness.Screen);
         Assert.True(Harness.Shown("Common/HUD0/InputName"));
         Assert.NotEqual("123456789", UserInfo.Instance.NickName);
     }
@@ -91,7 +91,7 @@ public class TutorialTests
     {
         // The answer to /users/update never comes: the server is gone by the time of the tap.
         var common = StartAt(Common.TutorialStep.End, () => Harness.PointAt("http://localhost:" + GameServer.Server.FreePort()));
-        Assert.True(Harness.Until(() => Harness.Screen.Contains("C_COMMON_INFO_COMMUNICATION_ERR_2")));
+        Assert.True(Harness.Until(() => Harness.Screen.Contains(Localization.instance.Get("C_COMMON_INFO_COMMUNICATION_ERR_2"))));
         Assert.Equal(Common.TutorialStep.End, common.tutorialStep);
         Assert.False(Harness.Server.Registered);
 

@@ -19,7 +19,7 @@ public class UnitTests
         Assert.Contains(detail + "/summaryRareTypeLabel: UC", Harness.Screen);
 
         Harness.Tap(detail + "/setLeaderButton", "OnSetLeaderButton");
-        Assert.Contains("modal: C_USERUNITDETAIL_TITLE_SET_LEADER_CONF", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("C_USERUNITDETAIL_TITLE_SET_LEADER_CONF"), Harness.Screen);
         Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
         Assert.True(Harness.Until(() => common.user.i("leader_unit_id") == 12));
         Assert.False(((UserUnitDetail)common.currentPage).setLeaderButton.isEnabled);
@@ -48,7 +48,7 @@ public class UnitTests
         Harness.Tap(page + "/List/grid/0001");
         Harness.Tap(page + "/List/grid/0004");
         Harness.Tap(page + "/Buttons/decidedButton", "DecidedButton");
-        Assert.Contains("modal: COMMON_TITLE_ERR / C_UNITBUTTONLISTCOMPONENT_INFO_UNIT_LIST_LEAVE_MIN_VERIFY", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_ERR") + " / " + Localization.instance.Get("C_UNITBUTTONLISTCOMPONENT_INFO_UNIT_LIST_LEAVE_MIN_VERIFY"), Harness.Screen);
         Assert.Equal(6, common.cache.Get("user_units").Count);
     }
 }

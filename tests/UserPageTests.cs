@@ -29,14 +29,14 @@ public class UserPageTests
         var mika = Harness.Page(common);
         Assert.Contains(mika + "/nameLabel: Mika", Harness.Screen);
         Assert.Contains(mika + "/guildNameLabel: Dawn Knights", Harness.Screen);
-        Assert.Contains(mika + "/buttonLabel: C_USERPAGE_BTN_FOLLOW_USER", Harness.Screen);
+        Assert.Contains(mika + "/buttonLabel: " + Localization.instance.Get("C_USERPAGE_BTN_FOLLOW_USER"), Harness.Screen);
 
         Harness.Tap(mika, "FollowClick");
         Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
-        Assert.True(Harness.Until(() => Harness.Screen.Contains(mika + "/buttonLabel: C_USERPAGE_BTN_FOLLOW_USER_ALREADY")));
+        Assert.True(Harness.Until(() => Harness.Screen.Contains(mika + "/buttonLabel: " + Localization.instance.Get("C_USERPAGE_BTN_FOLLOW_USER_ALREADY"))));
         Harness.Tap(mika, "BlockButtonClick");
         Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
-        Assert.True(Harness.Until(() => Harness.Screen.Contains(mika + "/blockLabel: C_USERPAGE_BTN_UN_BLOCK_USER")));
+        Assert.True(Harness.Until(() => Harness.Screen.Contains(mika + "/blockLabel: " + Localization.instance.Get("C_USERPAGE_BTN_UN_BLOCK_USER"))));
 
         Harness.Tap(mika, "ShowFollowClick");
         Assert.True(Harness.Until(() => common.currentPage is UserFollow && common.currentPage.IsShown() && !common.isLoading));
@@ -53,12 +53,12 @@ public class UserPageTests
         Harness.Tap(path, "ChangeUserNameButtonClick");
         page.changeNameModal.input.text = " [] ";
         Harness.Tap(path + "/changeNameModal", "SubmitButtonClick");
-        Assert.Contains("modal: COMMON_TITLE_ERR / C_CHANGENAMEMODAL_INFO_INPUT_NAME_EMPTY_VERIFY", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_ERR") + " / " + Localization.instance.Get("C_CHANGENAMEMODAL_INFO_INPUT_NAME_EMPTY_VERIFY"), Harness.Screen);
         Harness.Tap("Common/modal/panelGo/okButton", "OkClicked");
 
         page.changeNameModal.input.text = "Alexandria";
         Harness.Tap(path + "/changeNameModal", "SubmitButtonClick");
-        Assert.Contains("modal: COMMON_TITLE_CAUTION / COMMON_INFO_NAME_INPUT_VERIFY", Harness.Screen);
+        Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CAUTION") + " / " + Localization.instance.Get("COMMON_INFO_NAME_INPUT_VERIFY"), Harness.Screen);
         Harness.Tap("Common/modal/panelGo/okButton", "OkClicked");
 
         Search(page, "NOPE0000");
