@@ -60,7 +60,7 @@ namespace GameServer
             string form = "";
             if (ctx.Request.HasEntityBody)
                 using (var r = new StreamReader(ctx.Request.InputStream)) form = r.ReadToEnd();
-            Console.WriteLine(ctx.Request.HttpMethod + " " + ctx.Request.Url.PathAndQuery);
+            Console.WriteLine(ctx.Request.HttpMethod + " " + ctx.Request.Url.PathAndQuery + (form.Length > 0 ? " " + form : ""));
             var res = ctx.Response;
             res.AddHeader("SERVER-TIME", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());
             if (path.EndsWith(".unity3d") || path.StartsWith("/devbundle/"))
