@@ -134,8 +134,13 @@ namespace UnityEngine
                 for (int i = 0; i < 6; i++) c.skillGoList.Add(BuildObject("skill" + (i + 1), null, go.m_transform, 1, true));
                 AddMissing(c.removeDeckListRowPrefab, typeof(RemoveDeckListRow));
             } },
-            // The unit list picks a unit for a party slot, with a "remove" row.
-            { "UnitButtonsListComponent", go => AddMissing(((ButtonsListComponentBase)go.FindComponent(typeof(UnitButtonsListComponent))).removeDeckListRowPrefab, typeof(RemoveDeckListRow)) },
+            // The unit list picks a unit for a party slot, with a "remove" row; its skill modal
+            // has six rune slots, as the skills-with-unit list.
+            { "UnitButtonsListComponent", go => {
+                var c = (UnitButtonsListComponent)go.FindComponent(typeof(UnitButtonsListComponent));
+                AddMissing(c.removeDeckListRowPrefab, typeof(RemoveDeckListRow));
+                for (int i = 0; i < 6; i++) c.skillWithUnitModal.skillGoList.Add(BuildObject("skill" + (i + 1), null, c.skillWithUnitModal.transform, 2, true));
+            } },
             // The guild monster picker: its "remove from the deck" row.
             { "GuildMonsterButtonsListComponent", go => AddMissing(((ButtonsListComponentBase)go.FindComponent(typeof(GuildMonsterButtonsListComponent))).removeDeckListRowPrefab, typeof(RemoveDeckListRow)) },
             // The user page: its modals start hidden, the change-name modal holds its request
@@ -445,7 +450,7 @@ namespace UnityEngine
                 }
                 try
                 {
-                    object nv = MakeValue(f, ft, target.GetType(), owner, depth);
+                    object nv = MakeValue(f, ft, target, owner, depth);
                     if (nv != null) f.SetValue(target, nv);
                 }
                 catch (Exception e)
@@ -455,7 +460,7 @@ namespace UnityEngine
             }
         }
 
-        static object MakeValue(FieldInfo f, Type ft, Type ownerType, GameObject owner, int depth)
+        static object MakeValue(FieldInfo f, Type ft, object target, GameObject owner, int depth)
         {
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
             if (ft == typeof(string)) return string.Empty;
@@ -468,14 +473,14 @@ namespace UnityEngine
                     if (IsRuntimeState(f)) return null;
                     if (!isGo && !isTr)
                     {
-                        Component anc = FindEnclosing(owner, ft);
+                        Component anc = FindEnclosing(owner, ft, target);
                         if (anc != null) return anc;
                         if (IsSingleton(ft))
                         {
                             foreach (Object o in Engine.FindObjects(ft, false)) return o;
                             return null;
                         }
-                        if (HasBaseNamed(ft, "PageBase") && !IsSingleton(ownerType)) return null;
+                        if (HasBaseNamed(ft, "PageBase") && !IsSingleton(target.GetType())) return null;
                     }
                     Type ct = isGo || isTr ? null : Concrete(ft);
                     if (!isGo && !isTr && ct == null) return null;
@@ -532,13 +537,13 @@ namespace UnityEngine
             return HasBaseNamed(t, "SingletonAppMonoBehaviour`1");
         }
 
-        static Component FindEnclosing(GameObject owner, Type type)
+        // The nearest component of that type on the object or up its parents, other than the
+        // one whose field is filled (a field never names its own component).
+        static Component FindEnclosing(GameObject owner, Type type, object self)
         {
             for (Transform t = owner.m_transform; t != null; t = t.m_parent)
-            {
-                Component c = t.m_gameObject.FindComponent(type);
-                if (c != null) return c;
-            }
+                foreach (Component c in t.m_gameObject.m_components)
+                    if (c != self && !c.m_destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
 
