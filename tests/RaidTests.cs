@@ -45,7 +45,7 @@ public class RaidTests
         Harness.WaitFor(common, "RaidQuestSelect", shown: true);
         Assert.Contains("titleRightLabel: Troll King Lv.12", Harness.Screen);
         Assert.Contains("QuestLimitBase/Gauge/ValueLabel: 7,500", Harness.Screen);
-        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton", "StartClick");
+        Harness.Tap(Harness.Page(common) + "/QuestSelect/StartButton", "StartClick");
         Harness.PastTips(common);
         Assert.True(((Quest)common.currentPage).isRaidBattle);
         Assert.Contains("TitleBar/DifficultyLabel: Raid Normal", Harness.Screen);

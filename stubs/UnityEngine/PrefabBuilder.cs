@@ -28,7 +28,8 @@
 //   * a field typed as a page (a PageBase subclass, e.g. Background.quest, PagePartsBase.page)
 //     points at an enclosing page or stays null; it is built only on a singleton, i.e. a scene
 //     root object (Common.top, the title page placed in the scene).
-// - On built objects Transform.Find of a missing path makes blank built children, and
+// - On built objects Transform.Find of a missing path makes blank built children (or moves there
+//   the object a serialized field of the same name holds, see MakeMissingChild), and
 //   GetComponent / GetComponentInChildren of a missing component add a blank built one (Collider
 //   gives a BoxCollider). Objects the code makes with `new GameObject` stay strict.
 // - Awake (then OnEnable) runs only once the whole built object graph is filled; prefab assets
@@ -375,12 +376,37 @@ namespace UnityEngine
             }
         }
 
-        internal static Transform MakeMissingChild(Transform parent, string name)
+        // A missing child of a path looked up from root. Where a serialized field of root's
+        // components names an object of that name (letter case aside) that the builder made beside
+        // it, that object moves there: a field and the object at the path it names are one object.
+        internal static Transform MakeMissingChild(Transform parent, string name, Transform root)
         {
+            Transform named = FieldObject(root, name);
+            bool inside = false;
+            for (Transform t = parent; t != null; t = t.m_parent) inside |= t == named;
+            if (named != null && !inside)
+            {
+                named.SetParent(parent, false);
+                named.m_gameObject.name = name;
+                return named;
+            }
             using (Engine.Defer(true))
             {
                 return BuildObject(name, null, parent, 0, parent.m_gameObject.m_asset).m_transform;
             }
+        }
+
+        static Transform FieldObject(Transform root, string name)
+        {
+            foreach (Component c in root.m_gameObject.m_components)
+                foreach (FieldInfo f in Fields(c.GetType()))
+                {
+                    if (!IsSerialized(f) || !string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase)) continue;
+                    object v = f.GetValue(c);
+                    GameObject go = v as GameObject ?? (v is Component ? ((Component)v).gameObject : null);
+                    if (go != null && go.m_transform.m_parent == root && go.name == f.Name) return go.m_transform;
+                }
+            return null;
         }
 
         internal static void ClearCache()

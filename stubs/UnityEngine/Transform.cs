@@ -86,7 +86,7 @@ namespace UnityEngine
                 if (next == null)
                 {
                     if (!t.m_gameObject.m_built) return null;
-                    next = PrefabBuilder.MakeMissingChild(t, part);
+                    next = PrefabBuilder.MakeMissingChild(t, part, this);
                 }
                 t = next;
             }
