@@ -7,6 +7,8 @@ public class UIInput : MonoBehaviour
 	public int maxChars = 0;
 	/// <summary>Shown while the field is empty.</summary>
 	public string defaultText = "";
+	/// <summary>The label that shows the text.</summary>
+	public UILabel label;
 
 	string mText = "";
 
@@ -18,6 +20,7 @@ public class UIInput : MonoBehaviour
 			string val = value ?? "";
 			if (maxChars > 0 && val.Length > maxChars) val = val.Substring(0, maxChars);
 			mText = val;
+			if (label != null) label.text = val;
 		}
 	}
 }

@@ -216,7 +216,14 @@ namespace UnityEngine
             } },
             // Guild page parts whose button or modal only shows when the code says so.
             { "RejectAllButtonParts", go => ((RejectAllButtonParts)go.FindComponent(typeof(RejectAllButtonParts))).rejectButton.gameObject.SetActive(false) },
-            { "PushNotifyParts", go => ((PushNotifyParts)go.FindComponent(typeof(PushNotifyParts))).modal.SetActive(false) },
+            // The notify modal: the text label the code reads is its input field's label.
+            { "PushNotifyParts", go => {
+                var p = (PushNotifyParts)go.FindComponent(typeof(PushNotifyParts));
+                var input = BuildObject("input", null, p.modal.transform, 2, true);
+                p.inputText.transform.SetParent(input.m_transform, false);
+                ((UIInput)Engine.AddComponent(input, typeof(UIInput))).label = p.inputText;
+                p.modal.SetActive(false);
+            } },
             // The age question: a select modal whose age buttons are its own children (no grid).
             { "AgeConfirmOpenParts", go => {
                 var a = (AgeConfirmOpenParts)go.FindComponent(typeof(AgeConfirmOpenParts));
