@@ -13,7 +13,7 @@ public class HomeTests
         Assert.Contains("status_partial_1Status/tempTr/coin: 50", screen);
         Assert.Contains("status_partial_1ApGauge/valueLabel: 30/40", screen);
         Assert.Contains("status_partial_1ExpGauge/valueLabel: 320/500", screen);
-        Assert.Contains("IconPresent/countLabel: 2", screen);
+        Assert.Contains("IconPresent/noticeGo/countLabel: 2", screen);
         Assert.Contains("pickupInfoPanel/titleLabel: Summer event", screen);
 
         // The footer's Menu stacks on Home; the header's back button returns to it.

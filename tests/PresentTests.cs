@@ -7,7 +7,7 @@ public class PresentTests
     {
         var common = Harness.Home();
         var home = Harness.Page(common);
-        Assert.Contains("IconPresent/countLabel: 2", Harness.Screen);
+        Assert.Contains("IconPresent/noticeGo/countLabel: 2", Harness.Screen);
         Harness.Tap(home + "/IconPresent");
         Harness.WaitFor(common, "UserPresents");
         var list = Harness.Page(common) + "/List/grid";

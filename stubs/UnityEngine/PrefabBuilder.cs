@@ -214,6 +214,11 @@ namespace UnityEngine
                 template.SetActive(false);
                 ((GameObject)typeof(MessageStampPopup).GetField("m_StampBackgroundPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup)).SetActive(false);
             } },
+            // The present icon: its count sits in the badge that hides when nothing is left.
+            { "IconPresentParts", go => {
+                var p = (IconPresentParts)go.FindComponent(typeof(IconPresentParts));
+                p.countLabel.transform.SetParent(p.noticeGo.transform, false);
+            } },
             // Guild page parts whose button or modal only shows when the code says so.
             { "RejectAllButtonParts", go => ((RejectAllButtonParts)go.FindComponent(typeof(RejectAllButtonParts))).rejectButton.gameObject.SetActive(false) },
             // The notify modal: the text label the code reads is its input field's label.
