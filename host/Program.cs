@@ -39,9 +39,7 @@ public static class Host
             // The cloud save modal waits hidden in the title screen until its button opens it.
             common.top.googlePlusModalGo.GetComponent<GooglePlusModal>();
             common.top.googlePlusModalGo.SetActive(false);
-            // The modal's labels and buttons sit in its panel, which hiding zooms out.
-            foreach (Transform child in new List<Transform>(common.modal.transform.Cast<Transform>()))
-                if (child != common.modal.panelGo.transform && child != common.modal.overlay.transform) child.parent = common.modal.panelGo.transform;
+            // The modal waits hidden until the code shows it.
             common.modal.gameObject.SetActive(false);
             return common;
         }

@@ -28,8 +28,8 @@ public class MessageTests
         var page = "Common/pageBaseTr/" + messages.name;
         Host.Execute("type " + page + "/input Hello all");
         Harness.Tap(page + "/submitButton", "SubmitButton");
-        Assert.Contains(page + "/modal/bodyLabel: Hello all", Harness.Screen);
-        Harness.Tap(page + "/modal/yesButton", "YesClicked");
+        Assert.Contains(page + "/modal/panelGo/bodyLabel: Hello all", Harness.Screen);
+        Harness.Tap(page + "/modal/panelGo/yesButton", "YesClicked");
         // The comment went out: the code clears the input once the server answers success.
         Assert.True(Harness.Until(() => messages.input.text == string.Empty));
     }

@@ -9,7 +9,8 @@
 //     field, carrying that component (a concrete subclass for an abstract type), built the same
 //     way down to MaxDepth levels;
 //   * a component field whose type an enclosing object already carries (the object itself or an
-//     ancestor, e.g. a part's `common` of type Common) points at that component instead;
+//     ancestor, e.g. a part's `common` of type Common) points at that component instead, never
+//     at the component whose field it is (a modal's list component is the list it sits in);
 //   * asset fields (Texture, Material, AudioClip, TextAsset, Shader, ScriptableObject ...) get a
 //     blank asset; [Serializable] class fields get a new instance, filled the same way.
 // - Runtime state stays null (the code sets it while running):
@@ -28,6 +29,7 @@
 //   * a field typed as a page (a PageBase subclass, e.g. Background.quest, PagePartsBase.page)
 //     points at an enclosing page or stays null; it is built only on a singleton, i.e. a scene
 //     root object (Common.top, the title page placed in the scene).
+// - A Modal's labels and buttons are moved into its panelGo (all but the panel and the overlay).
 // - On built objects Transform.Find of a missing path makes blank built children (or moves there
 //   the object a serialized field of the same name holds, see MakeMissingChild), and
 //   GetComponent / GetComponentInChildren of a missing component add a blank built one (Collider
@@ -441,9 +443,20 @@ namespace UnityEngine
             {
                 Type ct = Concrete(componentType);
                 Component c = ct == null ? null : Engine.AddComponent(go, ct);
-                if (c != null && depth < MaxDepth) FillFields(c, go, depth);
+                if (c != null && depth < MaxDepth)
+                {
+                    FillFields(c, go, depth);
+                    if (c is Modal) ModalPanel((Modal)c);
+                }
             }
             return go;
+        }
+
+        // A modal's labels and buttons sit in its panel, which showing zooms in and hiding zooms out.
+        static void ModalPanel(Modal modal)
+        {
+            foreach (Transform child in new List<Transform>(modal.transform.m_children))
+                if (child != modal.panelGo.transform && child != modal.overlay.transform) child.SetParent(modal.panelGo.transform, false);
         }
 
         internal static bool IsSerialized(FieldInfo f)
