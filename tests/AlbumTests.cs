@@ -50,8 +50,8 @@ public class AlbumTests
         Harness.Tap(page + "/Buttons", "WaitButton");
         Harness.Tap(grid + "piece0");
         Harness.Tap(grid + "piece2");
-        Assert.Contains(grid + "piece0/overlayLabel: C_ALBUMBUTTONSLISTCOMPONENT_STATE_NOT_SELECT_LEADER", Harness.Screen);
-        Assert.Contains(grid + "piece2/overlayLabel: C_ALBUMBUTTONSLISTCOMPONENT_STATE_NOT_SELECT_HELPER", Harness.Screen);
+        Assert.Contains(grid + "piece0/overlayBaseGo/overlayLabel: C_ALBUMBUTTONSLISTCOMPONENT_STATE_NOT_SELECT_LEADER", Harness.Screen);
+        Assert.Contains(grid + "piece2/overlayBaseGo/overlayLabel: C_ALBUMBUTTONSLISTCOMPONENT_STATE_NOT_SELECT_HELPER", Harness.Screen);
         Assert.Empty(buttons.selectedDocuments);
         Assert.False(buttons.decidedButton.isEnabled);
     }

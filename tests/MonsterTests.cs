@@ -50,7 +50,7 @@ public class MonsterTests
         // Goblin is protected: a tap in sell mode leaves nothing selected to sell.
         Harness.Tap(page + "/Buttons/sellButton", "SellButton");
         Harness.Tap(page + "/List/grid/0001");
-        Assert.Contains(page + "/List/grid/0001/overlayLabel: C_MONSTERLISTROW_STATE_NOT_SELL_PROTECTED", Harness.Screen);
+        Assert.Contains(page + "/List/grid/0001/overlayBaseGo/overlayLabel: C_MONSTERLISTROW_STATE_NOT_SELL_PROTECTED", Harness.Screen);
         var buttons = monsters.GetComponentInChildren<MonsterButtonsListComponent>();
         Assert.False(buttons.decidedButton.isEnabled);
         Assert.Equal(3, common.cache.Get("user_monsters").Count);

@@ -29,7 +29,8 @@
 //   * a field typed as a page (a PageBase subclass, e.g. Background.quest, PagePartsBase.page)
 //     points at an enclosing page or stays null; it is built only on a singleton, i.e. a scene
 //     root object (Common.top, the title page placed in the scene).
-// - A Modal's labels and buttons are moved into its panelGo (all but the panel and the overlay).
+// - A Modal's labels and buttons are moved into its panelGo (all but the panel and the overlay), a
+//   row's overlayLabel into its overlayBaseGo (TypeParts).
 // - On built objects Transform.Find of a missing path makes blank built children (or moves there
 //   the object a serialized field of the same name holds, see MakeMissingChild), and
 //   GetComponent / GetComponentInChildren of a missing component add a blank built one (Collider
@@ -278,6 +279,19 @@ namespace UnityEngine
             { "CommunityMessages", SettingRows }, { "Lobi", SettingRows },
         };
 
+        // Component class -> how every object built with it holds its parts, wherever it is built.
+        static readonly Dictionary<Type, Action<Component>> TypeParts = new Dictionary<Type, Action<Component>>
+        {
+            // A modal's labels and buttons sit in its panel, which showing zooms in and hiding zooms out.
+            { typeof(Modal), c => {
+                var modal = (Modal)c;
+                foreach (Transform child in new List<Transform>(modal.transform.m_children))
+                    if (child != modal.panelGo.transform && child != modal.overlay.transform) child.SetParent(modal.panelGo.transform, false);
+            } },
+            // A row's overlay text sits in its overlay, which hides with it.
+            { typeof(ListRowBase), c => ((ListRowBase)c).overlayLabel.transform.SetParent(((ListRowBase)c).overlayBaseGo.transform, false) },
+        };
+
         // A settings row template holds its Title and Description labels, its checkbox (Button),
         // slider, the Dummy backing and the RedButton with its ButtonText; the row, title and line
         // templates start hidden.
@@ -446,17 +460,11 @@ namespace UnityEngine
                 if (c != null && depth < MaxDepth)
                 {
                     FillFields(c, go, depth);
-                    if (c is Modal) ModalPanel((Modal)c);
+                    foreach (KeyValuePair<Type, Action<Component>> kv in TypeParts)
+                        if (kv.Key.IsInstanceOfType(c)) kv.Value(c);
                 }
             }
             return go;
-        }
-
-        // A modal's labels and buttons sit in its panel, which showing zooms in and hiding zooms out.
-        static void ModalPanel(Modal modal)
-        {
-            foreach (Transform child in new List<Transform>(modal.transform.m_children))
-                if (child != modal.panelGo.transform && child != modal.overlay.transform) child.SetParent(modal.panelGo.transform, false);
         }
 
         internal static bool IsSerialized(FieldInfo f)
