@@ -9,7 +9,8 @@
 //     field, carrying that component (a concrete subclass for an abstract type), built the same
 //     way down to MaxDepth levels;
 //   * a component field whose type an enclosing object already carries (the object itself or an
-//     ancestor, e.g. a part's `common` of type Common) points at that component instead;
+//     ancestor, e.g. a part's `common` of type Common) points at that component instead, never
+//     at the component whose field it is (a modal's list component is the list it sits in);
 //   * asset fields (Texture, Material, AudioClip, TextAsset, Shader, ScriptableObject ...) get a
 //     blank asset; [Serializable] class fields get a new instance, filled the same way.
 // - Runtime state stays null (the code sets it while running):
@@ -28,7 +29,10 @@
 //   * a field typed as a page (a PageBase subclass, e.g. Background.quest, PagePartsBase.page)
 //     points at an enclosing page or stays null; it is built only on a singleton, i.e. a scene
 //     root object (Common.top, the title page placed in the scene).
-// - On built objects Transform.Find of a missing path makes blank built children, and
+// - A Modal's labels and buttons are moved into its panelGo (all but the panel and the overlay), a
+//   row's overlayLabel into its overlayBaseGo (TypeParts).
+// - On built objects Transform.Find of a missing path makes blank built children (or moves there
+//   the object a serialized field of the same name holds, see MakeMissingChild), and
 //   GetComponent / GetComponentInChildren of a missing component add a blank built one (Collider
 //   gives a BoxCollider). Objects the code makes with `new GameObject` stay strict.
 // - Awake (then OnEnable) runs only once the whole built object graph is filled; prefab assets
@@ -134,8 +138,13 @@ namespace UnityEngine
                 for (int i = 0; i < 6; i++) c.skillGoList.Add(BuildObject("skill" + (i + 1), null, go.m_transform, 1, true));
                 AddMissing(c.removeDeckListRowPrefab, typeof(RemoveDeckListRow));
             } },
-            // The unit list picks a unit for a party slot, with a "remove" row.
-            { "UnitButtonsListComponent", go => AddMissing(((ButtonsListComponentBase)go.FindComponent(typeof(UnitButtonsListComponent))).removeDeckListRowPrefab, typeof(RemoveDeckListRow)) },
+            // The unit list picks a unit for a party slot, with a "remove" row; its skill modal
+            // has six rune slots, as the skills-with-unit list.
+            { "UnitButtonsListComponent", go => {
+                var c = (UnitButtonsListComponent)go.FindComponent(typeof(UnitButtonsListComponent));
+                AddMissing(c.removeDeckListRowPrefab, typeof(RemoveDeckListRow));
+                for (int i = 0; i < 6; i++) c.skillWithUnitModal.skillGoList.Add(BuildObject("skill" + (i + 1), null, c.skillWithUnitModal.transform, 2, true));
+            } },
             // The guild monster picker: its "remove from the deck" row.
             { "GuildMonsterButtonsListComponent", go => AddMissing(((ButtonsListComponentBase)go.FindComponent(typeof(GuildMonsterButtonsListComponent))).removeDeckListRowPrefab, typeof(RemoveDeckListRow)) },
             // The user page: its modals start hidden, the change-name modal holds its request
@@ -208,9 +217,21 @@ namespace UnityEngine
                 template.SetActive(false);
                 ((GameObject)typeof(MessageStampPopup).GetField("m_StampBackgroundPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup)).SetActive(false);
             } },
+            // The present icon: its count sits in the badge that hides when nothing is left.
+            { "IconPresentParts", go => {
+                var p = (IconPresentParts)go.FindComponent(typeof(IconPresentParts));
+                p.countLabel.transform.SetParent(p.noticeGo.transform, false);
+            } },
             // Guild page parts whose button or modal only shows when the code says so.
             { "RejectAllButtonParts", go => ((RejectAllButtonParts)go.FindComponent(typeof(RejectAllButtonParts))).rejectButton.gameObject.SetActive(false) },
-            { "PushNotifyParts", go => ((PushNotifyParts)go.FindComponent(typeof(PushNotifyParts))).modal.SetActive(false) },
+            // The notify modal: the text label the code reads is its input field's label.
+            { "PushNotifyParts", go => {
+                var p = (PushNotifyParts)go.FindComponent(typeof(PushNotifyParts));
+                var input = BuildObject("input", null, p.modal.transform, 2, true);
+                p.inputText.transform.SetParent(input.m_transform, false);
+                ((UIInput)Engine.AddComponent(input, typeof(UIInput))).label = p.inputText;
+                p.modal.SetActive(false);
+            } },
             // The age question: a select modal whose age buttons are its own children (no grid).
             { "AgeConfirmOpenParts", go => {
                 var a = (AgeConfirmOpenParts)go.FindComponent(typeof(AgeConfirmOpenParts));
@@ -256,6 +277,19 @@ namespace UnityEngine
             // Pages with a settings popup (SettingParts).
             { "Menu", SettingRows }, { "Messages", SettingRows }, { "BattleMessages", SettingRows },
             { "CommunityMessages", SettingRows }, { "Lobi", SettingRows },
+        };
+
+        // Component class -> how every object built with it holds its parts, wherever it is built.
+        static readonly Dictionary<Type, Action<Component>> TypeParts = new Dictionary<Type, Action<Component>>
+        {
+            // A modal's labels and buttons sit in its panel, which showing zooms in and hiding zooms out.
+            { typeof(Modal), c => {
+                var modal = (Modal)c;
+                foreach (Transform child in new List<Transform>(modal.transform.m_children))
+                    if (child != modal.panelGo.transform && child != modal.overlay.transform) child.SetParent(modal.panelGo.transform, false);
+            } },
+            // A row's overlay text sits in its overlay, which hides with it.
+            { typeof(ListRowBase), c => ((ListRowBase)c).overlayLabel.transform.SetParent(((ListRowBase)c).overlayBaseGo.transform, false) },
         };
 
         // A settings row template holds its Title and Description labels, its checkbox (Button),
@@ -370,12 +404,37 @@ namespace UnityEngine
             }
         }
 
-        internal static Transform MakeMissingChild(Transform parent, string name)
+        // A missing child of a path looked up from root. Where a serialized field of root's
+        // components names an object of that name (letter case aside) that the builder made beside
+        // it, that object moves there: a field and the object at the path it names are one object.
+        internal static Transform MakeMissingChild(Transform parent, string name, Transform root)
         {
+            Transform named = FieldObject(root, name);
+            bool inside = false;
+            for (Transform t = parent; t != null; t = t.m_parent) inside |= t == named;
+            if (named != null && !inside)
+            {
+                named.SetParent(parent, false);
+                named.m_gameObject.name = name;
+                return named;
+            }
             using (Engine.Defer(true))
             {
                 return BuildObject(name, null, parent, 0, parent.m_gameObject.m_asset).m_transform;
             }
+        }
+
+        static Transform FieldObject(Transform root, string name)
+        {
+            foreach (Component c in root.m_gameObject.m_components)
+                foreach (FieldInfo f in Fields(c.GetType()))
+                {
+                    if (!IsSerialized(f) || !string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase)) continue;
+                    object v = f.GetValue(c);
+                    GameObject go = v as GameObject ?? (v is Component ? ((Component)v).gameObject : null);
+                    if (go != null && go.m_transform.m_parent == root && go.name == f.Name) return go.m_transform;
+                }
+            return null;
         }
 
         internal static void ClearCache()
@@ -398,7 +457,12 @@ namespace UnityEngine
             {
                 Type ct = Concrete(componentType);
                 Component c = ct == null ? null : Engine.AddComponent(go, ct);
-                if (c != null && depth < MaxDepth) FillFields(c, go, depth);
+                if (c != null && depth < MaxDepth)
+                {
+                    FillFields(c, go, depth);
+                    foreach (KeyValuePair<Type, Action<Component>> kv in TypeParts)
+                        if (kv.Key.IsInstanceOfType(c)) kv.Value(c);
+                }
             }
             return go;
         }
@@ -445,7 +509,7 @@ namespace UnityEngine
                 }
                 try
                 {
-                    object nv = MakeValue(f, ft, target.GetType(), owner, depth);
+                    object nv = MakeValue(f, ft, target, owner, depth);
                     if (nv != null) f.SetValue(target, nv);
                 }
                 catch (Exception e)
@@ -455,7 +519,7 @@ namespace UnityEngine
             }
         }
 
-        static object MakeValue(FieldInfo f, Type ft, Type ownerType, GameObject owner, int depth)
+        static object MakeValue(FieldInfo f, Type ft, object target, GameObject owner, int depth)
         {
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
             if (ft == typeof(string)) return string.Empty;
@@ -468,14 +532,14 @@ namespace UnityEngine
                     if (IsRuntimeState(f)) return null;
                     if (!isGo && !isTr)
                     {
-                        Component anc = FindEnclosing(owner, ft);
+                        Component anc = FindEnclosing(owner, ft, target);
                         if (anc != null) return anc;
                         if (IsSingleton(ft))
                         {
                             foreach (Object o in Engine.FindObjects(ft, false)) return o;
                             return null;
                         }
-                        if (HasBaseNamed(ft, "PageBase") && !IsSingleton(ownerType)) return null;
+                        if (HasBaseNamed(ft, "PageBase") && !IsSingleton(target.GetType())) return null;
                     }
                     Type ct = isGo || isTr ? null : Concrete(ft);
                     if (!isGo && !isTr && ct == null) return null;
@@ -532,13 +596,13 @@ namespace UnityEngine
             return HasBaseNamed(t, "SingletonAppMonoBehaviour`1");
         }
 
-        static Component FindEnclosing(GameObject owner, Type type)
+        // The nearest component of that type on the object or up its parents, other than the
+        // one whose field is filled (a field never names its own component).
+        static Component FindEnclosing(GameObject owner, Type type, object self)
         {
             for (Transform t = owner.m_transform; t != null; t = t.m_parent)
-            {
-                Component c = t.m_gameObject.FindComponent(type);
-                if (c != null) return c;
-            }
+                foreach (Component c in t.m_gameObject.m_components)
+                    if (c != self && !c.m_destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
 
