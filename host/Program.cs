@@ -39,6 +39,13 @@ public static class Host
             // The cloud save modal waits hidden in the title screen until its button opens it.
             common.top.googlePlusModalGo.GetComponent<GooglePlusModal>();
             common.top.googlePlusModalGo.SetActive(false);
+            // The tap and drag effects are prefabs that ObjectPool hands out: each a pooled effect
+            // (its movie clip inside) that gives itself back once shown.
+            foreach (var effect in new[] { common.tapEffectPrefab, common.dragEffectPrefab })
+            {
+                effect.AddComponent<EffectBase>();
+                effect.SetActive(false);
+            }
             // The modal's labels and buttons sit in its panel, which hiding zooms out.
             foreach (Transform child in new List<Transform>(common.modal.transform.Cast<Transform>()))
                 if (child != common.modal.panelGo.transform && child != common.modal.overlay.transform) child.parent = common.modal.panelGo.transform;
@@ -108,11 +115,8 @@ public static class Host
             }
         }
         // A plain tap is a press and a release before the click, as NGUI's camera sends them (list rows act on the release).
-        if (message == "OnClick")
-        {
-            go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-            go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-        }
+        Press(tapped, true, message == "OnClick");
+        Press(tapped, false, message == "OnClick");
         go.SendMessage(message, message == "OnClick" ? null : tapped, SendMessageOptions.DontRequireReceiver);
         return true;
     }
@@ -137,10 +141,21 @@ public static class Host
             Console.WriteLine("hold: no active object at " + path);
             return false;
         }
-        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        Press(go, true);
         PlayerLoop.Run(seconds);
-        if (go != null) go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        if (go != null) Press(go, false);
         return true;
+    }
+
+    // The finger goes down (or up) at the touched object's place on the screen: NGUI's camera sends
+    // OnPress to the object (not for a handler named on a tap) and a copy to its generic handler
+    // (AppCamera), which reads the touch position.
+    public static void Press(GameObject go, bool pressed, bool toObject = true)
+    {
+        var place = AppCamera.instance.camera.WorldToScreenPoint(go.transform.position);
+        UICamera.currentTouch.pos = UICamera.lastTouchPosition = new Vector2(place.x, place.y);
+        if (toObject) go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
+        if (UICamera.genericEventHandler != null && UICamera.genericEventHandler != go) UICamera.genericEventHandler.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
     }
 
     public static GameObject Find(string path)

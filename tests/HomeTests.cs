@@ -38,6 +38,25 @@ public class HomeTests
     }
 
     [Fact]
+    public void PressingTheHeaderStatusShowsItsPopupUntilReleased()
+    {
+        var common = Harness.Home();
+        var page = Harness.Page(common);
+        var popup = Host.Find(page + "/status_partial_1StatusPopup").GetComponent<StatusPopup>().popupGo;
+
+        // The finger rests on the AP gauge, in the status row: the popup tells the experience still needed.
+        Host.Press(Host.Find(page + "/status_partial_1ApGauge"), true);
+        Assert.True(Harness.Until(() => Harness.Screen.Contains("status_partial_1StatusPopup/popupGo/expLabel: 180"), 2f));
+        Host.Press(Host.Find(page + "/status_partial_1ApGauge"), false);
+        Assert.True(Harness.Until(() => !popup.activeInHierarchy, 2f));
+
+        // A press elsewhere leaves it hidden.
+        Host.Press(Host.Find(page + "/IconPresent"), true);
+        Harness.Until(() => false, 0.5f);
+        Assert.False(popup.activeInHierarchy);
+    }
+
+    [Fact]
     public void ResumingTheAppFetchesTheMessagesAtOnce()
     {
         var common = Harness.Home();

@@ -295,6 +295,8 @@ namespace UnityEngine
         Vector3 m_direction;
 
         public Ray(Vector3 origin, Vector3 direction) { m_origin = origin; m_direction = direction.normalized; }
+
+        public Vector3 origin { get { return m_origin; } }
     }
 
     public static class Mathf

@@ -285,7 +285,21 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
+        // A ray from the UI camera runs along z: it hits the enabled box colliders of active objects
+        // whose box (around the object's world position, scaled as it is) holds the ray's x and y.
+        public static RaycastHit[] RaycastAll(Ray ray)
+        {
+            var hits = new List<RaycastHit>();
+            foreach (Object o in Engine.FindObjects(typeof(BoxCollider), false))
+            {
+                var box = (BoxCollider)o;
+                Vector3 center = box.transform.TransformPoint(box.center);
+                Vector3 size = Vector3.Scale(box.transform.lossyScale, box.size);
+                if (box.enabled && Math.Abs(ray.origin.x - center.x) <= Math.Abs(size.x) / 2f && Math.Abs(ray.origin.y - center.y) <= Math.Abs(size.y) / 2f)
+                    hits.Add(new RaycastHit { collider = box });
+            }
+            return hits.ToArray();
+        }
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return new RaycastHit[0]; }
     }
 

@@ -198,6 +198,14 @@ namespace UnityEngine
                 }
             } },
             { "GuildEquipmentListParts", go => ((GuildEquipmentListParts)go.FindComponent(typeof(GuildEquipmentListParts))).assetModal.baseGo.SetActive(false) },
+            // The header's status popup: its collider spans the status row (name, gauges, coin); the
+            // popup's labels and background sit in popupGo, hidden until a press over the row.
+            { "StatusPopupForHeader", go => {
+                var p = (StatusPopup)go.FindComponent(typeof(StatusPopup));
+                ((BoxCollider)AddMissing(go, typeof(BoxCollider))).size = new Vector3(480f, 40f, 1f);
+                foreach (Component c in new Component[] { p.expLabel, p.apLabel, p.expLabelTitle, p.apLabelTitle, p.bgSprite }) c.transform.parent = p.popupGo.transform;
+                p.popupGo.SetActive(false);
+            } },
             // The stamp popup: each stamp made from its template answers a tap with its name; the
             // templates themselves are not shown.
             { "StampPopup", go => {
