@@ -1,6 +1,7 @@
 // The program's start: does Unity's part and no more. It builds the first scene through the
 // engine stand-in's prefab builder, runs the player loop until Application.Quit, and reads
-// commands (tap, type, wait, screen, quit) from its arguments and standard input, one a line.
+// commands (tap, hold, type, pause, resume, wait, screen, quit) from its arguments and standard
+// input, one a line.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -72,6 +73,12 @@ public static class Host
                 var input = Find(words[1])?.GetComponents<UIInput>().FirstOrDefault();
                 if (input == null) Console.WriteLine("type: no input at " + words[1]);
                 else input.text = string.Join(" ", words.Skip(2));
+                PlayerLoop.Frame();
+                return true;
+            case "pause":
+            case "resume":
+                // The app goes to the background or comes back, as Unity tells every behaviour.
+                PlayerLoop.SendApplicationPause(words[0] == "pause");
                 PlayerLoop.Frame();
                 return true;
             case "wait":
