@@ -72,7 +72,7 @@ public static class Host
             case "type":
                 var input = Find(words[1])?.GetComponents<UIInput>().FirstOrDefault();
                 if (input == null) Console.WriteLine("type: no input at " + words[1]);
-                else input.text = string.Join(" ", words.Skip(2));
+                else Type(input, string.Join(" ", words.Skip(2)));
                 PlayerLoop.Frame();
                 return true;
             case "pause":
@@ -113,19 +113,28 @@ public static class Host
         // A handler named on the command goes to the first object up from there that has it,
         // with the tapped object along, as UIButtonMessage sends its own object.
         var tapped = go;
-        for (var tr = go.transform; message != "OnClick" && tr != null; tr = tr.parent)
-        {
-            if (tr.GetComponents<MonoBehaviour>().Any(c => HasMethod(c.GetType(), message)))
-            {
-                go = tr.gameObject;
-                break;
-            }
-        }
+        if (message != "OnClick") go = Receiver(go, message) ?? go;
         // A plain tap is a press and a release before the click, as NGUI's camera sends them (list rows act on the release).
         Press(tapped, true, message == "OnClick");
         Press(tapped, false, message == "OnClick");
         go.SendMessage(message, message == "OnClick" ? null : tapped, SendMessageOptions.DontRequireReceiver);
         return true;
+    }
+
+    // Typing into a field: its text changes and the form hears of it, as the scene's fields send
+    // OnTextChange to the first object up from them that has it.
+    public static void Type(UIInput input, string text)
+    {
+        input.text = text;
+        Receiver(input.gameObject, "OnTextChange")?.SendMessage("OnTextChange", input.text, SendMessageOptions.DontRequireReceiver);
+    }
+
+    // The first object up from there that has the handler.
+    static GameObject Receiver(GameObject go, string message)
+    {
+        for (var tr = go.transform; tr != null; tr = tr.parent)
+            if (tr.GetComponents<MonoBehaviour>().Any(c => HasMethod(c.GetType(), message))) return tr.gameObject;
+        return null;
     }
 
     const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Instance

@@ -8,10 +8,10 @@ public class TakeOverTests
     {
         Assert.True(Harness.Until(() => common.top.touchCollider.activeInHierarchy));
         Harness.Tap("Common/top", "TakeoverClick");
-        var form = common.top.takeOver.GetComponent<TakeOverParts>();
-        form.inputTakeOverCode.text = code;
-        form.inputUserPassword.text = "secret1";
-        Harness.Tap("Common/top/takeOver/inputUserPassword", "OnTextChange");
+        // Send stays disabled until both fields are typed in.
+        Host.Execute("type Common/top/takeOver/inputTakeOverCode " + code);
+        Assert.False(Host.Tap("Common/top/takeOver/submitButton"));
+        Host.Execute("type Common/top/takeOver/inputUserPassword secret1");
         Harness.Tap("Common/top/takeOver/submitButton");
         Harness.Tap("Common/top/takeOver");
     }
@@ -43,12 +43,11 @@ public class TakeOverTests
         var modal = "Common/pageBaseTr/" + page.name + "/passwordModal";
         Harness.Tap("Common/pageBaseTr/" + page.name, "PasswordButtonClick");
         Assert.Contains(modal + "/takeOverCodeLabel: ABCD1234", Harness.Screen);
-        page.passwordModal.input.text = "secret1";
-        page.passwordModal.inputConfirm.text = "secret2";
-        Harness.Tap(modal + "/inputConfirm", "OnTextChange");
+        Host.Execute("type " + modal + "/input secret1");
+        Host.Execute("type " + modal + "/inputConfirm secret2");
         Assert.False(Host.Tap(modal + "/submitButton"));
-        page.passwordModal.input.text = page.passwordModal.inputConfirm.text = "";
-        Harness.Tap(modal + "/inputConfirm", "OnTextChange");
+        Host.Execute("type " + modal + "/input");
+        Host.Execute("type " + modal + "/inputConfirm");
         Assert.False(Host.Tap(modal + "/submitButton"));
         Assert.True(page.passwordModal.gameObject.activeInHierarchy);
     }
