@@ -40,6 +40,11 @@ public static class Host
             // The cloud save modal waits hidden in the title screen until its button opens it.
             common.top.googlePlusModalGo.GetComponent<GooglePlusModal>();
             common.top.googlePlusModalGo.SetActive(false);
+            // The tips' navigator is made when the tips first show (Loading.CreateNavi): the scene holds
+            // none; the tips' text sits in the tips panel, which hides with them.
+            UnityEngine.Object.Destroy(common.loading.navi.gameObject);
+            common.loading.navi = null;
+            common.loading.text.transform.parent = common.loading.tipsGo.transform;
             // The tap and drag effects are prefabs that ObjectPool hands out: each a pooled effect
             // (its movie clip inside) that gives itself back once shown.
             foreach (var effect in new[] { common.tapEffectPrefab, common.dragEffectPrefab })
