@@ -1,6 +1,7 @@
 // The program's start: does Unity's part and no more. It builds the first scene through the
 // engine stand-in's prefab builder, runs the player loop until Application.Quit, and reads
-// commands (tap, type, slide, wait, screen, quit) from its arguments and standard input, one a line.
+// commands (tap, hold, type, slide, pause, resume, wait, screen, quit) from its arguments and
+// standard input, one a line.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -39,6 +40,18 @@ public static class Host
             // The cloud save modal waits hidden in the title screen until its button opens it.
             common.top.googlePlusModalGo.GetComponent<GooglePlusModal>();
             common.top.googlePlusModalGo.SetActive(false);
+            // The tips' navigator is made when the tips first show (Loading.CreateNavi): the scene holds
+            // none; the tips' text sits in the tips panel, which hides with them.
+            UnityEngine.Object.Destroy(common.loading.navi.gameObject);
+            common.loading.navi = null;
+            common.loading.text.transform.parent = common.loading.tipsGo.transform;
+            // The tap and drag effects are prefabs that ObjectPool hands out: each a pooled effect
+            // (its movie clip inside) that gives itself back once shown.
+            foreach (var effect in new[] { common.tapEffectPrefab, common.dragEffectPrefab })
+            {
+                effect.AddComponent<EffectBase>();
+                effect.SetActive(false);
+            }
             // The modal waits hidden until the code shows it.
             common.modal.gameObject.SetActive(false);
             return common;
@@ -62,7 +75,13 @@ public static class Host
             case "type":
                 var input = Find(words[1])?.GetComponents<UIInput>().FirstOrDefault();
                 if (input == null) Console.WriteLine("type: no input at " + words[1]);
-                else input.text = string.Join(" ", words.Skip(2));
+                else Type(input, string.Join(" ", words.Skip(2)));
+                PlayerLoop.Frame();
+                return true;
+            case "pause":
+            case "resume":
+                // The app goes to the background or comes back, as Unity tells every behaviour.
+                PlayerLoop.SendApplicationPause(words[0] == "pause");
                 PlayerLoop.Frame();
                 return true;
             case "slide":
@@ -103,22 +122,28 @@ public static class Host
         // A handler named on the command goes to the first object up from there that has it,
         // with the tapped object along, as UIButtonMessage sends its own object.
         var tapped = go;
-        for (var tr = go.transform; message != "OnClick" && tr != null; tr = tr.parent)
-        {
-            if (tr.GetComponents<MonoBehaviour>().Any(c => HasMethod(c.GetType(), message)))
-            {
-                go = tr.gameObject;
-                break;
-            }
-        }
+        if (message != "OnClick") go = Receiver(go, message) ?? go;
         // A plain tap is a press and a release before the click, as NGUI's camera sends them (list rows act on the release).
-        if (message == "OnClick")
-        {
-            go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-            go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-        }
+        Press(tapped, true, message == "OnClick");
+        Press(tapped, false, message == "OnClick");
         go.SendMessage(message, message == "OnClick" ? null : tapped, SendMessageOptions.DontRequireReceiver);
         return true;
+    }
+
+    // Typing into a field: its text changes and the form hears of it, as the scene's fields send
+    // OnTextChange to the first object up from them that has it.
+    public static void Type(UIInput input, string text)
+    {
+        input.text = text;
+        Receiver(input.gameObject, "OnTextChange")?.SendMessage("OnTextChange", input.text, SendMessageOptions.DontRequireReceiver);
+    }
+
+    // The first object up from there that has the handler.
+    static GameObject Receiver(GameObject go, string message)
+    {
+        for (var tr = go.transform; tr != null; tr = tr.parent)
+            if (tr.GetComponents<MonoBehaviour>().Any(c => HasMethod(c.GetType(), message))) return tr.gameObject;
+        return null;
     }
 
     const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Instance
@@ -141,10 +166,21 @@ public static class Host
             Console.WriteLine("hold: no active object at " + path);
             return false;
         }
-        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        Press(go, true);
         PlayerLoop.Run(seconds);
-        if (go != null) go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        if (go != null) Press(go, false);
         return true;
+    }
+
+    // The finger goes down (or up) at the touched object's place on the screen: NGUI's camera sends
+    // OnPress to the object (not for a handler named on a tap) and a copy to its generic handler
+    // (AppCamera), which reads the touch position.
+    public static void Press(GameObject go, bool pressed, bool toObject = true)
+    {
+        var place = AppCamera.instance.camera.WorldToScreenPoint(go.transform.position);
+        UICamera.currentTouch.pos = UICamera.lastTouchPosition = new Vector2(place.x, place.y);
+        if (toObject) go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
+        if (UICamera.genericEventHandler != null && UICamera.genericEventHandler != go) UICamera.genericEventHandler.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
     }
 
     public static GameObject Find(string path)
