@@ -53,7 +53,7 @@ public class GuildTests
             Assert.Contains(deck + "GuildMonsterListRow(Clone)/nameLabel: Goblin", Harness.Screen);
             Host.Hold(deck + "GuildMonsterListRow(Clone)#2", 0.7f);
             Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + string.Format(Localization.instance.Get("C_GUILDDECKBUTONSLISTCOMPONENT_INFO_REMOVE_FROM_GUILD_DECK_CONF"), "Goblin"), Harness.Screen);
-            Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+            Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
             Assert.True(Harness.Until(() => Harness.Screen.Contains(deck + "TotalHpLabel: 500")));
             Assert.DoesNotContain(deck + "GuildMonsterListRow(Clone)/nameLabel: Goblin", Harness.Screen);
         }
@@ -69,7 +69,7 @@ public class GuildTests
             Harness.Tap(Harness.Page(common), "SettingButtonClick");
             Harness.WaitFor(common, "GuildSettings");
             Harness.Tap(Harness.Page(common), "DropoutClick");
-            Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+            Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
             // The answer leaves the player with no guild as the code reads it.
             Assert.True(Harness.Until(() => common.user.s("guild_id") == string.Empty));
             Harness.Tap("Common/footer/buttonsGo", "GuildButton");

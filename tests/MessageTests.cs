@@ -21,7 +21,7 @@ public class MessageTests
         Host.Hold("Common/pageBaseTr/" + messages.name + "/grid/410883647/textLabel", 1.6f);
         Assert.Equal("Guild battle at nine tonight", NativeUtils.clipboard);
         Assert.Contains("modal: " + Localization.instance.Get("C_COMMON_TITLE_COPIED") + " / Guild battle at nine tonight", Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/okButton", "OkClicked");
+        Harness.Tap("Common/modal/panelGo/okPanelGo/okButton", "OkClicked");
         // The ticker shows the guild's comments on every page as they come in.
         Assert.True(Harness.Until(() => Harness.Screen.Contains("message/footerLabels/TextLabel: [008bd1]")));
 
@@ -29,7 +29,7 @@ public class MessageTests
         Host.Execute("type " + page + "/input Hello all");
         Harness.Tap(page + "/submitButton", "SubmitButton");
         Assert.Contains(page + "/modal/panelGo/bodyLabel: Hello all", Harness.Screen);
-        Harness.Tap(page + "/modal/panelGo/yesButton", "YesClicked");
+        Harness.Tap(page + "/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
         // The comment went out: the code clears the input once the server answers success.
         Assert.True(Harness.Until(() => messages.input.text == string.Empty));
     }

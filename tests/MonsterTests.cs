@@ -24,7 +24,7 @@ public class MonsterTests
         Harness.WaitFor(common, "UserUnits", shown: true);
         Harness.Tap(Harness.Page(common) + "/List/grid/0001");
         Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + string.Format(Localization.instance.Get("COMMON_INFO_SET_CONF"), "Archer Bran", "Wisp"), Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
         Assert.True(Harness.Until(() => common.currentPage is UserMonsterDetail && Harness.Screen.Contains(detail + "/unitInfoLeftLabel: Archer Bran")));
     }
 

@@ -10,7 +10,7 @@ public class PurchaseTests
         Assert.True(Harness.Until(() => Harness.Screen.Contains("Common/AgeSelectModal/AgeButton_16/Title: 16 to 19")));
         Harness.Tap("Common/AgeSelectModal/AgeButton_16", "RowClick");
         Assert.Contains("modal: " + Localization.instance.Get("C_AGECONFIRMOPENPARTS_TITLE_OPEN_AGE_CONF"), Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
         var rows = "Common/pageBaseTr/" + shop.name + "/List/grid/";
         Assert.True(Harness.Until(() => Host.Find(rows + "0000/buy_button").GetComponent<UIImageButton>().isEnabled));
         Assert.Equal(10000, PlayerPrefs.GetInt("SELECTED_AGE_LIMIT"));

@@ -36,7 +36,7 @@ public class QuestSelectTests
         Assert.True(common.modal.IsShow());
         Assert.Contains(string.Format(Localization.instance.Get("C_QUESTSELECTPARTS_INFO_OVER_DIFFICULTY_TRY_CONF"), Localization.instance.Get("C_QUESTSELECTPARTS_CONST_DIFFICULTY_HARD")), Harness.Screen);
 
-        Harness.Tap("Common/modal/panelGo/noButton", "NoClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/noButton", "NoClicked");
         Harness.Until(() => false, 0.5f);
         Assert.False(common.modal.IsShow());
         Assert.Equal("QuestSelect", common.currentPage.type);

@@ -24,7 +24,7 @@ public class SkillTests
         Assert.Contains(page + "/Buttons/runeLevelLabel: (28.00/atk)", Harness.Screen);
         Harness.Tap(page + "/Buttons", "OkClick");
         Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + Localization.instance.Get("C_SKILLBUTTONSLISTCOMPONENT_CONFIRM_BODY"), Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
         Assert.True(Harness.Until(() => common.currentPage is UserUnitDetail && !common.isLoading));
         Assert.Equal("11", common.cache.FindByKey("user_skills", "uuid", "s-3").s("unit_id"));
     }
@@ -41,7 +41,7 @@ public class SkillTests
         {
             // Frost Rune, Yes, then Aria (Flame Rune in her first slot) in the unit list; the modal's OK.
             Harness.Tap(Harness.Page(common) + "/List/grid/0001");
-            Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+            Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
             Harness.WaitFor(common, "UserUnits", shown: true);
             Harness.Tap(Harness.Page(common) + "/List/grid/0000");
             Harness.Tap(Harness.Page(common) + "/Buttons/skillWithUnitModal", "OkClick");

@@ -60,7 +60,7 @@ public class StoryTests
 
         Assert.True(Harness.Until(() => common.modal.IsShow()));
         Assert.Contains("modal: " + Localization.instance.Get("C_STORY_TITLE_STORY_CONF") + " / " + string.Format(Localization.instance.Get("C_STORY_INFO_STORY_CONF"), "Part 2 The Forest Road"), Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
         Assert.Equal("The forest is quiet today.", Line(Viewer));
         Harness.Tap(Viewer);
         Assert.Equal("Too quiet. Stay close.", Line(Viewer));

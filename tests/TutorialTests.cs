@@ -96,7 +96,7 @@ public class TutorialTests
         Assert.False(Harness.Server.Registered);
 
         Harness.PointAt("http://localhost:" + Harness.Server.Port);
-        Harness.Tap("Common/modal/panelGo/okButton", "OkClicked");
+        Harness.Tap("Common/modal/panelGo/okPanelGo/okButton", "OkClicked");
         Assert.True(Harness.Until(() => common.currentPage is Home));
         Assert.True(Harness.Server.Registered);
     }

@@ -20,7 +20,7 @@ public class UnitTests
 
         Harness.Tap(detail + "/setLeaderButton", "OnSetLeaderButton");
         Assert.Contains("modal: " + Localization.instance.Get("C_USERUNITDETAIL_TITLE_SET_LEADER_CONF"), Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
         Assert.True(Harness.Until(() => common.user.i("leader_unit_id") == 12));
         Assert.False(((UserUnitDetail)common.currentPage).setLeaderButton.isEnabled);
         Assert.True(Harness.Until(() => !Harness.Screen.Contains("modal:")));
@@ -44,7 +44,7 @@ public class UnitTests
 
         // Six units: selling two of them would leave four.
         Harness.Tap(page + "/Buttons/sellButton", "SellButton");
-        Harness.Tap("Common/modal/panelGo/noButton", "NoClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/noButton", "NoClicked");
         Harness.Tap(page + "/List/grid/0001");
         Harness.Tap(page + "/List/grid/0004");
         Harness.Tap(page + "/Buttons/decidedButton", "DecidedButton");

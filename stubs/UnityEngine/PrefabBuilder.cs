@@ -295,6 +295,10 @@ namespace UnityEngine
                 var modal = (Modal)c;
                 foreach (Transform child in new List<Transform>(modal.transform.m_children))
                     if (child != modal.panelGo.transform && child != modal.overlay.transform) child.SetParent(modal.panelGo.transform, false);
+                // Yes and No sit in the yes/no panel, OK in the OK panel, which show by the dialog's kind.
+                modal.yesButton.transform.SetParent(modal.yesNoPanelGo.transform, false);
+                modal.noButton.transform.SetParent(modal.yesNoPanelGo.transform, false);
+                modal.okButton.transform.SetParent(modal.okPanelGo.transform, false);
             } },
             // A row's overlay text sits in its overlay, which hides with it.
             { typeof(ListRowBase), c => ((ListRowBase)c).overlayLabel.transform.SetParent(((ListRowBase)c).overlayBaseGo.transform, false) },
