@@ -29,6 +29,8 @@ public static class Host
             common.transform.Find("HUD0/LeftFrameSprite").gameObject.GetComponent<UISprite>();
             common.transform.Find("HUD0/RightFrameSprite").gameObject.GetComponent<UISprite>();
             foreach (var type in SceneObjects) PrefabBuilder.Build(type.Name, type);
+            // The UI camera keeps its view one unit to a screen pixel, as the UI is laid out.
+            AppCamera.instance.gameObject.AddComponent<UIOrthoCamera>();
             common.top.type = "Top";
             // The scene marks the shared page parts so that pages don't take them along when they go.
             foreach (PagePartsBase shared in new PagePartsBase[] { common.header, common.footer, common.message, common.background, common.storyTrigger }) shared.sharedParts = true;

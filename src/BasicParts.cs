@@ -79,13 +79,52 @@ public class BasicParts : PagePartsBase, IPageComponent
 			}
 		}
 		
+		CreateWidgets(this, option, tempTr, null, widgets, additionalFadeInPanels);
+		
+		if (option.has("clipping"))
+		{
+			Document document = option.doc("clipping");
+			
+			UIPanel panel = GetComponent<UIPanel>();
+			switch (document.s("type"))
+			{
+			case "soft":
+				panel.clipping = UIDrawCall.Clipping.SoftClip;
+				Document soft = document.doc("softness");
+				panel.clipSoftness = new Vector2(soft.f("x"), soft.f("y"));
+				break;
+			case "hard":
+				panel.clipping = UIDrawCall.Clipping.HardClip;
+				break;
+			case "alpha":
+				panel.clipping = UIDrawCall.Clipping.AlphaClip;
+				break;
+			}
+			
+			// Center and range are read for every clipping type, including an unknown one, which
+			// leaves the clipping mode as it was.
+			Document center = document.doc("center");
+			Document range = document.doc("range");
+			panel.clipRange = new Vector4(center.f("x"), center.f("y"), range.f("x"), range.f("y"));
+		}
+	}
+	
+	/// <summary>
+	/// Builds each entry of the option's "widgets" under tempTr, named by its key, and returns them
+	/// by key. A widget's values come from the cached document its "data" names, else from _data (a
+	/// list row's own document). Page parts and list rows build their widgets here.
+	/// </summary>
+	public static Dictionary<string, GameObject> CreateWidgets<T>(T _owner, Document option, Transform tempTr, Document _data, Dictionary<string, UIWidget> widgets, List<UIPanel> additionalFadeInPanels) where T : MonoBehaviour, IPageComponent
+	{
+		Common common = SingletonAppMonoBehaviour<Common>.instance;
+		Dictionary<string, GameObject> widgetGos = new Dictionary<string, GameObject>();
 		Document data = null;
 		
 		foreach (KeyValuePair<string, Document> kvp in option.docHash("widgets"))
 		{
 			// Reset for each widget so a "data" document from one entry never carries over to the
 			// next.
-			data = null;
+			data = _data;
 			
 			// begin_at と end_at を確認し、期間外ならスキップ
 			if (!PageBase.IsValidTime(kvp.Value.i("begin_at", 0), kvp.Value.i("end_at", 0)))
@@ -108,7 +147,8 @@ public class BasicParts : PagePartsBase, IPageComponent
 				{
 					data = common.cache.Get(kvp.Value.s("data"));
 				}
-				StartCoroutine(this.SetSsAnimation(kvp.Value, temp, data));
+				_owner.StartCoroutine(_owner.SetSsAnimation(kvp.Value, temp, data));
+				widgetGos.Add(kvp.Key, temp);
 				break;
 			}
 			case "label":
@@ -141,7 +181,7 @@ public class BasicParts : PagePartsBase, IPageComponent
 				{
 					data = common.cache.Get(kvp.Value.s("data"));
 				}
-				this.SetLabel(kvp.Value, label, data);
+				_owner.SetLabel(kvp.Value, label, data);
 				
 				if (kvp.Value.has("components"))
 				{
@@ -162,6 +202,7 @@ public class BasicParts : PagePartsBase, IPageComponent
 				// Adding throws if two widgets share a key, so keys must be unique within one
 				// build.
 				widgets.Add(kvp.Key, label);
+				widgetGos.Add(kvp.Key, tempGo);
 				break;
 			}
 			case "sprite":
@@ -174,8 +215,9 @@ public class BasicParts : PagePartsBase, IPageComponent
 				{
 					data = common.cache.Get(kvp.Value.s("data"));
 				}
-				this.SetSprite(kvp.Value, sprite, data);
+				_owner.SetSprite(kvp.Value, sprite, data);
 				widgets.Add(kvp.Key, sprite);
+				widgetGos.Add(kvp.Key, tempGo);
 				break;
 			}
 			case "9s_sprite":
@@ -195,8 +237,9 @@ public class BasicParts : PagePartsBase, IPageComponent
 				{
 					data = common.cache.Get(kvp.Value.s("data"));
 				}
-				this.SetSprite(kvp.Value, sprite, data);
+				_owner.SetSprite(kvp.Value, sprite, data);
 				widgets.Add(kvp.Key, sprite);
+				widgetGos.Add(kvp.Key, spriteGo);
 				break;
 			}
 			case "texture":
@@ -211,8 +254,9 @@ public class BasicParts : PagePartsBase, IPageComponent
 				}
 				// The texture loads in a coroutine, so it may still be empty when this method
 				// returns.
-				StartCoroutine(this.SetTexture(kvp.Value, texture, data));
+				_owner.StartCoroutine(_owner.SetTexture(kvp.Value, texture, data));
 				widgets.Add(kvp.Key, texture);
+				widgetGos.Add(kvp.Key, tempGo);
 				break;
 			}
 			case "imageButton":
@@ -239,45 +283,36 @@ public class BasicParts : PagePartsBase, IPageComponent
 				{
 					data = common.cache.Get(kvp.Value.s("data"));
 				}
-				this.SetImageButton(kvp.Value, imageButton, data);
+				_owner.SetImageButton(kvp.Value, imageButton, data);
 				CommonImageButton commonImageButton = tempGo.GetComponent<CommonImageButton>();
-				// Set even when the entry has no "data", in which case the button gets null.
+				// Set even when there is no document, in which case the button gets null.
 				commonImageButton.document = data;
 				
 				// Image buttons are not entered into widgets; only their panel is tracked for
 				// fade-in.
 				additionalFadeInPanels.Add(tempGo.GetComponent<UIPanel>());
+				widgetGos.Add(kvp.Key, tempGo);
 				break;
 			}
-			}
-		}
-		
-		if (option.has("clipping"))
-		{
-			Document document = option.doc("clipping");
-			
-			UIPanel panel = GetComponent<UIPanel>();
-			switch (document.s("type"))
+			case "parts":
 			{
-			case "soft":
-				panel.clipping = UIDrawCall.Clipping.SoftClip;
-				Document soft = document.doc("softness");
-				panel.clipSoftness = new Vector2(soft.f("x"), soft.f("y"));
-				break;
-			case "hard":
-				panel.clipping = UIDrawCall.Clipping.HardClip;
-				break;
-			case "alpha":
-				panel.clipping = UIDrawCall.Clipping.AlphaClip;
+				// A row's own part (the coin shop's buy button): the prefab's ListRowPartsBase take the
+				// document and this entry as their option; its button is set like an image button.
+				GameObject tempGo = (GameObject)common.InstantiateByRatio((GameObject)Resources.Load(kvp.Value.s("prefab")));
+				tempGo.name = kvp.Key;
+				tempGo.transform.parent = tempTr;
+				foreach (ListRowPartsBase _parts in tempGo.GetComponentsInChildren<ListRowPartsBase>(true))
+				{
+					_parts.document = data;
+					_parts.option = kvp.Value;
+				}
+				_owner.SetImageButton(kvp.Value, tempGo.GetComponentInChildren<UIImageButton>(), data);
+				widgetGos.Add(kvp.Key, tempGo);
 				break;
 			}
-			
-			// Center and range are read for every clipping type, including an unknown one, which
-			// leaves the clipping mode as it was.
-			Document center = document.doc("center");
-			Document range = document.doc("range");
-			panel.clipRange = new Vector4(center.f("x"), center.f("y"), range.f("x"), range.f("y"));
+			}
 		}
+		return widgetGos;
 	}
 	
 	// このパーツに依存している ArrayDocument や Document が更新されたときの挙動

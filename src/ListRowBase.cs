@@ -111,12 +111,9 @@ public class ListRowBase : MonoBehaviour, IPageComponent
             yield break;
         }
 
-        // The row's parts (its buy buttons) take the row's document and, by name, their row option.
-        foreach (var _parts in GetComponentsInChildren<ListRowPartsBase>(true)) {
-            _parts.document = document;
-            _parts.option = option != null ? option.doc(_parts.name) : new Document();
-            (widgetGoArr = widgetGoArr ?? new Dictionary<string, GameObject>())[_parts.name] = _parts.gameObject;
-        }
+        // The row option's "widgets" (its parts among them) are built under temporaryTr as
+        // BasicParts builds its own, their values from the row's document.
+        widgetGoArr = BasicParts.CreateWidgets(this, option, temporaryTr, document, new Dictionary<string, UIWidget>(), new List<UIPanel>());
     }
     
     /// <summary>

@@ -30,6 +30,17 @@ public class SkillTests
     }
 
     [Fact]
+    public void ASkillRowShowsTheNameAndLevelOfItsDocument()
+    {
+        var common = Harness.Home();
+        var skills = Harness.OpenFromMenu(common, "SkillClick", "UserSkills");
+        // The row option's label widgets take "name" and "level" (format "Lv.{0}") from the row's skill.
+        var row = "Common/pageBaseTr/" + skills.name + "/List/grid/0002/temporaryTr/";
+        Assert.True(Harness.Until(() => Harness.Screen.Contains(row + "name: Gale Rune")));
+        Assert.Contains(row + "level: Lv.28", Harness.Screen);
+    }
+
+    [Fact]
     public void SkillPowerUpStopsAtTheSeedsHeld()
     {
         var common = Harness.Home();

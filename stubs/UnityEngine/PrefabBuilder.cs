@@ -217,11 +217,6 @@ namespace UnityEngine
                 ((SelectModal)AddMissing(a.selectModalPrefab, typeof(SelectModal))).grid = null;
                 a.selectModalPrefab.SetActive(false);
             } },
-            // A coin shop row: its buy button.
-            { "PurchaseListRow", go => {
-                var button = BuildObject("buy_button", typeof(PurchaseButtonParts), go.m_transform, 1, true);
-                AddMissing(button, typeof(UIImageButton));
-            } },
             // An album page: twelve unit (or monster) pieces, one per album entry on the page.
             { "AlbumListRow", go => AlbumPieces(go, typeof(UnitListRow)) },
             { "StoryListRow", go => AlbumPieces(go, typeof(UnitListRow)) },
