@@ -38,6 +38,8 @@ public static class Host
             common.top.termGo.GetComponent<TermParts>();
             common.top.termGo.SetActive(false);
             common.top.mailButton.GetComponent<MailButton>();
+            // The medal exchange button prefab carries its exchange button.
+            common.exchangeButton.GetComponent<ExchangeImageButton>();
             // The cloud save modal waits hidden in the title screen until its button opens it.
             common.top.googlePlusModalGo.GetComponent<GooglePlusModal>();
             common.top.googlePlusModalGo.SetActive(false);

@@ -287,6 +287,7 @@ public class BasicParts : PagePartsBase, IPageComponent
 				CommonImageButton commonImageButton = tempGo.GetComponent<CommonImageButton>();
 				// Set even when there is no document, in which case the button gets null.
 				commonImageButton.document = data;
+				commonImageButton.Init();
 				
 				// Image buttons are not entered into widgets; only their panel is tracked for
 				// fade-in.

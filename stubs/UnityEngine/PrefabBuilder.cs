@@ -71,6 +71,7 @@ namespace UnityEngine
             { "Common/PageParts/List/StageListRow", "ListRowBase" },
             { "Common/PageParts/List/StoryChapterListRow", "ListRowBase" },
             { "Common/PageParts/List/GuildListRow", "ListRowBase" },
+            { "Common/PageParts/List/ExchangeItemListRow", "ListRowBase" },
             { "Common/PageParts/ModalScrollableLabel", "UILabel" },
             { "Common/PageParts/ModalScrollableInput", "UIInput" },
             { "Common/ModalContents/List", "ListModalContents" },
