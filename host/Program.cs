@@ -30,6 +30,8 @@ public static class Host
             common.transform.Find("HUD0/LeftFrameSprite").gameObject.GetComponent<UISprite>();
             common.transform.Find("HUD0/RightFrameSprite").gameObject.GetComponent<UISprite>();
             foreach (var type in SceneObjects) PrefabBuilder.Build(type.Name, type);
+            // The UI camera keeps its view one unit to a screen pixel, as the UI is laid out.
+            AppCamera.instance.gameObject.AddComponent<UIOrthoCamera>();
             common.top.type = "Top";
             // The scene marks the shared page parts so that pages don't take them along when they go.
             foreach (PagePartsBase shared in new PagePartsBase[] { common.header, common.footer, common.message, common.background, common.storyTrigger }) shared.sharedParts = true;
@@ -37,6 +39,8 @@ public static class Host
             common.top.termGo.GetComponent<TermParts>();
             common.top.termGo.SetActive(false);
             common.top.mailButton.GetComponent<MailButton>();
+            // The medal exchange button prefab carries its exchange button.
+            common.exchangeButton.GetComponent<ExchangeImageButton>();
             // The cloud save modal waits hidden in the title screen until its button opens it.
             common.top.googlePlusModalGo.GetComponent<GooglePlusModal>();
             common.top.googlePlusModalGo.SetActive(false);

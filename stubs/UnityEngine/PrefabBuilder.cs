@@ -75,6 +75,7 @@ namespace UnityEngine
             { "Common/PageParts/List/StageListRow", "ListRowBase" },
             { "Common/PageParts/List/StoryChapterListRow", "ListRowBase" },
             { "Common/PageParts/List/GuildListRow", "ListRowBase" },
+            { "Common/PageParts/List/ExchangeItemListRow", "ListRowBase" },
             { "Common/PageParts/ModalScrollableLabel", "UILabel" },
             { "Common/PageParts/ModalScrollableInput", "UIInput" },
             { "Common/ModalContents/List", "ListModalContents" },
@@ -245,11 +246,6 @@ namespace UnityEngine
                 var a = (AgeConfirmOpenParts)go.FindComponent(typeof(AgeConfirmOpenParts));
                 ((SelectModal)AddMissing(a.selectModalPrefab, typeof(SelectModal))).grid = null;
                 a.selectModalPrefab.SetActive(false);
-            } },
-            // A coin shop row: its buy button.
-            { "PurchaseListRow", go => {
-                var button = BuildObject("buy_button", typeof(PurchaseButtonParts), go.m_transform, 1, true);
-                AddMissing(button, typeof(UIImageButton));
             } },
             // An album page: twelve unit (or monster) pieces, one per album entry on the page.
             { "AlbumListRow", go => AlbumPieces(go, typeof(UnitListRow)) },
