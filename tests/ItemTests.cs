@@ -34,7 +34,7 @@ public class ItemTests
         Harness.Tap(page + "/List/grid/0000/useButton", "UseClick");
         // The first scene's row opens the picker of the server's options.
         Harness.Tap(page + "/Buttons/bgmSettingModal/grid/000/Select", "ButtonClick");
-        var rows = page + "/Buttons/bgmSettingModal/selectModal/grid/rowPrefab(Clone)/Title: ";
+        var rows = page + "/Buttons/bgmSettingModal/SelectModal/grid/rowPrefab(Clone)/Title: ";
         Assert.True(Harness.Until(() => Harness.Screen.Contains(rows + "Morning Field")));
         Assert.Contains(rows + "Night Castle", Harness.Screen);
     }
