@@ -30,7 +30,7 @@ public class StoryTests
     {
         var common = Harness.Home();
         OpenStories(common);
-        Assert.Contains("header/titleRightLabel: MENU_STORY", Harness.Screen);
+        Assert.Contains("header/titleRightLabel: Story", Harness.Screen);
         // The page's own story comes first, the first time.
         Assert.Equal("Here you can read the stories again.", Line(TriggerViewer));
         Harness.Tap(TriggerViewer);
