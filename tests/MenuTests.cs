@@ -25,7 +25,7 @@ public class MenuTests
 
         Harness.Tap("Common/pageBaseTr/" + menu.name, "ItemClick");
         Assert.True(Harness.Until(() => common.currentPage.type == "UserItemsV2" && common.currentPage.IsShown()));
-        Assert.Contains("header/titleRightLabel: MENU_ITEM", Harness.Screen);
+        Assert.Contains("header/titleRightLabel: Items", Harness.Screen);
     }
 
     [Fact]
