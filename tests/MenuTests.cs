@@ -9,7 +9,7 @@ public class MenuTests
     {
         var common = Harness.Home();
         var menu = Harness.OpenMenu(common);
-        Assert.Contains("header/titleRightLabel: MENU", Harness.Screen);
+        Assert.Contains("header/titleRightLabel: Menu", Harness.Screen);
 
         Harness.Tap("Common/pageBaseTr/" + menu.name + "/settingButton", "ShowSetting");
         Harness.Until(() => false, 0.5f);
