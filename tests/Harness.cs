@@ -81,6 +81,17 @@ public static class Harness
 
     public static string Screen => Host.Screen();
 
+    // What the program printed while it ran (the stand-ins' calls, the requests it made).
+    public static string Output(Action run)
+    {
+        var output = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try { run(); }
+        finally { Console.SetOut(output); }
+        return log.ToString();
+    }
+
     public static bool Shown(string path)
     {
         var go = Host.Find(path);

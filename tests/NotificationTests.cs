@@ -13,12 +13,7 @@ public class NotificationTests
     // What the Java NotificationUtils stand-in logged while booting to Home.
     static string[] NotificationCalls(Action boot)
     {
-        var output = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try { boot(); }
-        finally { Console.SetOut(output); }
-        return log.ToString().Split('\n').Where(l => l.Contains("NotificationUtils.")).ToArray();
+        return Harness.Output(boot).Split('\n').Where(l => l.Contains("NotificationUtils.")).ToArray();
     }
 
     // An earlier launch of the program in its own process (a string's hash differs in each one), on

@@ -34,10 +34,7 @@ public class SkillTests
     {
         var common = Harness.Home();
         var skills = Harness.OpenFromMenu(common, "SkillClick", "UserSkills");
-        var output = System.Console.Out;
-        var log = new System.IO.StringWriter();
-        System.Console.SetOut(log);
-        try
+        var log = Harness.Output(() =>
         {
             // Frost Rune, Yes, then Aria (Flame Rune in her first slot) in the unit list; the modal's OK.
             Harness.Tap(Harness.Page(common) + "/List/grid/0001");
@@ -46,9 +43,8 @@ public class SkillTests
             Harness.Tap(Harness.Page(common) + "/List/grid/0000");
             Harness.Tap(Harness.Page(common) + "/Buttons/skillWithUnitModal", "OkClick");
             Assert.True(Harness.Until(() => common.currentPage == skills && skills.IsShown() && !common.isLoading));
-        }
-        finally { System.Console.SetOut(output); }
-        Assert.Contains("/user_skills/set_all?unit_id=11&uuids[]=s-1&uuids[]=s-2", log.ToString());
+        });
+        Assert.Contains("/user_skills/set_all?unit_id=11&uuids[]=s-1&uuids[]=s-2", log);
     }
 
     [Fact]
