@@ -58,4 +58,26 @@ public class DeckTests
         Assert.Equal("002", common.loadingPage.pageMessage.data["party_id"]);
         Assert.Equal("002", PlayerPrefs.GetString("lastActivePartyId"));
     }
+
+    [Fact]
+    public void BothPartiesStayTappableAfterTwoChanges()
+    {
+        var common = Harness.Home();
+        var decks = Harness.OpenFromMenu(common, "DecksClick", "UserDecks");
+        var grid = "Common/pageBaseTr/" + decks.name + "/List/grid/";
+
+        // Party 1's third slot is set twice: each change reloads the parties.
+        for (int i = 0; i < 2; i++)
+        {
+            Harness.Tap(grid + "001/UserUnitListRow(Clone)#3");
+            Harness.WaitFor(common, "UserUnits", shown: true);
+            Harness.Tap(Harness.Page(common) + "/List/grid/0004");
+            Harness.WaitFor(common, "UserDecks", shown: true);
+        }
+        var screen = Harness.Screen.Split('\n');
+        Assert.Single(screen, l => l.StartsWith(grid + "001/SpBonusLabel"));
+        Assert.Single(screen, l => l.StartsWith(grid + "002/SpBonusLabel"));
+        Harness.Tap(grid + "002/UserUnitListRow(Clone)");
+        Harness.WaitFor(common, "UserUnits", shown: true);
+    }
 }

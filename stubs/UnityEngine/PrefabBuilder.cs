@@ -189,8 +189,10 @@ namespace UnityEngine
             { "GuildDeckListParts", go => {
                 var l = (GuildDeckListParts)go.FindComponent(typeof(GuildDeckListParts));
                 l.indicatorsTransform.parent = BuildObject("indicatorsBase", null, go.m_transform, 1, true).m_transform;
-                l.gridTr = l.grid.transform;
+                GridTr(go);
             } },
+            // The party and campaign lists: the rows they clear on a reload are the ones in their grid.
+            { "UserDeckListParts", GridTr }, { "UserDeckSelectParts", GridTr }, { "CampaignSelectListParts", GridTr },
             // A row of guild equipment: four cells, each with its labels, ribbon, background and
             // texture, every cell knowing its row.
             { "GuildEquipmentListRows", go => {
@@ -317,6 +319,13 @@ namespace UnityEngine
                 BuildObject("ButtonText", typeof(UILabel), BuildObject("RedButton", typeof(UIButtonMessage), row, 2, true).m_transform, 3, true);
                 foreach (string n in new[] { "labelPrefab", "mainPrefab", "linePrefab" }) template(n).SetActive(false);
             }
+        }
+
+        // A list's gridTr is its grid's own transform.
+        static void GridTr(GameObject go)
+        {
+            var l = (SelectListParts)go.FindComponent(typeof(SelectListParts));
+            l.GetType().GetField("gridTr").SetValue(l, l.grid.transform);
         }
 
         static void AlbumPieces(GameObject go, Type piece)
