@@ -5,8 +5,19 @@ public class UIInput : MonoBehaviour
 {
 	/// <summary>Most characters the text may hold (0 = no limit).</summary>
 	public int maxChars = 0;
+	[SerializeField]
+	string mDefaultText = "";
+
 	/// <summary>Shown while the field is empty.</summary>
-	public string defaultText = "";
+	public string defaultText
+	{
+		get { return mDefaultText; }
+		set
+		{
+			if (label != null && label.text == mDefaultText) label.text = value;
+			mDefaultText = value;
+		}
+	}
 	/// <summary>The label that shows the text.</summary>
 	public UILabel label;
 
@@ -20,7 +31,7 @@ public class UIInput : MonoBehaviour
 			string val = value ?? "";
 			if (maxChars > 0 && val.Length > maxChars) val = val.Substring(0, maxChars);
 			mText = val;
-			if (label != null) label.text = val;
+			if (label != null) label.text = val.Length > 0 ? val : mDefaultText;
 		}
 	}
 }
