@@ -15,10 +15,17 @@ public class NewsTests
         Assert.Contains("table/1/InfoDetailButton/TitleLabel: New scout started", screen);
         Assert.Contains("table/0/InfoDetailButton/DateLabel: 2025/01/12 10:00", screen);
 
-        Harness.Tap(page + "/table/1/InfoDetailButton", "InfoClick");
+        // The detail replaces the list, and its back button brings the list back alone.
+        Harness.Tap(page + "/ListWindow/draggablePanel/table/1/InfoDetailButton", "InfoClick");
+        Assert.True(Harness.Until(() => !Harness.Screen.Contains("TitleLabel: Maintenance finished")));
         screen = Harness.Screen;
-        Assert.Contains(page + "/titleLabel: New scout started", screen);
-        Assert.Contains(page + "/bodyLabel: The limited scout is on.", screen);
+        Assert.Contains("/titleLabel: New scout started", screen);
+        Assert.Contains("/bodyLabel: The limited scout is on.", screen);
+        Harness.Tap(page + "/DetailWindow/BackButton");
+        Assert.True(Harness.Until(() => !Harness.Screen.Contains("/bodyLabel: The limited scout is on.")));
+        screen = Harness.Screen;
+        Assert.Contains("table/0/InfoDetailButton/TitleLabel: Maintenance finished", screen);
+        Assert.DoesNotContain("/titleLabel: New scout started", screen);
     }
 
     [Fact]

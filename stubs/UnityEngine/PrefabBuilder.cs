@@ -266,12 +266,51 @@ namespace UnityEngine
             } },
             // A party of the quest's deck selector: its "change party" button.
             { "UserDeckSelectRow", go => ((UIButtonMessage)BuildObject("changeButton", typeof(UIButtonMessage), go.m_transform, 1, true).FindComponent(typeof(UIButtonMessage))).functionName = "ChangePartyClick" },
-            // Quest select: the four quest limit labels (a raid fills the first three).
+            // Quest select: the four quest limit labels (a raid fills the first three); the limit
+            // detail sits in its modal, hidden until shown.
             { "QuestSelectParts", go => {
-                var q = (QuestSelectPartsBase)go.FindComponent(typeof(QuestSelectPartsBase));
-                for (int i = 0; i < 4; i++)
-                    q.questLimitLabels.Add((UILabel)BuildObject("questLimitLabel" + i, typeof(UILabel), go.m_transform, 1, true).FindComponent(typeof(UILabel)));
+                var q = QuestSelectBase(go);
+                Labels(q.questLimitLabels, "questLimitLabel", 4, go.m_transform);
+                q.questLimitModal.transform.parent = q.questLimitModalGo.transform;
+                q.questLimitModalGo.SetActive(false);
+                q.questLimitModalOverlay.SetActive(false);
             } },
+            { "DailyQuestSelectParts", go => QuestSelectBase(go) },
+            { "BattleQuestSelectParts", go => QuestSelectBase(go) },
+            // Guild top: the weapon rate labels; each home's modal holds its remaining time, and the
+            // modals and their overlay start hidden.
+            { "GuildTop", go => {
+                var p = (GuildTop)go.FindComponent(typeof(GuildTop));
+                if (p == null) return;
+                Labels(p.weaponRateLabels, "weaponRateLabel", 7, go.m_transform);
+                p.myModalTimeLabel.transform.parent = p.myGuildModal.transform;
+                p.enemyModalTimeLabel.transform.parent = p.enemyGuildModal.transform;
+                foreach (GameObject g in new[] { p.myGuildModal, p.enemyGuildModal, p.overlayGo }) g.SetActive(false);
+            } },
+            // News: the list window holds the draggable panel with the table and the show-more
+            // button, the detail window the draggable panel with the labels and eye-catch, and
+            // its back button; each window fades by its panel, the detail starts hidden.
+            { "Infos", go => {
+                var p = (Infos)go.FindComponent(typeof(Infos));
+                if (p == null) return;
+                p.table.transform.parent = p.draggablePanel.transform;
+                foreach (Component c in new Component[] { p.draggablePanel, p.showMoreButton }) c.transform.parent = p.ListWindow.transform;
+                foreach (Component c in new Component[] { p.titleLabel, p.bodyLabel, p.richBodyLabel, p.eyeCatchImage }) c.transform.parent = p.detailDraggablePanel.transform;
+                p.detailDraggablePanel.transform.parent = p.DetailWindow.transform;
+                var back = (UIButtonMessage)BuildObject("BackButton", typeof(UIButtonMessage), p.DetailWindow.transform, 2, true).FindComponent(typeof(UIButtonMessage));
+                back.target = go;
+                back.functionName = "BackClick";
+                AddMissing(p.ListWindow, typeof(UIPanel));
+                AddMissing(p.DetailWindow, typeof(UIPanel));
+                p.DetailWindow.SetActive(false);
+            } },
+            // Gacha: the multi-draw button holds its count and price labels.
+            { "GachaIndexParts", go => {
+                var g = (GachaIndexParts)go.FindComponent(typeof(GachaIndexParts));
+                foreach (Component c in new Component[] { g.multiButtonLabel, g.multiPriceLabel }) c.transform.parent = g.multiExecuteButton.transform;
+            } },
+            // The count picker: its execute button's label.
+            { "NumberSelectModal", go => BuildObject("Label", typeof(UILabel), ((NumberSelectModal)go.FindComponent(typeof(NumberSelectModal))).executeButton.transform, 2, true) },
             // The gallery: its row template holds a gallery row and starts hidden.
             { "GalleryParts", go => {
                 var g = (GalleryParts)go.FindComponent(typeof(GalleryParts));
@@ -317,6 +356,21 @@ namespace UnityEngine
                 BuildObject("ButtonText", typeof(UILabel), BuildObject("RedButton", typeof(UIButtonMessage), row, 2, true).m_transform, 3, true);
                 foreach (string n in new[] { "labelPrefab", "mainPrefab", "linePrefab" }) template(n).SetActive(false);
             }
+        }
+
+        // Quest select parts: the seven weapon rate labels, one per weapon.
+        static QuestSelectPartsBase QuestSelectBase(GameObject go)
+        {
+            var q = (QuestSelectPartsBase)go.FindComponent(typeof(QuestSelectPartsBase));
+            Labels(q.weaponRateLabels, "weaponRateLabel", 7, go.m_transform);
+            return q;
+        }
+
+        // Labels wired by hand into a list: name0, name1 ... under parent.
+        static void Labels(List<UILabel> list, string name, int count, Transform parent)
+        {
+            for (int i = 0; i < count; i++)
+                list.Add((UILabel)BuildObject(name + i, typeof(UILabel), parent, 1, true).FindComponent(typeof(UILabel)));
         }
 
         static void AlbumPieces(GameObject go, Type piece)
