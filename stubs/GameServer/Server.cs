@@ -104,6 +104,13 @@ namespace GameServer
                                 m[key] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (long)m[key];
                 text = doc.ToJsonString();
             }
+            // A user's negative updated_at_i (last login) counts seconds before now.
+            if (path.StartsWith("/users/show") && text.Contains("\"updated_at_i\": -"))
+            {
+                var doc = JsonNode.Parse(text);
+                doc["data"]["user_temp"]["updated_at_i"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (long)doc["data"]["user_temp"]["updated_at_i"];
+                text = doc.ToJsonString();
+            }
             Write(ctx, Encoding.UTF8.GetBytes(text), "application/json");
         }
 
