@@ -90,6 +90,8 @@ namespace GameServer
                 doc["data"]["consts"]["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 // AP counts as last updated when the preset is served, so it recovers from there.
                 doc["data"]["user"]["int_ap_updated_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                // The player logs in as the preset is served (the own user page's last login).
+                doc["data"]["user"]["updated_at_i"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 text = doc.ToJsonString();
             }
             // A message's negative created_at or helped_at counts seconds before now (the guild
@@ -102,13 +104,6 @@ namespace GameServer
                         foreach (var key in new[] { "created_at", "helped_at" })
                             if (m[key] != null && (long)m[key] < 0)
                                 m[key] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (long)m[key];
-                text = doc.ToJsonString();
-            }
-            // A user's negative updated_at_i (last login) counts seconds before now.
-            if (path.StartsWith("/users/show") && text.Contains("\"updated_at_i\": -"))
-            {
-                var doc = JsonNode.Parse(text);
-                doc["data"]["user_temp"]["updated_at_i"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (long)doc["data"]["user_temp"]["updated_at_i"];
                 text = doc.ToJsonString();
             }
             Write(ctx, Encoding.UTF8.GetBytes(text), "application/json");
