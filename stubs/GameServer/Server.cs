@@ -90,6 +90,8 @@ namespace GameServer
                 doc["data"]["consts"]["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 // AP counts as last updated when the preset is served, so it recovers from there.
                 doc["data"]["user"]["int_ap_updated_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                // The player logs in as the preset is served (the own user page's last login).
+                doc["data"]["user"]["updated_at_i"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 text = doc.ToJsonString();
             }
             // A message's negative created_at or helped_at counts seconds before now (the guild
