@@ -13,7 +13,6 @@ public class TakeOverTests
         Assert.False(Host.Tap("Common/top/takeOver/submitButton"));
         Host.Execute("type Common/top/takeOver/inputUserPassword secret1");
         Harness.Tap("Common/top/takeOver/submitButton");
-        Harness.Tap("Common/top/takeOver");
     }
 
     [Fact]

@@ -233,9 +233,11 @@ namespace UnityEngine
             } },
             // Guild page parts whose button or modal only shows when the code says so.
             { "RejectAllButtonParts", go => ((RejectAllButtonParts)go.FindComponent(typeof(RejectAllButtonParts))).rejectButton.gameObject.SetActive(false) },
-            // The notify modal: the text label the code reads is its input field's label.
+            // The notify modal: the text label the code reads is its input field's label; the send
+            // button opens it.
             { "PushNotifyParts", go => {
                 var p = (PushNotifyParts)go.FindComponent(typeof(PushNotifyParts));
+                Sends(p.sendButton, p, "OnClick");
                 var input = BuildObject("input", null, p.modal.transform, 2, true);
                 p.inputText.transform.SetParent(input.m_transform, false);
                 ((UIInput)Engine.AddComponent(input, typeof(UIInput))).label = p.inputText;
@@ -298,7 +300,22 @@ namespace UnityEngine
             } },
             // A row's overlay text sits in its overlay, which hides with it.
             { typeof(ListRowBase), c => ((ListRowBase)c).overlayLabel.transform.SetParent(((ListRowBase)c).overlayBaseGo.transform, false) },
+            // Forms sent by their submit button, which sends the click on to the form.
+            { typeof(TakeOverParts), c => Sends(((TakeOverParts)c).submitButton, c, "OnClick") },
+            { typeof(Password), c => Sends(((Password)c).submitButton, c, "OnClick") },
+            // A config image button sends Click to itself.
+            { typeof(CommonImageButton), c => Sends(c, c, "Click") },
+            // A unit row's buttons send the function the row sets to the row.
+            { typeof(UnitListRow), c => { Sends(((UnitListRow)c).button1, c, string.Empty); Sends(((UnitListRow)c).button2, c, string.Empty); } },
         };
+
+        // The button's UIButtonMessage, sending function to the target's object.
+        static void Sends(Component button, Component target, string function)
+        {
+            var message = (UIButtonMessage)Engine.AddComponent(button.gameObject, typeof(UIButtonMessage));
+            message.target = target.gameObject;
+            message.functionName = function;
+        }
 
         // A settings row template holds its Title and Description labels, its checkbox (Button),
         // slider, the Dummy backing and the RedButton with its ButtonText; the row, title and line
@@ -408,6 +425,7 @@ namespace UnityEngine
             {
                 Component c = Engine.AddComponent(go, ct);
                 if (c != null) FillFields(c, go, MaxDepth - 2);
+                if (c != null) AddTypeParts(c);
                 return c;
             }
         }
@@ -468,11 +486,16 @@ namespace UnityEngine
                 if (c != null && depth < MaxDepth)
                 {
                     FillFields(c, go, depth);
-                    foreach (KeyValuePair<Type, Action<Component>> kv in TypeParts)
-                        if (kv.Key.IsInstanceOfType(c)) kv.Value(c);
+                    AddTypeParts(c);
                 }
             }
             return go;
+        }
+
+        static void AddTypeParts(Component c)
+        {
+            foreach (KeyValuePair<Type, Action<Component>> kv in TypeParts)
+                if (kv.Key.IsInstanceOfType(c)) kv.Value(c);
         }
 
         internal static bool IsSerialized(FieldInfo f)
