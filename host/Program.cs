@@ -65,7 +65,8 @@ public static class Host
     // Runs one command; false when the program is to end.
     public static bool Execute(string line)
     {
-        var words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        // Words part at spaces; a word in double quotes may hold spaces (a name such as "New Game Object").
+        var words = System.Text.RegularExpressions.Regex.Matches(line, "\"[^\"]*\"|\\S+").Select(m => m.Value.Trim('"')).ToArray();
         if (words.Length == 0) return true;
         switch (words[0])
         {

@@ -300,7 +300,17 @@ namespace UnityEngine
             }
             return hits.ToArray();
         }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return new RaycastHit[0]; }
+        // A ray along z from origin crosses those of them whose box reaches the ray's run within distance.
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance)
+        {
+            float end = origin.z + direction.normalized.z * distance;
+            return Array.FindAll(RaycastAll(new Ray(origin, direction)), hit =>
+            {
+                var box = (BoxCollider)hit.collider;
+                float z = box.transform.TransformPoint(box.center).z, half = Math.Abs(box.transform.lossyScale.z * box.size.z) / 2f;
+                return z + half >= Math.Min(origin.z, end) && z - half <= Math.Max(origin.z, end);
+            });
+        }
     }
 
     public struct RaycastHit

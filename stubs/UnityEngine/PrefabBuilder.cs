@@ -191,14 +191,17 @@ namespace UnityEngine
                 l.indicatorsTransform.parent = BuildObject("indicatorsBase", null, go.m_transform, 1, true).m_transform;
                 l.gridTr = l.grid.transform;
             } },
-            // A row of guild equipment: four cells, each with its labels, ribbon, background and
-            // texture, every cell knowing its row.
+            // A row of guild equipment: four cells side by side, each with its labels, ribbon,
+            // background and texture, every cell knowing its row; a touch on a cell reaches the row.
             { "GuildEquipmentListRows", go => {
                 var r = (GuildEquipmentListRows)go.FindComponent(typeof(GuildEquipmentListRows));
                 for (int i = 0; i < GuildEquipmentListRows.EQUIPMENT_COUNT; i++)
                 {
                     var cell = BuildObject("equipment" + i, typeof(GuildEquipmentListRow), go.m_transform, 1, true);
                     ((GuildEquipmentListRow)cell.FindComponent(typeof(GuildEquipmentListRow))).rowbase = r;
+                    cell.m_transform.localPosition = new Vector3((i - 1.5f) * 140f, 0f, 0f);
+                    ((BoxCollider)AddMissing(cell, typeof(BoxCollider))).size = new Vector3(130f, 200f, 1f);
+                    Sends(cell.m_transform, r, "OnClick");
                     r.equipments.Add(cell);
                     foreach (var kv in new[] { ("descriptionLabel", r.descriptionLabels), ("pointLabel", r.pointLabels), ("effectLabel", r.effectLabels), ("nameLabel", r.nameLabels), ("restPointLabel", r.restPointLabels) })
                         kv.Item2.Add((UILabel)BuildObject(kv.Item1, typeof(UILabel), cell.m_transform, 2, true).FindComponent(typeof(UILabel)));
@@ -279,6 +282,16 @@ namespace UnityEngine
                 var g = (GalleryParts)go.FindComponent(typeof(GalleryParts));
                 AddMissing(g.rowPrefab, typeof(GalleryListRow));
                 g.rowPrefab.SetActive(false);
+            } },
+            // The raid page: its own raid's buttons, and the help modal's, which starts hidden.
+            { "Raid", go => {
+                var page = (Raid)go.FindComponent(typeof(Raid));
+                foreach (var b in new[] { ("ButtonAttack", "BattleClick"), ("ButtonHelpCall", "HelpCallClick"), ("ButtonMembers", "HelpMemberClick") })
+                    Sends(go.m_transform.Find("L5/MyRaid/Has/Buttons/" + b.Item1).GetComponent<UIImageButton>(), page, b.Item2);
+                var help = go.m_transform.Find("HUD0/RaidHelpModal").GetComponent<RaidHelpModal>();
+                foreach (var b in new[] { ("GuildButton", "OnGuildButtonClicked"), ("CommunityButton", "OnCommunityButtonClicked") })
+                    Sends(help.transform.Find("Panel/ButtonPanel/" + b.Item1).GetComponent<UIImageButton>(), help, b.Item2);
+                help.gameObject.SetActive(false);
             } },
             // Pages with a settings popup (SettingParts).
             { "Menu", SettingRows }, { "Messages", SettingRows }, { "BattleMessages", SettingRows },
