@@ -193,14 +193,17 @@ namespace UnityEngine
             } },
             // The party and campaign lists: the rows they clear on a reload are the ones in their grid.
             { "UserDeckListParts", GridTr }, { "UserDeckSelectParts", GridTr }, { "CampaignSelectListParts", GridTr },
-            // A row of guild equipment: four cells, each with its labels, ribbon, background and
-            // texture, every cell knowing its row.
+            // A row of guild equipment: four cells side by side, each with its labels, ribbon,
+            // background and texture, every cell knowing its row; a touch on a cell reaches the row.
             { "GuildEquipmentListRows", go => {
                 var r = (GuildEquipmentListRows)go.FindComponent(typeof(GuildEquipmentListRows));
                 for (int i = 0; i < GuildEquipmentListRows.EQUIPMENT_COUNT; i++)
                 {
                     var cell = BuildObject("equipment" + i, typeof(GuildEquipmentListRow), go.m_transform, 1, true);
                     ((GuildEquipmentListRow)cell.FindComponent(typeof(GuildEquipmentListRow))).rowbase = r;
+                    cell.m_transform.localPosition = new Vector3((i - 1.5f) * 140f, 0f, 0f);
+                    ((BoxCollider)AddMissing(cell, typeof(BoxCollider))).size = new Vector3(130f, 200f, 1f);
+                    Sends(cell.m_transform, r, "OnClick");
                     r.equipments.Add(cell);
                     foreach (var kv in new[] { ("descriptionLabel", r.descriptionLabels), ("pointLabel", r.pointLabels), ("effectLabel", r.effectLabels), ("nameLabel", r.nameLabels), ("restPointLabel", r.restPointLabels) })
                         kv.Item2.Add((UILabel)BuildObject(kv.Item1, typeof(UILabel), cell.m_transform, 2, true).FindComponent(typeof(UILabel)));
@@ -235,9 +238,11 @@ namespace UnityEngine
             } },
             // Guild page parts whose button or modal only shows when the code says so.
             { "RejectAllButtonParts", go => ((RejectAllButtonParts)go.FindComponent(typeof(RejectAllButtonParts))).rejectButton.gameObject.SetActive(false) },
-            // The notify modal: the text label the code reads is its input field's label.
+            // The notify modal: the text label the code reads is its input field's label; the send
+            // button opens it.
             { "PushNotifyParts", go => {
                 var p = (PushNotifyParts)go.FindComponent(typeof(PushNotifyParts));
+                Sends(p.sendButton, p, "OnClick");
                 var input = BuildObject("input", null, p.modal.transform, 2, true);
                 p.inputText.transform.SetParent(input.m_transform, false);
                 ((UIInput)Engine.AddComponent(input, typeof(UIInput))).label = p.inputText;
@@ -319,6 +324,16 @@ namespace UnityEngine
                 AddMissing(g.rowPrefab, typeof(GalleryListRow));
                 g.rowPrefab.SetActive(false);
             } },
+            // The raid page: its own raid's buttons, and the help modal's, which starts hidden.
+            { "Raid", go => {
+                var page = (Raid)go.FindComponent(typeof(Raid));
+                foreach (var b in new[] { ("ButtonAttack", "BattleClick"), ("ButtonHelpCall", "HelpCallClick"), ("ButtonMembers", "HelpMemberClick") })
+                    Sends(go.m_transform.Find("L5/MyRaid/Has/Buttons/" + b.Item1).GetComponent<UIImageButton>(), page, b.Item2);
+                var help = go.m_transform.Find("HUD0/RaidHelpModal").GetComponent<RaidHelpModal>();
+                foreach (var b in new[] { ("GuildButton", "OnGuildButtonClicked"), ("CommunityButton", "OnCommunityButtonClicked") })
+                    Sends(help.transform.Find("Panel/ButtonPanel/" + b.Item1).GetComponent<UIImageButton>(), help, b.Item2);
+                help.gameObject.SetActive(false);
+            } },
             // Pages with a settings popup (SettingParts).
             { "Menu", SettingRows }, { "Messages", SettingRows }, { "BattleMessages", SettingRows },
             { "CommunityMessages", SettingRows }, { "Lobi", SettingRows },
@@ -339,7 +354,22 @@ namespace UnityEngine
             } },
             // A row's overlay text sits in its overlay, which hides with it.
             { typeof(ListRowBase), c => ((ListRowBase)c).overlayLabel.transform.SetParent(((ListRowBase)c).overlayBaseGo.transform, false) },
+            // Forms sent by their submit button, which sends the click on to the form.
+            { typeof(TakeOverParts), c => Sends(((TakeOverParts)c).submitButton, c, "OnClick") },
+            { typeof(Password), c => Sends(((Password)c).submitButton, c, "OnClick") },
+            // A config image button sends Click to itself.
+            { typeof(CommonImageButton), c => Sends(c, c, "Click") },
+            // A unit row's buttons send the function the row sets to the row.
+            { typeof(UnitListRow), c => { Sends(((UnitListRow)c).button1, c, string.Empty); Sends(((UnitListRow)c).button2, c, string.Empty); } },
         };
+
+        // The button's UIButtonMessage, sending function to the target's object.
+        static void Sends(Component button, Component target, string function)
+        {
+            var message = (UIButtonMessage)Engine.AddComponent(button.gameObject, typeof(UIButtonMessage));
+            message.target = target.gameObject;
+            message.functionName = function;
+        }
 
         // A settings row template holds its Title and Description labels, its checkbox (Button),
         // slider, the Dummy backing and the RedButton with its ButtonText; the row, title and line
@@ -471,6 +501,7 @@ namespace UnityEngine
             {
                 Component c = Engine.AddComponent(go, ct);
                 if (c != null) FillFields(c, go, MaxDepth - 2);
+                if (c != null) AddTypeParts(c);
                 return c;
             }
         }
@@ -531,11 +562,16 @@ namespace UnityEngine
                 if (c != null && depth < MaxDepth)
                 {
                     FillFields(c, go, depth);
-                    foreach (KeyValuePair<Type, Action<Component>> kv in TypeParts)
-                        if (kv.Key.IsInstanceOfType(c)) kv.Value(c);
+                    AddTypeParts(c);
                 }
             }
             return go;
+        }
+
+        static void AddTypeParts(Component c)
+        {
+            foreach (KeyValuePair<Type, Action<Component>> kv in TypeParts)
+                if (kv.Key.IsInstanceOfType(c)) kv.Value(c);
         }
 
         internal static bool IsSerialized(FieldInfo f)
