@@ -21,7 +21,7 @@ public class NewsTests
         screen = Harness.Screen;
         Assert.Contains("/titleLabel: New scout started", screen);
         Assert.Contains("/bodyLabel: The limited scout is on.", screen);
-        Harness.Tap(page + "/DetailWindow/BackButton");
+        Harness.Tap(page + "/HUD1/InfoDetail/BackButton");
         Assert.True(Harness.Until(() => !Harness.Screen.Contains("/bodyLabel: The limited scout is on.")));
         screen = Harness.Screen;
         Assert.Contains("table/0/InfoDetailButton/TitleLabel: Maintenance finished", screen);

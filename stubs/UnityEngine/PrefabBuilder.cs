@@ -295,8 +295,9 @@ namespace UnityEngine
                 foreach (GameObject g in new[] { p.myGuildModal, p.enemyGuildModal, p.overlayGo }) g.SetActive(false);
             } },
             // News: the list window holds the draggable panel with the table and the show-more
-            // button, the detail window the draggable panel with the labels and eye-catch, and
-            // its back button; each window fades by its panel, the detail starts hidden.
+            // button, the detail window (HUD1/InfoDetail, where the code finds its back button) the
+            // draggable panel with the labels and eye-catch, and that back button; each window
+            // fades by its panel, the detail starts hidden.
             { "Infos", go => {
                 var p = (Infos)go.FindComponent(typeof(Infos));
                 if (p == null) return;
@@ -304,6 +305,8 @@ namespace UnityEngine
                 foreach (Component c in new Component[] { p.draggablePanel, p.showMoreButton }) c.transform.parent = p.ListWindow.transform;
                 foreach (Component c in new Component[] { p.titleLabel, p.bodyLabel, p.richBodyLabel, p.eyeCatchImage }) c.transform.parent = p.detailDraggablePanel.transform;
                 p.detailDraggablePanel.transform.parent = p.DetailWindow.transform;
+                p.DetailWindow.transform.parent = BuildObject("HUD1", null, go.m_transform, 1, true).m_transform;
+                p.DetailWindow.name = "InfoDetail";
                 var back = (UIButtonMessage)BuildObject("BackButton", typeof(UIButtonMessage), p.DetailWindow.transform, 2, true).FindComponent(typeof(UIButtonMessage));
                 back.target = go;
                 back.functionName = "BackClick";
