@@ -307,9 +307,7 @@ namespace UnityEngine
                 p.detailDraggablePanel.transform.parent = p.DetailWindow.transform;
                 p.DetailWindow.transform.parent = BuildObject("HUD1", null, go.m_transform, 1, true).m_transform;
                 p.DetailWindow.name = "InfoDetail";
-                var back = (UIButtonMessage)BuildObject("BackButton", typeof(UIButtonMessage), p.DetailWindow.transform, 2, true).FindComponent(typeof(UIButtonMessage));
-                back.target = go;
-                back.functionName = "BackClick";
+                Sends(BuildObject("BackButton", null, p.DetailWindow.transform, 2, true).m_transform, p, "BackClick");
                 AddMissing(p.ListWindow, typeof(UIPanel));
                 AddMissing(p.DetailWindow, typeof(UIPanel));
                 p.DetailWindow.SetActive(false);
@@ -503,8 +501,11 @@ namespace UnityEngine
             using (Engine.Defer(true))
             {
                 Component c = Engine.AddComponent(go, ct);
-                if (c != null) FillFields(c, go, MaxDepth - 2);
-                if (c != null) AddTypeParts(c);
+                if (c != null)
+                {
+                    FillFields(c, go, MaxDepth - 2);
+                    AddTypeParts(c);
+                }
                 return c;
             }
         }
