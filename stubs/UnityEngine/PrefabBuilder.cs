@@ -364,12 +364,53 @@ namespace UnityEngine
             { typeof(UnitListRow), c => { Sends(((UnitListRow)c).button1, c, string.Empty); Sends(((UnitListRow)c).button2, c, string.Empty); } },
         };
 
+        // Buttons the code holds, as the scene wires them: the button in the component's field (or
+        // at that path under it) sends the handler to the component, or to the button's own object
+        // where the handler is the button's (the prologue movie); "Press|Release" names the
+        // handlers of a button that acts while held.
+        static readonly (Type type, string button, string handler)[] Buttons =
+        {
+            // Every page: the modal's buttons, the tips' touch, the Menu's settings.
+            (typeof(Modal), "okButton", "OkClicked"), (typeof(Modal), "yesButton", "YesClicked"), (typeof(Modal), "noButton", "NoClicked"),
+            (typeof(Loading), "touchGo", "TipsClicked"),
+            (typeof(Menu), "settingButton", "ShowSetting"),
+            // Title and tutorial.
+            (typeof(Top), "takeoverButton", "TakeoverClick"),
+            (typeof(TermParts), "yesButton", "TermYesClick"), (typeof(TermParts), "noButton", "TermNoClick"), (typeof(TermParts), "backButton", "BackButtonClick"),
+            (typeof(IntroduceText), "swfPrologue", "ScreenClick"),
+            // News and presents.
+            // Story and gacha.
+            // Units.
+            // Monsters and skills.
+            // Items, missions, campaigns, album.
+            // Quests, battle, raid, events.
+            // Guilds.
+            // Messages and the user page.
+        };
+
+        static void WireButtons(Component c)
+        {
+            foreach (var b in Buttons)
+            {
+                if (!b.type.IsInstanceOfType(c)) continue;
+                FieldInfo f = c.GetType().GetField(b.button, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                object v = f != null ? f.GetValue(c) : c.transform.Find(b.button);
+                Component button = v as Component ?? (v as GameObject)?.m_transform;
+                if (button == null) continue;
+                string[] handlers = b.handler.Split('|');
+                Component target = Messages.Find(c.GetType(), handlers[0]).Length > 0 ? c : button;
+                Sends(button, target, handlers[0], handlers.Length > 1 ? UIButtonMessage.Trigger.OnPress : UIButtonMessage.Trigger.OnClick);
+                if (handlers.Length > 1) Sends(button, target, handlers[1], UIButtonMessage.Trigger.OnRelease);
+            }
+        }
+
         // The button's UIButtonMessage, sending function to the target's object.
-        static void Sends(Component button, Component target, string function)
+        static void Sends(Component button, Component target, string function, UIButtonMessage.Trigger trigger = UIButtonMessage.Trigger.OnClick)
         {
             var message = (UIButtonMessage)Engine.AddComponent(button.gameObject, typeof(UIButtonMessage));
             message.target = target.gameObject;
             message.functionName = function;
+            message.trigger = trigger;
         }
 
         // A settings row template holds its Title and Description labels, its checkbox (Button),
@@ -576,6 +617,7 @@ namespace UnityEngine
         {
             foreach (KeyValuePair<Type, Action<Component>> kv in TypeParts)
                 if (kv.Key.IsInstanceOfType(c)) kv.Value(c);
+            WireButtons(c);
         }
 
         internal static bool IsSerialized(FieldInfo f)
@@ -698,7 +740,7 @@ namespace UnityEngine
             if ((StartsWithWord(n, "current") || StartsWithWord(n, "parent")) && !HasBaseNamed(f.FieldType, "UIWidget")) return true;
             if (f.FieldType == typeof(GameObject) && (n == "target" || n == "eventReceiver" || n.EndsWith("Target", StringComparison.Ordinal))) return true;
             if (HasBaseNamed(f.FieldType, "Piece") || (HasBaseNamed(f.FieldType, "SWFBase") && f.FieldType.Name != "SWFPrologue")) return true;
-            if (n == "list" && (f.DeclaringType.Name == "ListRowBase" || f.DeclaringType.Name == "ListComponentBase")) return true;
+            if (n == "list" && (f.DeclaringType.Name == "ListRowBase" || f.DeclaringType.Name == "ListComponentBase" || f.DeclaringType.Name == "GuildEquipmentListRow")) return true;
             return false;
         }
 
