@@ -371,11 +371,12 @@ namespace UnityEngine
         static readonly (Type type, string button, string handler)[] Buttons =
         {
             // Every page: the modal's buttons, the tips' touch, the Menu's settings.
-            (typeof(Modal), "okButton", "OkClicked"), (typeof(Modal), "yesButton", "YesClicked"), (typeof(Modal), "noButton", "NoClicked"),
+            (typeof(Modal), "okButton", "OkClicked"), (typeof(Modal), "yesButton", "YesClicked"), (typeof(Modal), "noButton", "NoClicked"), (typeof(Modal), "closeButton", "OnCloseClicked"),
             (typeof(Loading), "touchGo", "TipsClicked"),
             (typeof(Menu), "settingButton", "ShowSetting"),
             // Title and tutorial.
-            (typeof(Top), "takeoverButton", "TakeoverClick"),
+            (typeof(Top), "takeoverButton", "TakeoverClick"), (typeof(Top), "termButton", "TermClick"), (typeof(Top), "googlePlusButton", "GooglePlusClick"),
+            (typeof(Top), "openingButton", "ShowOpening"), (typeof(Top), "cancelAdvanceLoadButton", "CancelAssestLoading"),
             (typeof(TermParts), "yesButton", "TermYesClick"), (typeof(TermParts), "noButton", "TermNoClick"), (typeof(TermParts), "backButton", "BackButtonClick"),
             (typeof(IntroduceText), "swfPrologue", "ScreenClick"),
             // News and presents.
