@@ -379,7 +379,11 @@ namespace UnityEngine
             (typeof(TermParts), "yesButton", "TermYesClick"), (typeof(TermParts), "noButton", "TermNoClick"), (typeof(TermParts), "backButton", "BackButtonClick"),
             (typeof(IntroduceText), "swfPrologue", "ScreenClick"),
             // News and presents.
+            (typeof(Infos), "rowPrefab/InfoDetailButton", "InfoClick"), (typeof(Infos), "showMoreButton", "ShowMoreButtonClick"),
+            (typeof(UserPresentReceiveAllImageButton), "", "ReceiveAllClick"),
             // Story and gacha.
+            (typeof(StoryButtonsListComponent), "questButton", "QuestButton"), (typeof(StoryButtonsListComponent), "unitButton", "UnitButton"), (typeof(StoryButtonsListComponent), "eventButton", "EventButton"), (typeof(StoryButtonsListComponent), "backButton", "BackButton"),
+            (typeof(GachaIndexParts), "pageButton_1", "ClickPageButton1"), (typeof(GachaIndexParts), "pageButton_2", "ClickPageButton2"), (typeof(GachaIndexParts), "pageButton_3", "ClickPageButton3"), (typeof(GachaIndexParts), "pageButton_4", "ClickPageButton4"), (typeof(GachaIndexParts), "singleExecuteButton", "ClickSingleExecute"), (typeof(GachaIndexParts), "multiExecuteButton", "ClickMultiExecute"), (typeof(GachaIndexParts), "detailButton", "OnDetailClick"), (typeof(GachaIndexParts), "specialButton", "OnSpecialClick"), (typeof(GachaIndexParts), "unitListButton", "ClickUnitList"),
             // Units.
             // Monsters and skills.
             // Items, missions, campaigns, album.
