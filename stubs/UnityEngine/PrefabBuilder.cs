@@ -386,6 +386,11 @@ namespace UnityEngine
             // Quests, battle, raid, events.
             // Guilds.
             // Messages and the user page.
+            (typeof(global::Messages), "submitButton", "SubmitButton"), (typeof(global::Messages), "stampButton", "ShowStamp"), (typeof(global::Messages), "apHealButton", "ApHealButton"), (typeof(global::Messages), "settingButton", "ShowSetting"), (typeof(global::Messages), "noGuildGo", "NoGuildButtonClick"), (typeof(global::Messages), "button1", "GuildCommentClick"), (typeof(global::Messages), "button2", "GuildHelpClick"), (typeof(global::Messages), "button3", "GuildBattleClick"), (typeof(global::Messages), "button3_2", "CommunityRaidCallClick"), (typeof(global::Messages), "button4", "CommunityCommentClick"), (typeof(global::Messages), "button5", "CommunityHelpClick"), (typeof(global::Messages), "button6", "UserCommentClick"),
+            (typeof(CommunityMessages), "followButton", "FollowClick"),
+            (typeof(MessageRow), "helpButton", "HelpButtonClick"), (typeof(MessageRow), "texture", "TextureClick"),
+            (typeof(UserPage), "followButton", "FollowClick"), (typeof(UserPage), "notificationButton", "NotificationButtonClick"), (typeof(UserPage), "invitationButton", "InvitationButtonClick"), (typeof(UserPage), "guildDetailButton", "ShowGuildDescription"),
+            (typeof(NotificationParts), "submitButton", "SubmitButtonClick"),
         };
 
         static void WireButtons(Component c)
