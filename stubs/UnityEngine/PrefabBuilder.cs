@@ -239,10 +239,11 @@ namespace UnityEngine
             // Guild page parts whose button or modal only shows when the code says so.
             { "RejectAllButtonParts", go => ((RejectAllButtonParts)go.FindComponent(typeof(RejectAllButtonParts))).rejectButton.gameObject.SetActive(false) },
             // The notify modal: the text label the code reads is its input field's label; the send
-            // button opens it.
+            // button opens it; its yes and no buttons sit in it.
             { "PushNotifyParts", go => {
                 var p = (PushNotifyParts)go.FindComponent(typeof(PushNotifyParts));
                 Sends(p.sendButton, p, "OnClick");
+                foreach (Component b in new Component[] { p.yesButton, p.noButton }) b.transform.SetParent(p.modal.transform, false);
                 var input = BuildObject("input", null, p.modal.transform, 2, true);
                 p.inputText.transform.SetParent(input.m_transform, false);
                 ((UIInput)Engine.AddComponent(input, typeof(UIInput))).label = p.inputText;
@@ -385,6 +386,13 @@ namespace UnityEngine
             // Items, missions, campaigns, album.
             // Quests, battle, raid, events.
             // Guilds.
+            (typeof(GuildTopNotJoined), "createButton", "CreateButtonClick"), (typeof(GuildTopNotJoined), "searchButton", "SearchButtonClick"),
+            (typeof(GuildTop), "memberButton", "MemberButtonClick"), (typeof(GuildTop), "recruitButton", "RecruitButtonClick"), (typeof(GuildTop), "settingButton", "SettingButtonClick"), (typeof(GuildTop), "assetButton", "AssetButtonClick"), (typeof(GuildTop), "seedButton", "SeedButtonClick"), (typeof(GuildTop), "searchButton", "SearchButtonClick"), (typeof(GuildTop), "rankingButton", "RankingButtonClick"), (typeof(GuildTop), "battleMessageButton", "BattleMessageButtonClick"), (typeof(GuildTop), "myGuildModal/ButtonHelp", "HelpButtonClick"), (typeof(GuildTop), "myGuildModal/ButtonPray", "PrayButtonClick"),
+            (typeof(GuildAssetModal), "investButton", "InvestClick"), (typeof(GuildAssetModal), "resetButton", "ResetClick"), (typeof(GuildAssetModal), "swfCollider", "ClickSWF"),
+            (typeof(BattleQuestSelectParts), "normalButton", "DifficultyClick"), (typeof(BattleQuestSelectParts), "hardButton", "DifficultyClick"), (typeof(BattleQuestSelectParts), "veryHardButton", "DifficultyClick"), (typeof(BattleQuestSelectParts), "startButton", "StartClick"),
+            (typeof(GuildDeck), "changePartyButton", "ChangePartyClick"),
+            (typeof(SelectList), "rowPrefab", "RowClick"),
+            (typeof(PushNotifyParts), "yesButton", "YesClicked"), (typeof(PushNotifyParts), "noButton", "NoClicked"),
             // Messages and the user page.
         };
 
