@@ -184,6 +184,8 @@ namespace UnityEngine
                 p.modalGo.SetActive(false);
                 p.overlayGo.SetActive(false);
             } },
+            // The guild deck's shared monster row: the row itself is the button that shares a monster.
+            { "UserMonsterGuildDeckSharedRow", go => Sends(go.m_transform, go.FindComponent(typeof(MonsterListRow)), "ShareMonsterClick") },
             // The guild deck list: its page dots sit in a holder of their own, which the list hides;
             // the deck it clears on a reload is the one in its grid.
             { "GuildDeckListParts", go => {
@@ -381,7 +383,15 @@ namespace UnityEngine
             // News and presents.
             // Story and gacha.
             // Units.
+            (typeof(UnitButtonsListComponent), "indexButton", "IndexButton"), (typeof(UnitButtonsListComponent), "sellButton", "SellButton"), (typeof(UnitButtonsListComponent), "trainingButton", "TrainingButton"), (typeof(UnitButtonsListComponent), "evolutionButton", "EvolutionButton"), (typeof(UnitButtonsListComponent), "decidedButton", "DecidedButton"),
+            (typeof(UnitLevelupModal), "upButton", "UpButtonPress|UpButtonRelease"), (typeof(UnitLevelupModal), "downButton", "DownButtonPress|DownButtonRelease"), (typeof(UnitLevelupModal), "levelupButton", "ExecuteButton"),
+            (typeof(UnitEvolutionModal), "executeButton", "ExecuteButton"),
+            (typeof(UserUnitDetail), "compositeButton", "OnCompositeButton"), (typeof(UserUnitDetail), "setLeaderButton", "OnSetLeaderButton"), (typeof(UserUnitDetail), "setHelperButton", "OnSetHelperButton"), (typeof(UserUnitDetail), "storyButton", "OnStoryButton"), (typeof(UserUnitDetail), "protectButton", "OnProtectButton"), (typeof(UserUnitDetail), "monsterInfoButton", "MonsterButtonPress|MonsterButtonRelease"), (typeof(UserUnitDetail), "skillInfoButton", "SkillButtonPress|SkillButtonRelease"),
             // Monsters and skills.
+            (typeof(MonsterButtonsListComponent), "indexButton", "IndexButton"), (typeof(MonsterButtonsListComponent), "sellButton", "SellButton"), (typeof(MonsterButtonsListComponent), "offButton", "OffButton"), (typeof(MonsterButtonsListComponent), "powerupButton", "PowerupButton"), (typeof(MonsterButtonsListComponent), "decidedButton", "DecidedButton"),
+            (typeof(SkillButtonsListComponent), "indexButton", "IndexButton"), (typeof(SkillButtonsListComponent), "sellButton", "SellButton"), (typeof(SkillButtonsListComponent), "offButton", "OffButton"), (typeof(SkillButtonsListComponent), "powerupButton", "PowerupButton"), (typeof(SkillButtonsListComponent), "decidedButton", "DecidedButton"),
+            (typeof(PowerupModal), "upButton", "UpButtonPress|UpButtonRelease"), (typeof(PowerupModal), "downButton", "DownButtonPress|DownButtonRelease"), (typeof(PowerupModal), "powerupButton", "ExecuteButton"),
+            (typeof(UserMonsterDetail), "setProtectButton", "OnProtectButton"), (typeof(UserMonsterDetail), "protectButton", "OnProtectButton"), (typeof(UserMonsterDetail), "sellButton", "OnSellButton"), (typeof(UserMonsterDetail), "powerupButton", "OnPowerupButton"), (typeof(UserMonsterDetail), "unitInfoButton", "UnitButtonPress|UnitButtonRelease"),
             // Items, missions, campaigns, album.
             // Quests, battle, raid, events.
             // Guilds.
