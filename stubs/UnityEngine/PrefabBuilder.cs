@@ -383,6 +383,20 @@ namespace UnityEngine
             // Units.
             // Monsters and skills.
             // Items, missions, campaigns, album.
+            (typeof(UserItemsListRow), "useButton", "UseClick"),
+            (typeof(UserItemsButtonsListComponent), "list1Button", "List1Button"), (typeof(UserItemsButtonsListComponent), "list2Button", "List2Button"), (typeof(UserItemsButtonsListComponent), "list3Button", "List3Button"), (typeof(UserItemsButtonsListComponent), "list4Button", "List4Button"), (typeof(UserItemsButtonsListComponent), "list5Button", "List5Button"),
+            (typeof(NumberSelectModal), "upButton", "UpButton"), (typeof(NumberSelectModal), "downButton", "DownButton"), (typeof(NumberSelectModal), "executeButton", "ExecuteButton"),
+            (typeof(ItemExchangeModal), "upButton", "UpButton"), (typeof(ItemExchangeModal), "downButton", "DownButton"), (typeof(ItemExchangeModal), "executeButton", "ExecuteButton"),
+            (typeof(BgmSettingRow), "Select", "ButtonClick"),
+            (typeof(SelectModal), "closeBtnGo", "Hide"),
+            (typeof(SelectModalRow), "", "RowClick"), // the row's own object is its button
+            (typeof(TabList), "Tab/IconSprite", "ClickTab"), (typeof(TabList), "Tab/IconTexture", "ClickTab"), // the medal shop's tab templates, cloned per tab
+            (typeof(MissionsListRow), "receiveButton", "ReceiveButtonClick"),
+            (typeof(CampaignListRow2), "buttonReceive", "OnClickReceive"),
+            (typeof(AlbumButtonsListComponent), "indexButton", "IndexButton"), (typeof(AlbumButtonsListComponent), "galleryButton", "GalleryButton"), (typeof(AlbumButtonsListComponent), "waitButton", "WaitButton"), (typeof(AlbumButtonsListComponent), "backButton", "BackButton"), (typeof(AlbumButtonsListComponent), "decidedButton", "DecidedButton"),
+            (typeof(MonsterAlbumButtonsListComponent), "indexButton", "IndexButton"), (typeof(MonsterAlbumButtonsListComponent), "galleryButton", "GalleryButton"),
+            (typeof(AlbumUnitDetail), "waitingButton", "WaitingButton"), (typeof(AlbumUnitDetail), "backButton", "BackButton"), (typeof(AlbumUnitDetail), "storyButton", "StoryButton"),
+            (typeof(GalleryParts), "rightArrowGo", "GalleryRightArrow"), (typeof(GalleryParts), "leftArrowGo", "GalleryLeftArrow"), (typeof(GalleryParts), "PartsBase/CloseButton", "GalleryCloseButton"), (typeof(GalleryParts), "PartsBase/SwitchButton", "GallerySwitchViewButton"), (typeof(GalleryParts), "PartsBase/ChangeBgButton", "ChangeBgSelectClick"),
             // Quests, battle, raid, events.
             // Guilds.
             // Messages and the user page.
