@@ -335,6 +335,8 @@ namespace UnityEngine
                     Sends(help.transform.Find("Panel/ButtonPanel/" + b.Item1).GetComponent<UIImageButton>(), help, b.Item2);
                 help.gameObject.SetActive(false);
             } },
+            // The raid monster's appearance animation: the button whose target the battle sets.
+            { "AnimBase", go => ((UIButtonMessage)AddMissing(go, typeof(UIButtonMessage))).functionName = "RaidAppearClick" },
             // Pages with a settings popup (SettingParts).
             { "Menu", SettingRows }, { "Messages", SettingRows }, { "BattleMessages", SettingRows },
             { "CommunityMessages", SettingRows }, { "Lobi", SettingRows },
@@ -384,6 +386,17 @@ namespace UnityEngine
             // Monsters and skills.
             // Items, missions, campaigns, album.
             // Quests, battle, raid, events.
+            (typeof(AreaListButton), "", "RowClick"),
+            (typeof(AreaSelectParts), "backButton", "CloseClick"),
+            (typeof(QuestSelectParts), "normalButton", "DifficultyClick"), (typeof(QuestSelectParts), "hardButton", "DifficultyClick"), (typeof(QuestSelectParts), "veryHardButton", "DifficultyClick"), (typeof(QuestSelectParts), "startButton", "StartClick"),
+            (typeof(QuestSelectPartsV2), "normalButton", "DifficultyClick"), (typeof(QuestSelectPartsV2), "hardButton", "DifficultyClick"), (typeof(QuestSelectPartsV2), "veryHardButton", "DifficultyClick"), (typeof(QuestSelectPartsV2), "impossibleButton", "DifficultyClick"), (typeof(QuestSelectPartsV2), "startButton", "StartClick"),
+            (typeof(DailyQuestSelectParts), "normalButton", "DifficultyClick"), (typeof(DailyQuestSelectParts), "hardButton", "DifficultyClick"), (typeof(DailyQuestSelectParts), "veryHardButton", "DifficultyClick"), (typeof(DailyQuestSelectParts), "impossibleButton", "DifficultyClick"), (typeof(DailyQuestSelectParts), "startButton", "StartClick"),
+            (typeof(DailyQuestBannerParts), "", "BannerClick"),
+            (typeof(SWFQuestLose), "continueButtonGo", "Continue"), (typeof(SWFQuestLose), "continueNoDiaButtonGo", "ContinueNoDia"), (typeof(SWFQuestLose), "buyButtonGo", "GoShop"),
+            (typeof(RaidAppearModal), "leftButton", "LeftClick"), (typeof(RaidAppearModal), "rightButton", "RightClick"),
+            (typeof(Raid), "reloadButton", "ReloadClick"),
+            (typeof(RaidRow), "battle_button", "BattleClick"),
+            (typeof(EventStageListRow), "", "BannerClick"),
             // Guilds.
             // Messages and the user page.
         };
