@@ -33,7 +33,7 @@ public class AlbumTests
         Assert.Contains(detail + "/rightpanelNameLabel: Sage Gale", Harness.Screen);
         Assert.Contains(detail + "/summaryLabel7: 8", Harness.Screen);
         Harness.Tap(detail, "BackButton");
-        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
         Assert.True(Harness.Until(() => Harness.Screen.Contains(detail + "/summaryLabel5: 8")));
         Assert.Equal("Sage Gale", common.cache.FindByKey("user_units", "id", "21").s("name"));
     }

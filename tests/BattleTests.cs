@@ -21,7 +21,7 @@ public class BattleTests
         // Home → footer Quest → the first stage → Forest Path → Start, as the player goes.
         var common = Harness.Home();
         Harness.ToQuestSelect(common, "0000", "002", "99998");
-        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton", "StartClick");
+        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton");
         var quest = Harness.PastTips(common);
         Assert.Contains("waveLabel: WAVE 1/2", Harness.Screen);
         Assert.Contains("DifficultyLabel: Normal", Harness.Screen);

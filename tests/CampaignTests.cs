@@ -17,12 +17,12 @@ public class CampaignTests
         var row = page + "/List/grid/001";
         Assert.Contains(row + "/nameLabel: Spring Gift", Harness.Screen);
         Assert.Contains(page + "/List/grid/002/nameLabel: Serial Code", Harness.Screen);
-        Assert.False(Host.Tap(row + "/buttonReceive", "OnClickReceive"));
+        Assert.False(Host.Tap(row + "/buttonReceive"));
 
         // The player types a code into the row's input, which reports the change to the row.
         Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text = "SPRING2024";
         Harness.Tap(row + "/inputSerialNumber", "OnTextChange");
-        Harness.Tap(row + "/buttonReceive", "OnClickReceive");
+        Harness.Tap(row + "/buttonReceive");
         Assert.True(Harness.Until(() => common.modal.gameObject.activeInHierarchy));
         Assert.Contains("Coin x5", Harness.Screen);
         Assert.Equal(Localization.instance.Get("C_CAMPAIGNSLISTROW_STATE_ALREADY_INPUT_SERIAL"), Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text);
@@ -36,7 +36,7 @@ public class CampaignTests
         var row = OpenCampaigns(common) + "/List/grid/001";
         Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text = "SPRING2024";
         Harness.Tap(row + "/inputSerialNumber", "OnTextChange");
-        Harness.Tap(row + "/buttonReceive", "OnClickReceive");
+        Harness.Tap(row + "/buttonReceive");
         Assert.True(Harness.Until(() => common.modal.gameObject.activeInHierarchy));
 
         common = Harness.Home(data);
@@ -45,7 +45,7 @@ public class CampaignTests
         Assert.Equal(Localization.instance.Get("C_CAMPAIGNSLISTROW_STATE_ALREADY_INPUT_SERIAL"), Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text);
         Host.Find(row + "/inputSerialNumber").GetComponent<UIInput>().text = "AGAIN";
         Harness.Tap(row + "/inputSerialNumber", "OnTextChange");
-        Assert.False(Host.Tap(row + "/buttonReceive", "OnClickReceive"));
+        Assert.False(Host.Tap(row + "/buttonReceive"));
 
         Assert.False(Host.Find(page + "/GreeAds").activeInHierarchy);
         Assert.True(Host.Find(page + "/AppDriver").activeInHierarchy);

@@ -54,7 +54,7 @@ public class DeckTests
         Harness.WaitFor(common, "UserDecks");
         Harness.Tap("Common/header/backButtonGo", "HeaderBackButton");
         Harness.WaitFor(common, "QuestSelect");
-        Harness.Tap(quest + "/QuestSelect/startButton", "StartClick");
+        Harness.Tap(quest + "/QuestSelect/startButton");
         Assert.Equal("002", common.loadingPage.pageMessage.data["party_id"]);
         Assert.Equal("002", PlayerPrefs.GetString("lastActivePartyId"));
     }

@@ -37,13 +37,13 @@ public class EventTests
         var locked = Harness.Page(common) + "/List/grid/0001";
         Harness.Tap(locked, "BannerClick");
         Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + string.Format(Localization.instance.Get("C_EVENTLIST_RELEASE_CONF"), "10"), Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/noButton", "NoClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/noButton");
         Harness.Until(() => false, 0.5f);
         Assert.False(common.modal.IsShow());
         Assert.Equal("StageSelect", common.currentPage.type);
 
         Harness.Tap(locked, "BannerClick");
-        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
         Harness.WaitFor(common, "ReleasedEventAreaSelect");
         Assert.Contains("areaLabel: Moon Lake", Harness.Screen);
     }

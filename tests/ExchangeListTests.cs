@@ -33,7 +33,7 @@ public class ExchangeListTests
         var row = list + "grid/0000/temporaryTr/";
         Assert.True(Harness.Until(() => Harness.Screen.Contains(row + "name: AP Potion")));
         Harness.Tap(row + "exchange_button", "Click");
-        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
         Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: Exchanged / The exchange is done.")));
     }
 

@@ -19,7 +19,7 @@ public class GachaTests
         Assert.Contains("GachaIndex/nameLabel: Limited Scout", Harness.Screen);
         Harness.Tap(g + "/pageButton_2", "ClickPageButton2");
         Assert.Contains("GachaIndex/nameLabel: Friend Scout", Harness.Screen);
-        Harness.Tap(g + "/singleExecuteButton", "ClickSingleExecute");
+        Harness.Tap(g + "/singleExecuteButton");
         Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + string.Format(Localization.instance.Get("C_GACHAINDEXPARTS_INFO_GACHA_CONF"), "Friend Scout", "200" + Localization.instance.Get("COMMON_LABEL_GOLD")), Harness.Screen);
         Harness.Tap("Common/modal", "YesClicked");
 
@@ -47,12 +47,12 @@ public class GachaTests
         // The premium scout costs 300 coins; the player has 50.
         Harness.Tap(g + "/pageButton_3", "ClickPageButton3");
         Assert.Contains("GachaIndex/nameLabel: Premium Scout", Harness.Screen);
-        Assert.False(Host.Tap(g + "/singleExecuteButton", "ClickSingleExecute"));
+        Assert.False(Host.Tap(g + "/singleExecuteButton"));
         Assert.DoesNotContain("modal:", Harness.Screen);
 
         // The limited scout's draw comes back with nothing in temp_gacha_result.
         Harness.Tap(g + "/pageButton_1", "ClickPageButton1");
-        Harness.Tap(g + "/singleExecuteButton", "ClickSingleExecute");
+        Harness.Tap(g + "/singleExecuteButton");
         Harness.Tap("Common/modal", "YesClicked");
         Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_COMMUNICATION_ERR"))));
         Assert.Equal("Gacha", common.currentPage.type);
@@ -67,7 +67,7 @@ public class GachaTests
         // 1,200 gacha points pay for six of the Friend Scout's 200-point draws, not ten.
         Harness.Tap(g + "/pageButton_2", "ClickPageButton2");
         Assert.Contains("multiButtonLabel: " + string.Format(Localization.instance.Get("C_GACHAINDEXPARTS_LABEL_GACHA_COUNT"), 6), Harness.Screen);
-        Harness.Tap(g + "/multiExecuteButton", "ClickMultiExecute");
+        Harness.Tap(g + "/multiExecuteButton");
         Assert.Contains("Friend Scout", common.modal.body);
         Assert.Contains("1,200" + Localization.instance.Get("COMMON_LABEL_GOLD"), common.modal.body);
     }

@@ -9,7 +9,7 @@ public class GuildTests
         var common = Harness.Home();
         Harness.Tap("Common/footer/buttonsGo", "GuildButton");
         Assert.True(Harness.Until(() => common.currentPage.type == "GuildTopNotJoined" && !common.isLoading));
-        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/createButton", "CreateButtonClick");
+        Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/createButton");
         Assert.True(Harness.Until(() => common.currentPage.type == "GuildCreate" && !common.isLoading));
         Assert.Contains("guildPolicyButtonLabel: Casual", Harness.Screen);
         return common;
@@ -38,7 +38,7 @@ public class GuildTests
             Assert.Contains("ratingLabel: 1,200(B)", screen);
             // The cooperative battle's monster walks the field; once the battle room has fetched
             // the messages, the last minute's attacks run between the homes.
-            Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/battleMessageButton", "BattleMessageButtonClick");
+            Harness.Tap("Common/pageBaseTr/" + common.currentPage.name + "/battleMessageButton");
             // The battle room shows the battle's comments from the start.
             Assert.True(Harness.Until(() => Harness.Screen.Contains("/textLabel: Dawn, hold the east gate")));
             Assert.True(Harness.Until(() => UnityEngine.Object.FindObjectsOfType<GuildMapMonster>().Length == 1
@@ -53,7 +53,7 @@ public class GuildTests
             Assert.Contains(deck + "GuildMonsterListRow(Clone)/nameLabel: Goblin", Harness.Screen);
             Host.Hold(deck + "GuildMonsterListRow(Clone)#2", 0.7f);
             Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + string.Format(Localization.instance.Get("C_GUILDDECKBUTONSLISTCOMPONENT_INFO_REMOVE_FROM_GUILD_DECK_CONF"), "Goblin"), Harness.Screen);
-            Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+            Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
             Assert.True(Harness.Until(() => Harness.Screen.Contains(deck + "TotalHpLabel: 500")));
             Assert.DoesNotContain(deck + "GuildMonsterListRow(Clone)/nameLabel: Goblin", Harness.Screen);
         }
@@ -69,7 +69,7 @@ public class GuildTests
             Harness.Tap(Harness.Page(common), "SettingButtonClick");
             Harness.WaitFor(common, "GuildSettings");
             Harness.Tap(Harness.Page(common), "DropoutClick");
-            Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+            Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
             // The answer leaves the player with no guild as the code reads it.
             Assert.True(Harness.Until(() => common.user.s("guild_id") == string.Empty));
             Harness.Tap("Common/footer/buttonsGo", "GuildButton");

@@ -152,7 +152,7 @@ public static class Harness
         WaitFor(common, "StageSelect");
         Tap(Page(common) + "/List/grid/" + stage);
         WaitFor(common, "AreaSelect");
-        Tap(Page(common) + "/AreaSelect/grid/" + area + "/QuestGrid/" + quest, "RowClick");
+        Tap(Page(common) + "/AreaSelect/grid/" + area + "/QuestGrid/" + quest);
         WaitFor(common, "QuestSelect");
     }
 
@@ -160,7 +160,7 @@ public static class Harness
     public static Quest PastTips(Common common)
     {
         Assert.True(Until(() => common.loading.touchGo.activeInHierarchy));
-        Tap("Common/loading/touchGo", "TipsClicked");
+        Tap("Common/loading/touchGo");
         Assert.True(Until(() => common.currentPage is Quest q && q.IsPlaying()));
         return (Quest)common.currentPage;
     }

@@ -12,14 +12,14 @@ public class ItemTests
         Assert.Contains(list + "0000/nameLabel: AP Potion", Harness.Screen);
         Assert.Contains(list + "0001/useButton/Label: Exchange", Harness.Screen);
 
-        Harness.Tap(list + "0000/useButton", "UseClick");
+        Harness.Tap(list + "0000/useButton");
         Assert.True(Harness.Until(() => Host.Find("Common/HUD0/NumberSelectModal(Clone)") != null));
         Assert.Contains("NumberSelectModal(Clone)/titleLabel: Exchange AP Potions", Harness.Screen);
-        Harness.Tap("Common/HUD0/NumberSelectModal(Clone)/upButton", "UpButton");
+        Harness.Tap("Common/HUD0/NumberSelectModal(Clone)/upButton");
         Assert.Contains("NumberSelectModal(Clone)/countLabel: 2", Harness.Screen);
         Assert.Contains("NumberSelectModal(Clone)/bodyLabel: Medals needed: 4", Harness.Screen);
 
-        Harness.Tap("Common/HUD0/NumberSelectModal(Clone)/executeButton", "ExecuteButton");
+        Harness.Tap("Common/HUD0/NumberSelectModal(Clone)/executeButton");
         Assert.True(Harness.Until(() => common.modal.gameObject.activeInHierarchy));
         Assert.Contains("modal: Exchanged / The items were exchanged.", Harness.Screen);
     }
@@ -31,9 +31,9 @@ public class ItemTests
         var page = "Common/pageBaseTr/" + Harness.OpenFromMenu(common, "ItemClick", "UserItemsV2").name;
         Harness.Tap(page + "/Buttons", "List2Button");
         Assert.True(Harness.Until(() => Harness.Screen.Contains(page + "/List/grid/0000/nameLabel: Music Box")));
-        Harness.Tap(page + "/List/grid/0000/useButton", "UseClick");
+        Harness.Tap(page + "/List/grid/0000/useButton");
         // The first scene's row opens the picker of the server's options.
-        Harness.Tap(page + "/Buttons/bgmSettingModal/grid/000/Select", "ButtonClick");
+        Harness.Tap(page + "/Buttons/bgmSettingModal/grid/000/Select");
         var rows = page + "/Buttons/bgmSettingModal/SelectModal/grid/rowPrefab(Clone)/Title: ";
         Assert.True(Harness.Until(() => Harness.Screen.Contains(rows + "Morning Field")));
         Assert.Contains(rows + "Night Castle", Harness.Screen);
@@ -44,12 +44,12 @@ public class ItemTests
     {
         var common = Harness.Home();
         var page = Harness.OpenFromMenu(common, "ItemClick", "UserItemsV2");
-        Harness.Tap("Common/pageBaseTr/" + page.name + "/List/grid/0000/useButton", "UseClick");
+        Harness.Tap("Common/pageBaseTr/" + page.name + "/List/grid/0000/useButton");
         Assert.True(Harness.Until(() => Host.Find("Common/HUD0/NumberSelectModal(Clone)") != null));
         var modal = "Common/HUD0/NumberSelectModal(Clone)";
-        Assert.False(Host.Tap(modal + "/downButton", "DownButton"));
-        for (int i = 0; i < 2; i++) Harness.Tap(modal + "/upButton", "UpButton");
-        Assert.False(Host.Tap(modal + "/upButton", "UpButton"));
+        Assert.False(Host.Tap(modal + "/downButton"));
+        for (int i = 0; i < 2; i++) Harness.Tap(modal + "/upButton");
+        Assert.False(Host.Tap(modal + "/upButton"));
         Assert.Contains(modal + "/countLabel: 3", Harness.Screen);
         Harness.Tap(modal, "CancelButton");
         Harness.Until(() => Host.Find(modal) == null);

@@ -11,7 +11,7 @@ public class MenuTests
         var menu = Harness.OpenMenu(common);
         Assert.Contains("header/titleRightLabel: Menu", Harness.Screen);
 
-        Harness.Tap("Common/pageBaseTr/" + menu.name + "/settingButton", "ShowSetting");
+        Harness.Tap("Common/pageBaseTr/" + menu.name + "/settingButton");
         Harness.Until(() => false, 0.5f);
         Assert.Contains("settingParts/TitleLabel: " + Localization.instance.Get("MENU_TITLE_VARIOUS_SETTING"), Harness.Screen);
         Assert.Contains(Localization.instance.Get("MENU_TITLE_NOTIFICATION_SETTING"), Harness.Screen);
@@ -36,7 +36,7 @@ public class MenuTests
         Assert.True(Harness.Until(() => common.audioManager.currentBgm != null && common.audioManager.currentBgm.isPlaying));
         var bgm = common.audioManager.currentBgm;
         Harness.OpenMenu(common);
-        Harness.Tap(Harness.Page(common) + "/settingButton", "ShowSetting");
+        Harness.Tap(Harness.Page(common) + "/settingButton");
         // The sound section's first row is the BGM volume; the player drags its slider to the left.
         var slider = Harness.Page(common) + "/settingParts/panel/0100/Slider";
         Host.Execute("slide " + slider + " 0");
@@ -44,7 +44,7 @@ public class MenuTests
 
         common = Harness.Home(data);
         Harness.OpenMenu(common);
-        Harness.Tap(Harness.Page(common) + "/settingButton", "ShowSetting");
+        Harness.Tap(Harness.Page(common) + "/settingButton");
         slider = Harness.Page(common) + "/settingParts/panel/0100/Slider";
         Assert.Equal(0f, Host.Find(slider).GetComponent<UISlider>().sliderValue);
         Assert.DoesNotContain(common.audioManager.GetComponents<AudioSource>(), source => source.isPlaying);

@@ -21,15 +21,15 @@ public class MessageTests
         Host.Hold("Common/pageBaseTr/" + messages.name + "/grid/410883647/textLabel", 1.6f);
         Assert.Equal("Guild battle at nine tonight", NativeUtils.clipboard);
         Assert.Contains("modal: " + Localization.instance.Get("C_COMMON_TITLE_COPIED") + " / Guild battle at nine tonight", Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/okPanelGo/okButton", "OkClicked");
+        Harness.Tap("Common/modal/panelGo/okPanelGo/okButton");
         // The ticker shows the guild's comments on every page as they come in.
         Assert.True(Harness.Until(() => Harness.Screen.Contains("message/footerLabels/TextLabel: [008bd1]")));
 
         var page = "Common/pageBaseTr/" + messages.name;
         Host.Execute("type " + page + "/input Hello all");
-        Harness.Tap(page + "/submitButton", "SubmitButton");
+        Harness.Tap(page + "/submitButton");
         Assert.Contains(page + "/modal/panelGo/bodyLabel: Hello all", Harness.Screen);
-        Harness.Tap(page + "/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+        Harness.Tap(page + "/modal/panelGo/yesNoPanelGo/yesButton");
         // The comment went out: the code clears the input once the server answers success.
         Assert.True(Harness.Until(() => messages.input.text == string.Empty));
     }
@@ -39,7 +39,7 @@ public class MessageTests
     {
         var common = Harness.Home();
         var messages = OpenMessages(common);
-        Harness.Tap("Common/pageBaseTr/" + messages.name + "/submitButton", "SubmitButton");
+        Harness.Tap("Common/pageBaseTr/" + messages.name + "/submitButton");
         Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_ERR") + " / " + Localization.instance.Get("COMMON_INFO_INPUT_MESSAGE_EMPTY_VERIFY"), Harness.Screen);
         Assert.DoesNotContain(Localization.instance.Get("COMMON_TITLE_CONTRIBUTE_CONF"), Harness.Screen);
     }

@@ -21,7 +21,7 @@ public class MissionTests
         Assert.Contains("grid/0000/nameLabel: Clear stage 1", Harness.Screen);
         Assert.Contains("header/titleRightLabel: Quest missions", Harness.Screen);
 
-        Harness.Tap(list + "/0000/receiveButton", "ReceiveButtonClick");
+        Harness.Tap(list + "/0000/receiveButton");
         Assert.Contains("modal: " + Localization.instance.Get("MISSION_CONFIRM_TITLE") + " / " + string.Format(Localization.instance.Get("MISSION_CONFIRM_BODY"), string.Format(Localization.instance.Get("MISSION_DESCIPTION_MODAL_LABEL_FORMAT"), "Clear stage 1"), string.Format(Localization.instance.Get("MISSION_REWARD_MODAL_LABEL_FORMAT"), "Gacha points x100")), Harness.Screen);
         Harness.Tap("Common/modal", "YesClicked");
         Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: " + Localization.instance.Get("MISSION_RESULT_TITLE"))));

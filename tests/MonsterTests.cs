@@ -24,7 +24,7 @@ public class MonsterTests
         Harness.WaitFor(common, "UserUnits", shown: true);
         Harness.Tap(Harness.Page(common) + "/List/grid/0001");
         Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + string.Format(Localization.instance.Get("COMMON_INFO_SET_CONF"), "Archer Bran", "Wisp"), Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
         Assert.True(Harness.Until(() => common.currentPage is UserMonsterDetail && Harness.Screen.Contains(detail + "/unitInfoLeftLabel: Archer Bran")));
     }
 
@@ -36,7 +36,7 @@ public class MonsterTests
         var page = "Common/pageBaseTr/" + monsters.name;
 
         // Slime's power-up starts at the 12 fire seeds held and can't go higher.
-        Harness.Tap(page + "/Buttons/powerupButton", "PowerupButton");
+        Harness.Tap(page + "/Buttons/powerupButton");
         Harness.Tap(page + "/List/grid/0000");
         var modal = monsters.GetComponentInChildren<MonsterPowerupModal>();
         Assert.Equal("Slime", modal.nameLabel.text);
@@ -48,7 +48,7 @@ public class MonsterTests
         modal.CancelButton();
 
         // Goblin is protected: a tap in sell mode leaves nothing selected to sell.
-        Harness.Tap(page + "/Buttons/sellButton", "SellButton");
+        Harness.Tap(page + "/Buttons/sellButton");
         Harness.Tap(page + "/List/grid/0001");
         Assert.Contains(page + "/List/grid/0001/overlayBaseGo/overlayLabel: " + Localization.instance.Get("C_MONSTERLISTROW_STATE_NOT_SELL_PROTECTED"), Harness.Screen);
         var buttons = monsters.GetComponentInChildren<MonsterButtonsListComponent>();

@@ -16,7 +16,7 @@ public class NewsTests
         Assert.Contains("table/0/InfoDetailButton/DateLabel: 2025/01/12 10:00", screen);
 
         // The detail replaces the list, and its back button brings the list back alone.
-        Harness.Tap(page + "/ListWindow/draggablePanel/table/1/InfoDetailButton", "InfoClick");
+        Harness.Tap(page + "/ListWindow/draggablePanel/table/1/InfoDetailButton");
         Assert.True(Harness.Until(() => !Harness.Screen.Contains("TitleLabel: Maintenance finished")));
         screen = Harness.Screen;
         Assert.Contains("/titleLabel: New scout started", screen);

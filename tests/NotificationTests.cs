@@ -48,7 +48,7 @@ public class NotificationTests
         // Started again on the same device, the player turns the AP notification off in the Menu's settings.
         var common = Harness.Home(data);
         var menu = Harness.OpenMenu(common);
-        Harness.Tap("Common/pageBaseTr/" + menu.name + "/settingButton", "ShowSetting");
+        Harness.Tap("Common/pageBaseTr/" + menu.name + "/settingButton");
         var apCheckbox = menu.settingParts.GetComponentsInChildren<UICheckbox>().First(c => c.onStateChange == MenuSettingPopup.ApNotificationToggle);
         Assert.True(apCheckbox.isChecked);
         // The checkbox's click toggles it.

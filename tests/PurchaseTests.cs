@@ -8,9 +8,9 @@ public class PurchaseTests
     {
         var shop = Harness.OpenFromMenu(common, "ShopClick", "CoinShop");
         Assert.True(Harness.Until(() => Harness.Screen.Contains("Common/AgeSelectModal/AgeButton_16/Title: 16 to 19")));
-        Harness.Tap("Common/AgeSelectModal/AgeButton_16", "RowClick");
+        Harness.Tap("Common/AgeSelectModal/AgeButton_16");
         Assert.Contains("modal: " + Localization.instance.Get("C_AGECONFIRMOPENPARTS_TITLE_OPEN_AGE_CONF"), Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
         var rows = "Common/pageBaseTr/" + shop.name + "/List/grid/";
         Assert.True(Harness.Until(() => Host.Find(rows + "0000/temporaryTr/buy_button").GetComponent<UIImageButton>().isEnabled));
         Assert.Equal(10000, PlayerPrefs.GetInt("SELECTED_AGE_LIMIT"));
@@ -38,7 +38,7 @@ public class PurchaseTests
         common.cache.Get("user_coin").AddField("last_purchased_yyyymm", Common.Now.ToString("yyyyMM"));
         var shop = Harness.OpenFromMenu(common, "ShopClick", "CoinShop");
         Assert.True(Harness.Until(() => Harness.Screen.Contains("Common/AgeSelectModal/AgeButton_15/Title: 15 and under")));
-        Harness.Tap("Common/AgeSelectModal/AgeButton_15", "RowClick");
+        Harness.Tap("Common/AgeSelectModal/AgeButton_15");
         var young = "Common/pageBaseTr/" + shop.name + "/List/grid/";
         Assert.True(Harness.Until(() => Host.Find(young + "0002/temporaryTr/buy_button") != null));
         Harness.Until(() => false, 0.5f);

@@ -20,7 +20,7 @@ public class QuestSelectTests
         Assert.Contains("QuestSelect/normalButton/apLabel: AP.5", Harness.Screen);
         Assert.Contains("QuestSelect/hardButton/apLabel: AP.10", Harness.Screen);
 
-        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton", "StartClick");
+        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton");
         Assert.Equal("Quest", common.loadingPage.type);
         Assert.Equal("1", common.loadingPage.pageMessage.data["id"]);
         Assert.Equal("normal", common.loadingPage.pageMessage.data["difficulty_id"]);
@@ -31,12 +31,12 @@ public class QuestSelectTests
     {
         var common = ToQuest("99997");
         var quest = Harness.Page(common) + "/QuestSelect";
-        Harness.Tap(quest + "/hardButton", "DifficultyClick");
-        Harness.Tap(quest + "/startButton", "StartClick");
+        Harness.Tap(quest + "/hardButton");
+        Harness.Tap(quest + "/startButton");
         Assert.True(common.modal.IsShow());
         Assert.Contains(string.Format(Localization.instance.Get("C_QUESTSELECTPARTS_INFO_OVER_DIFFICULTY_TRY_CONF"), Localization.instance.Get("C_QUESTSELECTPARTS_CONST_DIFFICULTY_HARD")), Harness.Screen);
 
-        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/noButton", "NoClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/noButton");
         Harness.Until(() => false, 0.5f);
         Assert.False(common.modal.IsShow());
         Assert.Equal("QuestSelect", common.currentPage.type);

@@ -13,8 +13,8 @@ public class RaidTests
         // Home → footer Quest → the first stage → Forest Path on hard → Start, as the player goes.
         var common = Harness.Home();
         Harness.ToQuestSelect(common, "0000", "002", "99998");
-        Harness.Tap(Harness.Page(common) + "/QuestSelect/hardButton", "DifficultyClick");
-        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton", "StartClick");
+        Harness.Tap(Harness.Page(common) + "/QuestSelect/hardButton");
+        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton");
         var quest = Harness.PastTips(common);
         var path = Harness.Page(common);
         Harness.Tap(path + "/L4/UnitControllerPanel1");
@@ -27,7 +27,7 @@ public class RaidTests
             Host.Tap(path + "/HUD4", "RaidAppearClick");
             return Harness.Screen.Contains("RaidAppearModal(Clone)/labelBody: Troll King Lv.12 appeared!");
         }, 20));
-        Harness.Tap(path + "/HUD0/RaidAppearModal(Clone)/rightButton", "RightClick");
+        Harness.Tap(path + "/HUD0/RaidAppearModal(Clone)/rightButton");
 
         // The appearance leads to the Raid page: the own raid and the guild's calls for help.
         Harness.WaitFor(common, "Raid", shown: true);

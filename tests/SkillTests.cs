@@ -24,7 +24,7 @@ public class SkillTests
         Assert.Contains(page + "/Buttons/runeLevelLabel: (28.00/atk)", Harness.Screen);
         Harness.Tap(page + "/Buttons", "OkClick");
         Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CONFIRM") + " / " + Localization.instance.Get("C_SKILLBUTTONSLISTCOMPONENT_CONFIRM_BODY"), Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
         Assert.True(Harness.Until(() => common.currentPage is UserUnitDetail && !common.isLoading));
         Assert.Equal("11", common.cache.FindByKey("user_skills", "uuid", "s-3").s("unit_id"));
     }
@@ -38,7 +38,7 @@ public class SkillTests
         {
             // Frost Rune, Yes, then Aria (Flame Rune in her first slot) in the unit list; the modal's OK.
             Harness.Tap(Harness.Page(common) + "/List/grid/0001");
-            Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+            Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
             Harness.WaitFor(common, "UserUnits", shown: true);
             Harness.Tap(Harness.Page(common) + "/List/grid/0000");
             Harness.Tap(Harness.Page(common) + "/Buttons/skillWithUnitModal", "OkClick");
@@ -65,7 +65,7 @@ public class SkillTests
         var skills = Harness.OpenFromMenu(common, "SkillClick", "UserSkills");
         var page = "Common/pageBaseTr/" + skills.name;
 
-        Harness.Tap(page + "/Buttons/powerupButton", "PowerupButton");
+        Harness.Tap(page + "/Buttons/powerupButton");
         Harness.Tap(page + "/List/grid/0001");
         Assert.Contains(page + "/Buttons/skillPowerupModal/nameLabel: Frost Rune", Harness.Screen);
         Assert.Contains(page + "/Buttons/skillPowerupModal/maxItemCountLabel: 12", Harness.Screen);

@@ -41,7 +41,7 @@ public class StoryTests
         Assert.Equal(new[] { "Chapter 1", "Chapter 2" }, Rows(common));
         Harness.Tap(Harness.Page(common) + "/List/grid/0001");
         Assert.Equal(new[] { "The Old Fort" }, Rows(common));
-        Harness.Tap(Harness.Page(common) + "/StoryButtons/backButton", "BackButton");
+        Harness.Tap(Harness.Page(common) + "/StoryButtons/backButton");
         Assert.Equal(new[] { "Chapter 1", "Chapter 2" }, Rows(common));
         Harness.Tap(Harness.Page(common) + "/List/grid/0000");
         Assert.Equal(new[] { "The Journey Begins", "The Forest Road" }, Rows(common));
@@ -60,7 +60,7 @@ public class StoryTests
 
         Assert.True(Harness.Until(() => common.modal.IsShow()));
         Assert.Contains("modal: " + Localization.instance.Get("C_STORY_TITLE_STORY_CONF") + " / " + string.Format(Localization.instance.Get("C_STORY_INFO_STORY_CONF"), "Part 2 The Forest Road"), Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
         Assert.Equal("The forest is quiet today.", Line(Viewer));
         Harness.Tap(Viewer);
         Assert.Equal("Too quiet. Stay close.", Line(Viewer));
@@ -100,13 +100,13 @@ public class StoryTests
     static void StartDuneRoad(Common common)
     {
         Harness.ToQuestSelect(common, "0001", "001", "99994");
-        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton", "StartClick");
+        Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton");
     }
 
     static Quest Battle(Common common)
     {
         Assert.True(Harness.Until(() => common.loading.touchGo.activeInHierarchy || common.currentPage is Quest q && q.IsPlaying()));
-        if (common.loading.touchGo.activeInHierarchy) Harness.Tap("Common/loading/touchGo", "TipsClicked");
+        if (common.loading.touchGo.activeInHierarchy) Harness.Tap("Common/loading/touchGo");
         Assert.True(Harness.Until(() => common.currentPage is Quest q && q.IsPlaying()), Harness.Screen);
         return (Quest)common.currentPage;
     }

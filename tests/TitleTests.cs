@@ -35,7 +35,7 @@ public class TitleTests
         Assert.False(common.top.touchCollider.activeInHierarchy);
 
         // The store button opens the store and ends the app.
-        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
         Assert.True(PlayerLoop.QuitRequested);
     }
 

@@ -26,7 +26,7 @@ public class TutorialTests
         Assert.True(Harness.Until(() => common.top.touchCollider.activeInHierarchy));
         Harness.Tap("Common/top/touchCollider", "GameStartClick");
         Assert.True(Harness.Until(() => Harness.Shown("Common/top/termGo/yesButton")));
-        Harness.Tap("Common/top/termGo/yesButton", "TermYesClick");
+        Harness.Tap("Common/top/termGo/yesButton");
 
         // The player taps whatever the screen waits for, until Home.
         var lines = new System.Collections.Generic.List<string>();
@@ -46,7 +46,7 @@ public class TutorialTests
                 Harness.Tap("Common/HUD0/InputName/InputNameSelectImageButton", "InputNameFinish");
             }
             if (common.currentPage is IntroduceText && Harness.Shown(Harness.Page(common) + "/swfPrologue/touchGo"))
-                Harness.Tap(Harness.Page(common) + "/swfPrologue", "ScreenClick");
+                Harness.Tap(Harness.Page(common) + "/swfPrologue");
             if (Harness.Shown("Common/cursor/touchPanelGO"))
                 Harness.Tap("Common/cursor/touchPanelGO", "Release");
             var clear = Object.FindObjectOfType<SWFQuestClear>();
@@ -96,7 +96,7 @@ public class TutorialTests
         Assert.False(Harness.Server.Registered);
 
         Harness.PointAt("http://localhost:" + Harness.Server.Port);
-        Harness.Tap("Common/modal/panelGo/okPanelGo/okButton", "OkClicked");
+        Harness.Tap("Common/modal/panelGo/okPanelGo/okButton");
         Assert.True(Harness.Until(() => common.currentPage is Home));
         Assert.True(Harness.Server.Registered);
     }

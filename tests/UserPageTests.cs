@@ -29,7 +29,7 @@ public class UserPageTests
         Assert.Contains(Harness.Page(common) + "/CopyValuePanel/label: PLAY1001", Harness.Screen);
         Harness.Tap(Harness.Page(common) + "/CopyValuePanel", "CopyClicked");
         Assert.Equal("PLAY1001", NativeUtils.clipboard);
-        Harness.Tap("Common/modal/panelGo/okPanelGo/okButton", "OkClicked");
+        Harness.Tap("Common/modal/panelGo/okPanelGo/okButton");
         Search(own, "MIKA2002");
         Assert.True(Harness.Until(() => common.currentPage is UserPage p && p.userId == "1002" && p.IsShown() && !common.isLoading));
         var mika = Harness.Page(common);
@@ -39,10 +39,10 @@ public class UserPageTests
         Assert.Contains(mika + "/buttonLabel: " + Localization.instance.Get("C_USERPAGE_BTN_FOLLOW_USER"), Harness.Screen);
 
         Harness.Tap(mika, "FollowClick");
-        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
         Assert.True(Harness.Until(() => Harness.Screen.Contains(mika + "/buttonLabel: " + Localization.instance.Get("C_USERPAGE_BTN_FOLLOW_USER_ALREADY"))));
         Harness.Tap(mika, "BlockButtonClick");
-        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton", "YesClicked");
+        Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
         Assert.True(Harness.Until(() => Harness.Screen.Contains(mika + "/blockLabel: " + Localization.instance.Get("C_USERPAGE_BTN_UN_BLOCK_USER"))));
 
         Harness.Tap(mika, "ShowFollowClick");
@@ -61,12 +61,12 @@ public class UserPageTests
         page.changeNameModal.input.text = " [] ";
         Harness.Tap(path + "/changeNameModal", "SubmitButtonClick");
         Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_ERR") + " / " + Localization.instance.Get("C_CHANGENAMEMODAL_INFO_INPUT_NAME_EMPTY_VERIFY"), Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/okPanelGo/okButton", "OkClicked");
+        Harness.Tap("Common/modal/panelGo/okPanelGo/okButton");
 
         page.changeNameModal.input.text = "Alexandria";
         Harness.Tap(path + "/changeNameModal", "SubmitButtonClick");
         Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_CAUTION") + " / " + Localization.instance.Get("COMMON_INFO_NAME_INPUT_VERIFY"), Harness.Screen);
-        Harness.Tap("Common/modal/panelGo/okPanelGo/okButton", "OkClicked");
+        Harness.Tap("Common/modal/panelGo/okPanelGo/okButton");
 
         Search(page, "NOPE0000");
         Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: Not found / No player has that invitation code.")));
