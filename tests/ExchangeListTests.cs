@@ -32,7 +32,7 @@ public class ExchangeListTests
         Harness.Tap(list + "fourButtonGo", "ClickButton1");
         var row = list + "grid/0000/temporaryTr/";
         Assert.True(Harness.Until(() => Harness.Screen.Contains(row + "name: AP Potion")));
-        Harness.Tap(row + "exchange_button", "Click");
+        Harness.Tap(row + "exchange_button");
         Harness.Tap("Common/modal/panelGo/yesNoPanelGo/yesButton");
         Assert.True(Harness.Until(() => Harness.Screen.Contains("modal: Exchanged / The exchange is done.")));
     }
@@ -45,7 +45,7 @@ public class ExchangeListTests
         Harness.Tap(list + "fourButtonGo", "ClickButton1");
         var ticket = list + "grid/0001/temporaryTr/exchange_button";
         Assert.True(Harness.Until(() => Harness.Screen.Contains(ticket + "/label: " + Localization.instance.Get("COMMON_BTN_SHORT_MEDAL"))));
-        Assert.False(Host.Tap(ticket, "Click"));
+        Assert.False(Host.Tap(ticket));
 
         // The Rare Crest (401) is in exchanged_item_ids.
         Harness.Tap(list + "fourButtonGo", "ClickButton4");

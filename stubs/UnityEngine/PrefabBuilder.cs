@@ -240,11 +240,10 @@ namespace UnityEngine
             } },
             // Guild page parts whose button or modal only shows when the code says so.
             { "RejectAllButtonParts", go => ((RejectAllButtonParts)go.FindComponent(typeof(RejectAllButtonParts))).rejectButton.gameObject.SetActive(false) },
-            // The notify modal: the text label the code reads is its input field's label; the send
-            // button opens it; its yes and no buttons sit in it.
+            // The notify modal: the text label the code reads is its input field's label; its yes and
+            // no buttons sit in it.
             { "PushNotifyParts", go => {
                 var p = (PushNotifyParts)go.FindComponent(typeof(PushNotifyParts));
-                Sends(p.sendButton, p, "OnClick");
                 foreach (Component b in new Component[] { p.yesButton, p.noButton }) b.transform.SetParent(p.modal.transform, false);
                 var input = BuildObject("input", null, p.modal.transform, 2, true);
                 p.inputText.transform.SetParent(input.m_transform, false);
@@ -360,11 +359,6 @@ namespace UnityEngine
             } },
             // A row's overlay text sits in its overlay, which hides with it.
             { typeof(ListRowBase), c => ((ListRowBase)c).overlayLabel.transform.SetParent(((ListRowBase)c).overlayBaseGo.transform, false) },
-            // Forms sent by their submit button, which sends the click on to the form.
-            { typeof(TakeOverParts), c => Sends(((TakeOverParts)c).submitButton, c, "OnClick") },
-            { typeof(Password), c => Sends(((Password)c).submitButton, c, "OnClick") },
-            // A config image button sends Click to itself.
-            { typeof(CommonImageButton), c => Sends(c, c, "Click") },
             // A unit row's buttons send the function the row sets to the row.
             { typeof(UnitListRow), c => { Sends(((UnitListRow)c).button1, c, string.Empty); Sends(((UnitListRow)c).button2, c, string.Empty); } },
         };
@@ -380,6 +374,10 @@ namespace UnityEngine
                 (typeof(Modal), "closeButton", "OnCloseClicked"),
             (typeof(Loading), "touchGo", "TipsClicked"),
             (typeof(Menu), "settingButton", "ShowSetting"),
+            // Forms sent by their submit button, which sends the click on to the form; a config image
+            // button sends Click to itself.
+            (typeof(TakeOverParts), "submitButton", "OnClick"), (typeof(Password), "submitButton", "OnClick"),
+            (typeof(CommonImageButton), "", "Click"),
             // Title and tutorial.
             (typeof(Top), "takeoverButton", "TakeoverClick"), (typeof(Top), "termButton", "TermClick"), (typeof(Top), "googlePlusButton", "GooglePlusClick"),
             (typeof(Top), "openingButton", "ShowOpening"), (typeof(Top), "cancelAdvanceLoadButton", "CancelAssestLoading"),
@@ -475,7 +473,8 @@ namespace UnityEngine
                 (typeof(GuildAssetModal), "swfCollider", "ClickSWF"),
             (typeof(GuildDeck), "changePartyButton", "ChangePartyClick"),
             (typeof(SelectList), "rowPrefab", "RowClick"),
-            (typeof(PushNotifyParts), "yesButton", "YesClicked"), (typeof(PushNotifyParts), "noButton", "NoClicked"),
+            (typeof(PushNotifyParts), "sendButton", "OnClick"), (typeof(PushNotifyParts), "yesButton", "YesClicked"),
+                (typeof(PushNotifyParts), "noButton", "NoClicked"),
             // Messages and the user page.
             (typeof(global::Messages), "submitButton", "SubmitButton"), (typeof(global::Messages), "stampButton", "ShowStamp"),
                 (typeof(global::Messages), "apHealButton", "ApHealButton"), (typeof(global::Messages), "settingButton", "ShowSetting"),
