@@ -397,7 +397,8 @@ public class JSONObject
 
 	/// <summary>
 	/// A lenient reader: raw control characters inside strings are kept, unknown escapes keep their
-	/// character, trailing commas and trailing text are ignored; anything unreadable is NULL.
+	/// character, a quote inside a string put in raw (not escaped) is kept, trailing commas and
+	/// trailing text are ignored; anything unreadable is NULL.
 	/// </summary>
 	class Parser
 	{
@@ -412,7 +413,7 @@ public class JSONObject
 		public void ParseInto(JSONObject _target)
 		{
 			SkipSpace();
-			if (!ReadValue(_target))
+			if (!ReadValue(_target, string.Empty))
 			{
 				_target.type = Type.NULL;
 				_target.list = new List<JSONObject>();
@@ -432,7 +433,8 @@ public class JSONObject
 			}
 		}
 
-		bool ReadValue(JSONObject _o)
+		// _ends: the characters that may follow the value where it stands (none at the top: the end of the text).
+		bool ReadValue(JSONObject _o, string _ends)
 		{
 			if (p >= s.Length)
 			{
@@ -452,7 +454,7 @@ public class JSONObject
 			else if (c == '"')
 			{
 				_o.type = Type.STRING;
-				_o.str = ReadString();
+				_o.str = ReadString(_ends);
 				_ok = true;
 			}
 			else if (Word("true"))
@@ -508,14 +510,38 @@ public class JSONObject
 			return true;
 		}
 
-		string ReadString()
+		// The string ends at the first unescaped quote that is followed (past spaces) by the end of
+		// the text or one of _ends, so quotes put in raw stay in it; where none is, at the first.
+		string ReadString(string _ends)
 		{
+			int _end = -1;
+			for (int i = p + 1; i < s.Length; i++)
+			{
+				if (s[i] == '\\')
+				{
+					i++;
+				}
+				else if (s[i] == '"')
+				{
+					int j = i + 1;
+					while (j < s.Length && char.IsWhiteSpace(s[j]))
+					{
+						j++;
+					}
+					_end = _end < 0 ? i : _end;
+					if (j == s.Length || _ends.IndexOf(s[j]) >= 0)
+					{
+						_end = i;
+						break;
+					}
+				}
+			}
 			StringBuilder _sb = new StringBuilder();
 			p++;
 			while (p < s.Length)
 			{
 				char c = s[p++];
-				if (c == '"')
+				if (p - 1 == _end)
 				{
 					break;
 				}
@@ -570,7 +596,7 @@ public class JSONObject
 				{
 					return false;
 				}
-				string _key = ReadString();
+				string _key = ReadString(":");
 				SkipSpace();
 				if (p >= s.Length || s[p] != ':')
 				{
@@ -579,7 +605,7 @@ public class JSONObject
 				p++;
 				SkipSpace();
 				JSONObject _v = new JSONObject();
-				if (!ReadValue(_v))
+				if (!ReadValue(_v, ",}"))
 				{
 					return false;
 				}
@@ -614,7 +640,7 @@ public class JSONObject
 					return true;
 				}
 				JSONObject _v = new JSONObject();
-				if (!ReadValue(_v))
+				if (!ReadValue(_v, ",]"))
 				{
 					return false;
 				}
