@@ -38,7 +38,8 @@ public class FollowListRow : ListRowBase
                 {
                     list.page.requireDataKeys.Add("temp_user_comments");
                 }
-                ((UserFollow)list.page).currentMessageParts = messageParts;
+                if (list.page is BlockUser) ((BlockUser)list.page).currentMessageParts = messageParts;
+                else ((UserFollow)list.page).currentMessageParts = messageParts;
             }
         });
     }
