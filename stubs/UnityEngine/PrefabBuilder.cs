@@ -146,6 +146,17 @@ namespace UnityEngine
                 AddMissing(c.removeDeckListRowPrefab, typeof(RemoveDeckListRow));
                 for (int i = 0; i < 6; i++) c.skillWithUnitModal.skillGoList.Add(BuildObject("skill" + (i + 1), null, c.skillWithUnitModal.transform, 2, true));
             } },
+            // The skill list's power-up modal waits hidden until a skill is chosen.
+            { "SkillButtonsListComponent", go => ((SkillButtonsListComponent)go.FindComponent(typeof(SkillButtonsListComponent))).skillPowerupModal.gameObject.SetActive(false) },
+            // The lose screen's continue and shop buttons sit in its buttons holder.
+            { "SWFQuestLose", go => {
+                var l = (SWFQuestLose)go.FindComponent(typeof(SWFQuestLose));
+                foreach (GameObject b in new[] { l.continueButtonGo, l.continueNoDiaButtonGo, l.buyButtonGo })
+                {
+                    b.transform.SetParent(l.buttonsGo.transform, false);
+                    AddMissing(b, typeof(UIImageButton));
+                }
+            } },
             // The guild monster picker: its "remove from the deck" row.
             { "GuildMonsterButtonsListComponent", go => AddMissing(((ButtonsListComponentBase)go.FindComponent(typeof(GuildMonsterButtonsListComponent))).removeDeckListRowPrefab, typeof(RemoveDeckListRow)) },
             // The user page: its modals start hidden, the change-name modal holds its request
@@ -359,6 +370,8 @@ namespace UnityEngine
             } },
             // A row's overlay text sits in its overlay, which hides with it.
             { typeof(ListRowBase), c => ((ListRowBase)c).overlayLabel.transform.SetParent(((ListRowBase)c).overlayBaseGo.transform, false) },
+            // The tutorial cursor's touch panel waits hidden until a cursor step shows it.
+            { typeof(Cursor), c => ((Cursor)c).touchPanelGO.SetActive(false) },
             // A unit row's buttons send the function the row sets to the row.
             { typeof(UnitListRow), c => { Sends(((UnitListRow)c).button1, c, string.Empty); Sends(((UnitListRow)c).button2, c, string.Empty); } },
         };
@@ -369,20 +382,36 @@ namespace UnityEngine
         // handlers of a button that acts while held.
         static readonly (Type type, string button, string handler)[] Buttons =
         {
-            // Every page: the modal's buttons, the tips' touch, the Menu's settings.
+            // Every page: the modal's buttons, the tips' touch, the Menu's settings, the header's help,
+            // the tutorial cursor's touch panel (held), the out-of-AP modal's choices.
             (typeof(Modal), "okButton", "OkClicked"), (typeof(Modal), "yesButton", "YesClicked"), (typeof(Modal), "noButton", "NoClicked"),
                 (typeof(Modal), "closeButton", "OnCloseClicked"),
             (typeof(Loading), "touchGo", "TipsClicked"),
             (typeof(Menu), "settingButton", "ShowSetting"),
+            (typeof(HeaderParts), "helpButton", "PageTutorialClick"),
+            (typeof(Cursor), "touchPanelGO", "Press|Release"),
+            (typeof(NoApModal), "itemButton", "UseItemClick"), (typeof(NoApModal), "coinButton", "UseCoinClick"),
             // Forms sent by their submit button, which sends the click on to the form; a config image
             // button sends Click to itself.
             (typeof(TakeOverParts), "submitButton", "OnClick"), (typeof(Password), "submitButton", "OnClick"),
             (typeof(CommonImageButton), "", "Click"),
-            // Title and tutorial.
+            // Title (the cloud save modal, whose buttons the code finds by name, and the app state test
+            // page), tutorial.
             (typeof(Top), "takeoverButton", "TakeoverClick"), (typeof(Top), "termButton", "TermClick"), (typeof(Top), "googlePlusButton", "GooglePlusClick"),
             (typeof(Top), "openingButton", "ShowOpening"), (typeof(Top), "cancelAdvanceLoadButton", "CancelAssestLoading"),
             (typeof(TermParts), "yesButton", "TermYesClick"), (typeof(TermParts), "noButton", "TermNoClick"), (typeof(TermParts), "backButton", "BackButtonClick"),
             (typeof(IntroduceText), "swfPrologue", "ScreenClick"),
+            (typeof(GooglePlusModal), "LoadButton", "LoadButtonClick"), (typeof(GooglePlusModal), "SaveButton", "SaveButtonClick"),
+                (typeof(GooglePlusModal), "BackButton", "BackButtonClick"),
+            (typeof(DummyUiForAppState), "connectButton", "OnConnect"), (typeof(DummyUiForAppState), "disconnectButton", "OnDisconnect"),
+                (typeof(DummyUiForAppState), "appStateLoadButton", "OnAppStateLoad"),
+                (typeof(DummyUiForAppState), "appStateSaveButton", "OnAppStateSave"),
+                (typeof(DummyUiForAppState), "appStateDeleteButton", "OnAppStateDelete"),
+                (typeof(DummyUiForAppState), "savedGameLoadButton", "OnSavedGameLoad"),
+                (typeof(DummyUiForAppState), "savedGameSaveButton", "OnSavedGameSave"),
+                (typeof(DummyUiForAppState), "savedGameDeleteButton", "OnSavedGameDelete"),
+            // Home's leader image, its collider sized for the tap.
+            (typeof(LeaderUnitImageParts), "boxCollider", "UnitClick"),
             // News and presents.
             (typeof(Infos), "rowPrefab/InfoDetailButton", "InfoClick"), (typeof(Infos), "showMoreButton", "ShowMoreButtonClick"),
             (typeof(UserPresentReceiveAllImageButton), "", "ReceiveAllClick"),
@@ -421,7 +450,7 @@ namespace UnityEngine
             (typeof(UserMonsterDetail), "setProtectButton", "OnProtectButton"), (typeof(UserMonsterDetail), "protectButton", "OnProtectButton"),
                 (typeof(UserMonsterDetail), "sellButton", "OnSellButton"), (typeof(UserMonsterDetail), "powerupButton", "OnPowerupButton"),
                 (typeof(UserMonsterDetail), "unitInfoButton", "UnitButtonPress|UnitButtonRelease"),
-            // Items, missions, campaigns, album.
+            // Items, missions, campaigns, album (its filter and sort button).
             (typeof(UserItemsListRow), "useButton", "UseClick"),
             (typeof(UserItemsButtonsListComponent), "list1Button", "List1Button"),
                 (typeof(UserItemsButtonsListComponent), "list2Button", "List2Button"),
@@ -442,6 +471,8 @@ namespace UnityEngine
                 (typeof(AlbumButtonsListComponent), "waitButton", "WaitButton"), (typeof(AlbumButtonsListComponent), "backButton", "BackButton"),
                 (typeof(AlbumButtonsListComponent), "decidedButton", "DecidedButton"),
             (typeof(MonsterAlbumButtonsListComponent), "indexButton", "IndexButton"), (typeof(MonsterAlbumButtonsListComponent), "galleryButton", "GalleryButton"),
+            (typeof(MultiFilterAndSorterButtonListComponent), "filterButton", "ButtonClick"),
+                (typeof(MultiFilterAndSorterButtonListComponent), "resetButton", "ResetAndUpdateRows"),
             (typeof(AlbumUnitDetail), "waitingButton", "WaitingButton"), (typeof(AlbumUnitDetail), "backButton", "BackButton"),
                 (typeof(AlbumUnitDetail), "storyButton", "StoryButton"),
             (typeof(GalleryParts), "rightArrowGo", "GalleryRightArrow"), (typeof(GalleryParts), "leftArrowGo", "GalleryLeftArrow"),
@@ -469,13 +500,31 @@ namespace UnityEngine
                 (typeof(GuildTop), "seedButton", "SeedButtonClick"), (typeof(GuildTop), "searchButton", "SearchButtonClick"),
                 (typeof(GuildTop), "rankingButton", "RankingButtonClick"), (typeof(GuildTop), "battleMessageButton", "BattleMessageButtonClick"),
                 (typeof(GuildTop), "myGuildModal/ButtonHelp", "HelpButtonClick"), (typeof(GuildTop), "myGuildModal/ButtonPray", "PrayButtonClick"),
+                (typeof(GuildTop), "overlayGo", "CloseAllModal"),
+            (typeof(GuildSettings), "changeNameButtonGO", "ChangeNameClick"), (typeof(GuildSettings), "changePlaytypeButtonGO", "ChangePlayTypeClick"),
+                (typeof(GuildSettings), "changeRecruitButtonGO", "ChangeRecruitClick"),
+                (typeof(GuildSettings), "changeRecruitableButtonGO", "ToggleRecruitSettingClick"),
+                (typeof(GuildSettings), "changeApprovalButtonGO", "ChangeApprovalClick"),
+                (typeof(GuildSettings), "changeBattleShiftButtonGO", "ChangeBattleSettingClick"),
+                (typeof(GuildSettings), "changeMemoButtonGO", "ChangeMemoClick"), (typeof(GuildSettings), "showRecruitButtonGO", "ShowRecruitClick"),
+                (typeof(GuildSettings), "showMemoButtonGO", "ShowMemoClick"),
+            (typeof(RejectAllButtonParts), "rejectButton", "OnClick"),
+            (typeof(GuildMemberListRow), "ChangeMasterButtonsGO", "ChangeMaster"), (typeof(GuildMemberListRow), "ChangeSubMasterButtonsGO", "ChangeSubMaster"),
+                (typeof(GuildMemberListRow), "FireSubMasterButtonsGO", "FireSubMaster"), (typeof(GuildMemberListRow), "DropoutButtonsGO", "Dropout"),
+            (typeof(GuildRankingListParts), "button1", "ButtonRanking1Click"), (typeof(GuildRankingListParts), "button2", "ButtonRanking2Click"),
+                (typeof(GuildRankingListParts), "button3", "ButtonRanking3Click"), (typeof(GuildRankingListParts), "button4", "ButtonRanking4Click"),
+                (typeof(GuildRankingListParts), "button5", "ButtonRanking5Click"), (typeof(GuildRankingListParts), "button6", "ButtonRanking6Click"),
+                (typeof(GuildRankingListParts), "prev", "ButtonPrevClick"), (typeof(GuildRankingListParts), "next", "ButtonNextClick"),
+            (typeof(TemporaryEquipmentsListRow), "updateButton", "UpdateClick"),
+            (typeof(TemporaryEquipmentModal), "diaExecuteButton", "ExecuteDiaButton"),
+                (typeof(TemporaryEquipmentModal), "goldExecuteButton", "ExecuteGoldButton"),
             (typeof(GuildAssetModal), "investButton", "InvestClick"), (typeof(GuildAssetModal), "resetButton", "ResetClick"),
                 (typeof(GuildAssetModal), "swfCollider", "ClickSWF"),
             (typeof(GuildDeck), "changePartyButton", "ChangePartyClick"),
             (typeof(SelectList), "rowPrefab", "RowClick"),
             (typeof(PushNotifyParts), "sendButton", "OnClick"), (typeof(PushNotifyParts), "yesButton", "YesClicked"),
                 (typeof(PushNotifyParts), "noButton", "NoClicked"),
-            // Messages and the user page.
+            // Messages, the user page and Lobi.
             (typeof(global::Messages), "submitButton", "SubmitButton"), (typeof(global::Messages), "stampButton", "ShowStamp"),
                 (typeof(global::Messages), "apHealButton", "ApHealButton"), (typeof(global::Messages), "settingButton", "ShowSetting"),
                 (typeof(global::Messages), "noGuildGo", "NoGuildButtonClick"), (typeof(global::Messages), "button1", "GuildCommentClick"),
@@ -487,6 +536,8 @@ namespace UnityEngine
             (typeof(UserPage), "followButton", "FollowClick"), (typeof(UserPage), "notificationButton", "NotificationButtonClick"),
                 (typeof(UserPage), "invitationButton", "InvitationButtonClick"), (typeof(UserPage), "guildDetailButton", "ShowGuildDescription"),
             (typeof(NotificationParts), "submitButton", "SubmitButtonClick"),
+            (typeof(LobiPage), "LobiPlayButton", "OpenLobiPlay"), (typeof(LobiPage), "LobiPostButton", "OpenLobiPost"),
+                (typeof(LobiPage), "LobiSettingButton", "OpenLobiSetting"),
         };
 
         static void WireButtons(Component c)
