@@ -72,6 +72,13 @@ namespace GameServer
             // A file `<name>@<key>=<value>.json` answers instead when the query or form carries that pair.
             foreach (var pair in (ctx.Request.Url.Query.TrimStart('?') + "&" + form).Split('&'))
                 if (pair.Contains('=') && !pair.Contains('/') && File.Exists(file + "@" + pair + ".json")) { file += "@" + pair; break; }
+            // A file `<from>-<to>.json` answers for a number in that range that has none of its own.
+            if (!File.Exists(file) && !File.Exists(file + ".json") && long.TryParse(Path.GetFileNameWithoutExtension(path), out var id) && Directory.Exists(Path.GetDirectoryName(file)))
+                foreach (var f in Directory.GetFiles(Path.GetDirectoryName(file), "*-*.json"))
+                {
+                    var range = Path.GetFileNameWithoutExtension(f).Split('-');
+                    if (range.Length == 2 && long.TryParse(range[0], out var from) && long.TryParse(range[1], out var to) && from <= id && id <= to) file = f;
+                }
             if (!File.Exists(file)) file += ".json";
             if (!File.Exists(file))
             {
