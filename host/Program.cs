@@ -254,6 +254,7 @@ public static class Program
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--data" && i + 1 < args.Length) dataPath = args[++i];
+            else if (args[i] == "--installed" && i + 1 < args.Length) NativeUtils.installedPackages = args[++i].Split(',');
             else commands.Add(args[i]);
         }
         Directory.CreateDirectory(dataPath);

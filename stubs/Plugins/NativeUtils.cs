@@ -13,9 +13,14 @@ public static class NativeUtils
 		return Setting.VersionNumber;
 	}
 
+	/// <summary>
+	/// The packages installed on the device, named by the host's --installed option (none by default).
+	/// </summary>
+	public static string[] installedPackages = new string[0];
+
 	public static bool CheckInstalled(string _schemeName, string _packageName)
 	{
-		return false;
+		return System.Array.IndexOf(installedPackages, _packageName) >= 0;
 	}
 
 	public static void CopyToClipboard(string _text)
