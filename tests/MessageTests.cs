@@ -25,7 +25,9 @@ public class MessageTests
         // The ticker shows the guild's comments on every page as they come in.
         Assert.True(Harness.Until(() => Harness.Screen.Contains("message/footerLabels/TextLabel: [008bd1]")));
 
+        // A player without a guild posts in the community's log (the guild's takes a guild).
         var page = "Common/pageBaseTr/" + messages.name;
+        Harness.Tap(page + "/button4");
         Host.Execute("type " + page + "/input Hello all");
         Harness.Tap(page + "/submitButton");
         Assert.Contains(page + "/modal/panelGo/bodyLabel: Hello all", Harness.Screen);
@@ -39,6 +41,7 @@ public class MessageTests
     {
         var common = Harness.Home();
         var messages = OpenMessages(common);
+        Harness.Tap("Common/pageBaseTr/" + messages.name + "/button4");
         Harness.Tap("Common/pageBaseTr/" + messages.name + "/submitButton");
         Assert.Contains("modal: " + Localization.instance.Get("COMMON_TITLE_ERR") + " / " + Localization.instance.Get("COMMON_INFO_INPUT_MESSAGE_EMPTY_VERIFY"), Harness.Screen);
         Assert.DoesNotContain(Localization.instance.Get("COMMON_TITLE_CONTRIBUTE_CONF"), Harness.Screen);
