@@ -148,7 +148,8 @@ namespace UnityEngine
             } },
             // The skill list's power-up modal waits hidden until a skill is chosen.
             { "SkillButtonsListComponent", go => ((SkillButtonsListComponent)go.FindComponent(typeof(SkillButtonsListComponent))).skillPowerupModal.gameObject.SetActive(false) },
-            // The lose screen's continue and shop buttons sit in its buttons holder.
+            // The lose screen's continue and shop buttons sit in its buttons holder; the continue
+            // without diamonds waits hidden until a guild battle's loss shows it.
             { "SWFQuestLose", go => {
                 var l = (SWFQuestLose)go.FindComponent(typeof(SWFQuestLose));
                 foreach (GameObject b in new[] { l.continueButtonGo, l.continueNoDiaButtonGo, l.buyButtonGo })
@@ -156,6 +157,7 @@ namespace UnityEngine
                     b.transform.SetParent(l.buttonsGo.transform, false);
                     AddMissing(b, typeof(UIImageButton));
                 }
+                l.continueNoDiaButtonGo.SetActive(false);
             } },
             // The guild monster picker: its "remove from the deck" row.
             { "GuildMonsterButtonsListComponent", go => AddMissing(((ButtonsListComponentBase)go.FindComponent(typeof(GuildMonsterButtonsListComponent))).removeDeckListRowPrefab, typeof(RemoveDeckListRow)) },
@@ -278,9 +280,10 @@ namespace UnityEngine
                 for (int i = 0; i < 12; i++)
                     row.congestionLists.Add((UISprite)BuildObject("congestion" + i, typeof(UISprite), go.m_transform, 1, true).FindComponent(typeof(UISprite)));
             } },
-            // The filter and sort modal and its sort choices start hidden.
+            // The filter and sort modal and its sort choices start hidden; a filter row is a filter.
             { "MultiFilterAndSorterButtonListComponent", go => {
                 var f = (MultiFilterAndSorterButtonListComponent)go.FindComponent(typeof(MultiFilterAndSorterButtonListComponent));
+                AddMissing(f.rowPrefab, typeof(FilterButtonListComponent));
                 f.modalBaseGo.SetActive(false);
                 f.sortSelectModal.gameObject.SetActive(false);
             } },
