@@ -36,9 +36,7 @@ public static class Host
             // The scene marks the shared page parts so that pages don't take them along when they go.
             foreach (PagePartsBase shared in new PagePartsBase[] { common.header, common.footer, common.message, common.background, common.storyTrigger }) shared.sharedParts = true;
             // The header's back button sends its click to Common.
-            var back = common.header.backButtonGo.AddComponent<UIButtonMessage>();
-            back.target = common.gameObject;
-            back.functionName = "HeaderBackButton";
+            PrefabBuilder.Sends(common.header.backButtonGo.transform, common, "HeaderBackButton");
             // The terms panel waits hidden too, until its button (or the tutorial) opens it.
             common.top.termGo.GetComponent<TermParts>();
             common.top.termGo.SetActive(false);

@@ -52,7 +52,7 @@ public class DeckTests
         // Party 2's button opens the decks on it; back on the quest, starting keeps it.
         Harness.Tap(quest + "/Deck/grid/002/changeButton");
         Harness.WaitFor(common, "UserDecks");
-        Harness.Tap("Common/header/backButtonGo", "HeaderBackButton");
+        Harness.Tap("Common/header/backButtonGo");
         Harness.WaitFor(common, "QuestSelect");
         Harness.Tap(quest + "/QuestSelect/startButton");
         Assert.Equal("002", common.loadingPage.pageMessage.data["party_id"]);

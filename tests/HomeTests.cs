@@ -19,7 +19,7 @@ public class HomeTests
         // The footer's Menu stacks on Home; the header's back button returns to it.
         Harness.Tap("Common/footer/buttonsGo", "MenuButton");
         Harness.WaitFor(common, "Menu");
-        Harness.Tap("Common/header/backButtonGo", "HeaderBackButton");
+        Harness.Tap("Common/header/backButtonGo");
         Harness.WaitFor(common, "Home");
     }
 

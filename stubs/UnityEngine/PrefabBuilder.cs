@@ -560,7 +560,7 @@ namespace UnityEngine
         }
 
         // The button's UIButtonMessage, sending function to the target's object.
-        static void Sends(Component button, Component target, string function, UIButtonMessage.Trigger trigger = UIButtonMessage.Trigger.OnClick)
+        public static void Sends(Component button, Component target, string function, UIButtonMessage.Trigger trigger = UIButtonMessage.Trigger.OnClick)
         {
             var message = (UIButtonMessage)Engine.AddComponent(button.gameObject, typeof(UIButtonMessage));
             message.target = target.gameObject;
