@@ -37,6 +37,12 @@ public static class Host
             foreach (PagePartsBase shared in new PagePartsBase[] { common.header, common.footer, common.message, common.background, common.storyTrigger }) shared.sharedParts = true;
             // The header's back button sends its click to Common.
             PrefabBuilder.Sends(common.header.backButtonGo.transform, common, "HeaderBackButton");
+            // The overlay's close button sits in the overlay and sends its click to Common.
+            common.overlayModalCloseButtonGo_.transform.parent = common.overlayModalGo.transform;
+            PrefabBuilder.Sends(common.overlayModalCloseButtonGo_.GetComponent<UIImageButton>(), common, "OverlayModalCloseButton");
+            // The footer's ticker texts sit in the ticker, which hides with them.
+            foreach (Component c in new Component[] { common.footer.descriptionLabel1, common.footer.tweenPos1, common.footer.descriptionLabel2, common.footer.tweenPos2 })
+                c.transform.parent = common.footer.descriptionGo.transform;
             // The terms panel waits hidden too, until its button (or the tutorial) opens it.
             common.top.termGo.GetComponent<TermParts>();
             common.top.termGo.SetActive(false);
@@ -58,8 +64,9 @@ public static class Host
                 effect.AddComponent<EffectBase>();
                 effect.SetActive(false);
             }
-            // The modal waits hidden until the code shows it.
+            // The modal and the select modal wait hidden until the code shows them.
             common.modal.gameObject.SetActive(false);
+            common.selectModal.gameObject.SetActive(false);
             return common;
         }
     }

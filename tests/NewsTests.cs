@@ -36,7 +36,7 @@ public class NewsTests
         Assert.True(Host.Find(home + "/IconInfo/noticeGo").activeInHierarchy);
         Harness.Tap(home + "/IconInfo");
         Harness.WaitFor(common, "Infos");
-        Harness.Tap("Common/overlayModalGo", "OverlayModalCloseButton");
+        Harness.Tap("Common/overlayModalGo/overlayModalCloseButtonGo_");
         Harness.WaitFor(common, "Home");
         Assert.False(Host.Find(home + "/IconInfo/noticeGo").activeInHierarchy);
         Assert.Equal(7, PlayerPrefs.GetInt("info_last_read_id"));

@@ -24,6 +24,8 @@
 //     SWFPrologue, which IntroduceText's prefab holds;
 //   * a row's or list component's `list` (ListRowBase.list, ListComponentBase.list): the list
 //     that makes the row sets it; a row placed by other code (a TabList table) has none;
+//   * an actress's `storyViewer` (ActressBase.storyViewer): the story viewer that shows her
+//     sets it; the loading screen's navi has none;
 //   * a field typed as a singleton (a SingletonAppMonoBehaviour<T> subclass, e.g. `common`) is
 //     never built: it points at an enclosing one or the live one in the scene, else stays null;
 //   * a field typed as a page (a PageBase subclass, e.g. Background.quest, PagePartsBase.page)
@@ -280,10 +282,13 @@ namespace UnityEngine
                 for (int i = 0; i < 12; i++)
                     row.congestionLists.Add((UISprite)BuildObject("congestion" + i, typeof(UISprite), go.m_transform, 1, true).FindComponent(typeof(UISprite)));
             } },
-            // The filter and sort modal and its sort choices start hidden; a filter row is a filter.
+            // The filter and sort modal (its filter rows' grid, labels, background and buttons inside)
+            // and its sort choices start hidden; a filter row is a filter.
             { "MultiFilterAndSorterButtonListComponent", go => {
                 var f = (MultiFilterAndSorterButtonListComponent)go.FindComponent(typeof(MultiFilterAndSorterButtonListComponent));
                 AddMissing(f.rowPrefab, typeof(FilterButtonListComponent));
+                foreach (Component c in new Component[] { f.grid, f.countLabel, f.confirmLabel, f.backgroundTr, f.closeButtonTr, f.buttonsTr }) c.transform.parent = f.modalGo.transform;
+                f.modalGo.transform.parent = f.modalBaseGo.transform;
                 f.modalBaseGo.SetActive(false);
                 f.sortSelectModal.gameObject.SetActive(false);
             } },
@@ -896,6 +901,7 @@ namespace UnityEngine
             if (f.FieldType == typeof(GameObject) && (n == "target" || n == "eventReceiver" || n.EndsWith("Target", StringComparison.Ordinal))) return true;
             if (HasBaseNamed(f.FieldType, "Piece") || (HasBaseNamed(f.FieldType, "SWFBase") && f.FieldType.Name != "SWFPrologue")) return true;
             if (n == "list" && (f.DeclaringType.Name == "ListRowBase" || f.DeclaringType.Name == "ListComponentBase" || f.DeclaringType.Name == "GuildEquipmentListRow")) return true;
+            if (n == "storyViewer" && f.DeclaringType.Name == "ActressBase") return true;
             return false;
         }
 
