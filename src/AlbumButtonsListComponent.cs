@@ -286,10 +286,9 @@ public class AlbumButtonsListComponent : ButtonsListComponentBase
 			// that a click cannot select a blocked row.
 			if (_row.document.s("is_user_unit") == "true" && SingletonAppMonoBehaviour<Common>.instance.user.i("leader_unit_id") != _row.document.i("id") && SingletonAppMonoBehaviour<Common>.instance.user.i("helper_unit_id") != _row.document.i("id"))
 			{
-				// The cached entry is dereferenced without a null check, so an owned unit missing
-				// from the user_units cache throws here.
+				// An owned unit missing from the user_units cache is treated as unprotected.
 				Document document = SingletonAppMonoBehaviour<Common>.instance.cache.FindByKey("user_units", "id", _row.document.s("id"));
-				if (!document.b("protected") || (!_row.document.b("unit_alert") && !_row.document.b("wait_alert")))
+				if (document == null || !document.b("protected") || (!_row.document.b("unit_alert") && !_row.document.b("wait_alert")))
 				{
 					bool changed = _row.ChangeSelectCondition(!_row.selected);
 					if (changed)
