@@ -114,7 +114,7 @@ public class AlbumMonsterDetail : DetailPageBase
 
 		rightpanelNameLabel.text = monsterDocument.s("name", string.Empty);
 		// Turns the stored two-character sequence backslash-n into a real line break.
-		rightPanelStoryLabel.text = monsterDocument.s("description", string.Empty).Replace(@"\\n","\n");
+		rightPanelStoryLabel.text = monsterDocument.s("description", string.Empty).Replace(@"\n","\n");
 
 		common.background.ChangeBackgroundMask();
 		common.background.UpdateMaskTr(raderChartDraggablePanel.transform);
