@@ -1033,10 +1033,13 @@ public class AssetResources : SingletonAppMonoBehaviour<AssetResources>
     public void AdvanceLoad()
     {
         // The extra list is read before the cache is cleaned, and the clean runs before any
-        // preload starts. This means every preload and advance asset is downloaded again.
+        // preload starts. The clean only happens with the cleanCache setting on.
         List<string> list = SingletonAppMonoBehaviour<Common>.instance.cache.Get("advance_load_assets").strs();
 
-        Caching.CleanCache();
+        if (cleanCache == CleanCache.True)
+        {
+            Caching.CleanCache();
+        }
 
         foreach (Asset asset in nameAssets.Values)
         {
