@@ -20,6 +20,7 @@ public class Background : MonoBehaviour {
 
     UnityEngine.GameObject ret = (GameObject)Resources.Load("Quest/Background");
     GameObject backgroundObj = (GameObject)Common.instance.InstantiateByRatio(ret);
+    try {
     foreach (var pair in doc) {
       if (pair.Value.has("timezones") && !pair.Value.ints("timezones").Contains(this.timezoneId)) {
         continue;
@@ -77,6 +78,10 @@ public class Background : MonoBehaviour {
         parallaxBackground.SetDocument(pair.Value);
         parallaxBackground.isTexture = true;
       }
+    }
+    } catch {
+      UnityEngine.Object.Destroy(backgroundObj);
+      throw;
     }
     return backgroundObj;
   }
