@@ -21,8 +21,8 @@ public class BgmSettingRow : MonoBehaviour
 		bgmOptions = SingletonAppMonoBehaviour<Common>.instance.cache.Get("user_bgm_options");
 
 		string saveKey = PlayerPrefs.GetString(entry.SaveKey);
-		// A saved asset that is not in the options leaves selectedOption null; ButtonClick reads
-		// its id.
+		// A saved asset that is not in the options leaves selectedOption null; ButtonClick then
+		// checks no row.
 		if (saveKey != string.Empty)
 		{
 			foreach (Document doc in bgmOptions.docs("options"))
@@ -122,7 +122,7 @@ public class BgmSettingRow : MonoBehaviour
 		// 選択しているものにチェック
 		foreach (SelectModalRow row in modal.selectModal.rows)
 		{
-			if (row.option.i("id") == selectedOption.i("id"))
+			if (selectedOption != null && row.option.i("id") == selectedOption.i("id"))
 			{
 				modal.selectModal.RowClick(selectedOption, row);
 			}
