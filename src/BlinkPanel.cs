@@ -35,9 +35,11 @@ public class BlinkPanel : MonoBehaviour
 	public void ShowAndStop ()
 	{
 		playing = false;
-		// Before the first fade starts there is no tween to reset, so the alpha stays unchanged.
-		if (tween == null)
+		// Before the first fade starts there is no tween to reset, so only the alpha is set.
+		if (tween == null) {
+			panel.alpha = 1.0f;
 			return;
+		}
 		
 		tween.Reset ();
 		panel.alpha = 1.0f;
