@@ -198,8 +198,8 @@ public class CarouselBannerParts : PagePartsBase {
 			}	
 		};
 		
-		leftArrowGo.SetActive(true);
-		rightArrowGo.SetActive(true);
+		leftArrowGo.SetActive(banners.Count > 0);
+		rightArrowGo.SetActive(banners.Count > 0);
 	}
 	
 	public void GridRepositionNow () {
@@ -217,7 +217,7 @@ public class CarouselBannerParts : PagePartsBase {
 		}
 		
 		// Rows can be destroyed by a later UpdateContents while this coroutine is waiting.
-		if (_centerGo.GetComponent<CarouselBannerRow>().hasBeenDestroyed) {
+		if (_centerGo == null || _centerGo.GetComponent<CarouselBannerRow>().hasBeenDestroyed) {
 			yield break;
 		}
 		
