@@ -61,7 +61,7 @@ public class CheckInstallParts : PagePartsBase {
 			}
 			
 			if(option.b("open_scheme", false) == true){
-				Application.OpenURL(applicationName);
+				Application.OpenURL(option.s("schemaName", string.Empty));
 			}else{
 				// Reports the installation to the server, which sends back a response that
 				// ResponseFilter handles.
