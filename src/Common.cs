@@ -425,10 +425,9 @@ public class Common: SingletonAppMonoBehaviour<Common> {
             }
             if(cache.consts == null)
             {
-                // Without consts there is no server time to compare against. TimeDiff is then set
-                // to the offset-adjusted device seconds, so Now is not server-corrected on this
-                // path.
-                TimeDiff = CurrentServerTime();
+                // Without consts there is no server time to compare against. TimeDiff is then reset
+                // to 0, so Now is not server-corrected on this path.
+                TimeDiff = 0;
             }
             else
             {
@@ -1270,9 +1269,10 @@ public class Common: SingletonAppMonoBehaviour<Common> {
         }
 
         // With one page or fewer there is nothing to go back to. Only the overlay modal is hidden,
-        // and isLoading stays true.
+        // and loading is allowed again.
         if(pages.Count <= 1){
             HideOverlayModal();
+            SetAsLoadable();
             yield break;
         }
         //前のページを終了する。
