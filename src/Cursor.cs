@@ -22,6 +22,7 @@ public class Cursor : MonoBehaviour
     private CursorParams cursorParams;
     public GameObject hole;
     private CursorMove cursorMove;
+    private Vector3 pressPosition;
     private bool isCursorShow;
     private int showId;
 
@@ -154,8 +155,7 @@ public class Cursor : MonoBehaviour
 
     private IEnumerator WaitForSwipe()
     {
-        // Nothing shown here clears this flag, so the wait continues until the flag is reset
-        // elsewhere.
+        // Cleared by Release when the pointer has moved at least swipePx since Press.
         isWaitUserScreenSwipe = true;
         while(isWaitUserScreenSwipe)
         {
@@ -224,6 +224,7 @@ public class Cursor : MonoBehaviour
     {
         HideLabel();
         HideTouchPanel();
+        isCursorShow = false;
         playing = false;
     }
 
@@ -241,6 +242,7 @@ public class Cursor : MonoBehaviour
     public void Press()
     {
         pressed = true;
+        pressPosition = Input.mousePosition;
         StartCoroutine("WaitForLongPress");
     }
 
@@ -250,6 +252,10 @@ public class Cursor : MonoBehaviour
         if (!isWaitForTime)
         {
             HideTouchPanel();
+        }
+        if (pressed && Vector3.Distance(Input.mousePosition, pressPosition) >= swipePx)
+        {
+            isWaitUserScreenSwipe = false;
         }
         pressed = false;
         isWaitUserScreenTap = false;
