@@ -103,6 +103,7 @@ public class Document
     public Coroutine Load(PageMessage _pageMessage)
     {
         isRequestDone = false;
+        errorType = JSONRequester.ErrorType.None;
         string _endPoint;
         // An explicit "path" overrides the subclass endpoint and is appended to the base URL after
         // unescaping.
@@ -132,6 +133,7 @@ public class Document
     public Coroutine LoadStatic(PageMessage _pageMessage)
     {
         isRequestDone = false;
+        errorType = JSONRequester.ErrorType.None;
         string _endPoint;
         if (_pageMessage.data.ContainsKey("path"))
         {
@@ -194,6 +196,7 @@ public class Document
     {
         // isPrepared is set even on null input, so it means parsing ran, not that it succeeded.
         isList = false;
+        docHashCache.Clear();
         this.json = _json;
         if (_json == null)
         {
