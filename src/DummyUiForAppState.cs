@@ -132,6 +132,8 @@ public partial class DummyUiForAppState : PageBase
 		// the region below back to this object.
 		this.plugin = UuidPlugin.GetInstance();
 		currentServiceType = (int)UuidPlugin.ServiceType.GameServiceGps;
+		this.isApiConnected = false;
+		this.isApiConnectionFailed = false;
 
 		this.plugin.Init(this.name);
 
