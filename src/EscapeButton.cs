@@ -13,8 +13,9 @@ public class EscapeButton : MonoBehaviour
 		// Runs only if the player confirms. The menu is hidden before leaving the stage.
 		_modal.SetCallback(delegate
 		{
+			Quest _quest = quest;
 			menuPopup.Hide();
-			quest.Escape();
+			_quest.Escape();
 		});
 		_modal.ShowYesNoModal();
 	}
