@@ -164,7 +164,9 @@ public class GachaAnimation : MonoBehaviour {
         }
 
         //キラキラ発生
-        StartCoroutine(m_TwincleEnumerator);
+        if (m_TwincleEnumerator != null) {
+            StartCoroutine(m_TwincleEnumerator);
+        }
 
         #region ユーザーデータコール[se,new演出でタッチでもう一度召喚するかスキップか結果表示の分岐作成]
 
@@ -365,6 +367,7 @@ public class GachaAnimation : MonoBehaviour {
         var bm = m_Background.gameObject.GetComponent<UIButtonMessage>();
         bm.functionName = string.Empty;
         m_Scout.Root.FlagHideForce = true;
+        part_txtSet_monster.Root.FlagHideForce = true;
         m_Lottery.Root.FlagHideForce = false;
         m_Lottery.Root.AnimationPlay(m_Lottery.Root.AnimationGetIndexNo("scene3_item"));
         m_Lottery.Root.TableMaterial[12].mainTexture = SingletonAppMonoBehaviour<AssetResources>.instance.GetContents<Texture2D>(curentObj.s("image_for_shadow", string.Empty));
