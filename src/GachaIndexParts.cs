@@ -191,7 +191,7 @@ public class GachaIndexParts : PagePartsBase
         // already be in gachaDocuments at this point or the lookup in UpdateContents throws.
         activeTabId = "2";
         pageButton_1.isEnabled = false;
-        pageButton_1.disabledSprite = "icon-tab_limited_disabled";
+        pageButton_1.disabledSprite = "icon-tab_limited_disable";
         // Tab "1" is the time-limited tab: it is selected and shown with its active sprite only
         // when "began_at" exists and the current time passes IsValidTime.
         if (gachaDocuments.ContainsKey("1"))
@@ -260,7 +260,7 @@ public class GachaIndexParts : PagePartsBase
     {
         gacha = gachaDocuments[activeTabId];
         nameLabel.text = gacha.s("name");
-        descriptionLabel.text = gacha.s("description").Replace("\\\\n", "\n");
+        descriptionLabel.text = gacha.s("description").Replace("\\n", "\n");
         var userGachaPoint = common.cache.Get("user").i("gacha_point");
         var userCoin = common.cache.Get("user_coin").i("amount");
         var pointPrice = gacha.i("point");
