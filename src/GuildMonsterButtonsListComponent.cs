@@ -119,7 +119,7 @@ public class GuildMonsterButtonsListComponent : ButtonsListComponentBase
 		switch (this.mode)
 		{
 		case "select_guild_monster":
-			if (_row.document.Count <= 0) return false;
+			if (_row.document == null || _row.document.Count <= 0) return false;
 			this.ShowDetailPage(_row);
 			break;
 		case "view_guild_monster":
