@@ -232,7 +232,7 @@ public class Messages : PageBase
 
 			// This polls every 0.2 seconds, so the heal button turns off as soon as AP reaches
 			// max_ap.
-			if (_maxAp <= _ap) apHealButton.isEnabled = false;
+			if (_maxAp <= _ap || IsQuestMode()) apHealButton.isEnabled = false;
 			else apHealButton.isEnabled = true;
 
 			yield return new WaitForSeconds(0.2f);
