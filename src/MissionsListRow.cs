@@ -94,9 +94,10 @@ public class MissionsListRow : ListRowBase
         string url = "/missions/receive?";
         url += string.Format("mission_id={0}", document.s("id"));
 
-        // The result dialog is shown only when the response has no "modal" key; with a null
-        // response or a "modal" key the flag is not cleared here.
+        // The result dialog is shown only when the response has no "modal" key; the flag is
+        // cleared for every response, including a null one.
         modal.SetCallback(url, (JSONObject _json) => {
+            ((MissionListParts)this.list).receiveButtonClicked = false;
             if( _json == null ) {
                 return;
             }
