@@ -257,7 +257,10 @@ public class Modal : MonoBehaviour
 
         customGo = null;
 
-        closeButton.gameObject.SetActive(_document.b("show_close_btn", false));
+        if (closeButton != null)
+        {
+            closeButton.gameObject.SetActive(_document.b("show_close_btn", false));
+        }
         closeCallback = null;
 
         overlay.gameObject.SetActive(true);
@@ -592,6 +595,7 @@ public class Modal : MonoBehaviour
             yield return new WaitForSeconds(1f);
             if (_limit < Time.time)
             {
+                isYesTransactionExecuting = false;
                 ShowPageFailedModal(() =>
                 {
                     SingletonAppMonoBehaviour<Common>.instance.InitAndGotoTop();
