@@ -118,7 +118,7 @@ public class MultiFilterAndSorterButtonListComponent : ListComponentBase
         // moves the edges in by 15 each. Example: 3 options gives 2, so height 522.5 - 120 = 402.5
         // and the grid y 67.5 - 30 = 37.5. More than five options leave the layout at full size.
         int hightMinus = 5 - option.docs("options").Count;
-        if (option.docs("options").Count <= 5) hightMinus = 0;
+        if (option.docs("options").Count > 5) hightMinus = 0;
         backgroundTr.localScale = new Vector3(backgroundTr.localScale.x, 522.5f - hightMinus*30f*2f, backgroundTr.localScale.z);
         grid.transform.localPosition = new Vector3(grid.transform.localPosition.x, (67.5f - hightMinus*15f), grid.transform.localPosition.z);
         closeButtonTr.localPosition = new Vector3(closeButtonTr.localPosition.x, 127.5f - hightMinus * 15f, closeButtonTr.localPosition.z);
@@ -322,9 +322,9 @@ public class MultiFilterAndSorterButtonListComponent : ListComponentBase
                     return rlt;
                 }
             }
-            // Full ties return 1 rather than 0, so rows that compare equal on every key have no
-            // fixed order.
-            return 1;
+            // Full ties return 0; the sort is not stable, so rows that compare equal on every key
+            // have no fixed order.
+            return 0;
         });
         return docs;
     }
