@@ -19,7 +19,8 @@ public class ObjectPool : MonoBehaviour {
 		var poolCache = transform.gameObject;
 		// One pool lives on each parent transform; it is added the first time that transform is
 		// used.
-		var pool  = poolCache.GetComponent<ObjectPool>() ?? poolCache.AddComponent<ObjectPool>();
+		var pool  = poolCache.GetComponent<ObjectPool>();
+		if (pool == null) pool = poolCache.AddComponent<ObjectPool>();
 
 		return pool.GetInstance(damageLabelPrefab, initializer);
 	}
