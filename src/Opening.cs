@@ -28,7 +28,7 @@ public class Opening : MonoBehaviour
 
 		mp4 = new AndroidJavaObject("jp.co.beltedor.unity_plugins.Mp4");
 		StartCoroutine("PlayAndroid");
-		// Ending is driven by a fixed one-second wait that runs in parallel with playback.
+		// Ending is driven by a wait that runs in parallel with playback until the play call returns.
 		StartCoroutine("PollingOpeningEnd");
 	}
 
@@ -42,7 +42,7 @@ public class Opening : MonoBehaviour
 
 	public IEnumerator PollingOpeningEnd()
 	{
-		yield return new WaitForSeconds (1);
+		while (mp4 != null) yield return null;
 		OpeningEnd();
 	}
 
