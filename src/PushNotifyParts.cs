@@ -79,8 +79,8 @@ public class PushNotifyParts : PagePartsBase
 		request.Add("text", inputText.text);
 
 		JSONRequester.SendToServer(url, request, delegate(JSONObject _json) {
-			// A null reply leaves the modal open and only clears sended, so the player can try
-			// again.
+			// A null reply leaves the modal open, clears sended and re-enables No, so the player
+			// can try again or close it.
 			if(_json != null)
 			{
 				modal.SetActive(false);
@@ -93,6 +93,7 @@ public class PushNotifyParts : PagePartsBase
 			}
 
 			sended = false;
+			noButton.isEnabled = true;
 
 		});
 
