@@ -428,7 +428,7 @@ public class Quest : PageBase
 		SingletonAppMonoBehaviour<AssetResources>.instance.ClearError();
 		foreach(string _name in questExecuteDocument.assetNames) {
 			Asset _asset = SingletonAppMonoBehaviour<AssetResources>.instance.GetAssetByName(_name);
-			if(_asset.type == "effect" && UserInfo.Instance.QuestEffectCut) {
+			if(_asset == null || (_asset.type == "effect" && UserInfo.Instance.QuestEffectCut)) {
 				continue;
 			}
 			
@@ -713,7 +713,7 @@ public class Quest : PageBase
 				
 				// Effects skipped under the effect cut leave the unit without those effect
 				// objects.
-				if(_asset.type == "effect" && UserInfo.Instance.QuestEffectCut) { continue; }
+				if(_asset == null || (_asset.type == "effect" && UserInfo.Instance.QuestEffectCut)) { continue; }
 				
 				SingletonAppMonoBehaviour<AssetResources>.instance.LoadAssetBundleByName(_name);
 				while(!SingletonAppMonoBehaviour<AssetResources>.instance.IsRequestDone(_name)) {
