@@ -538,17 +538,20 @@ public class SWFQuestClear : SWFBase
 					canceled = false;
 					var _resultExp = _userDoc.f("current_exp") + _exp;
 
-					// On skip, if the result reaches the first table entry, the gauge jumps to the
-					// last table index. Every entry except the last is subtracted. For example,
-					// with table [100,200,300], current 50 and exp 400, the result is 450, the
-					// gauge shows 450-300 = 150, and the index becomes 2.
+					// On skip, if the result reaches the first table entry, the gauge advances
+					// through each entry the result covers, stopping at the last table index.
+					// Each covered entry is subtracted. For example, with table [100,200,300],
+					// current 50 and exp 400, the result is 450, the gauge shows 450-300 = 150,
+					// and the index becomes 2.
 					if(needExpTable[0] <= _resultExp) {
 						float _totalNeededExp = 0;
-						for (int i = 0; i < needExpTable.Count-1; i++) {
-							_totalNeededExp += needExpTable[i];
+						int _level = 0;
+						while (_level < needExpTable.Count-1 && _totalNeededExp + needExpTable[_level] <= _resultExp) {
+							_totalNeededExp += needExpTable[_level];
+							_level++;
 						}
 						currentGaugeExp = _resultExp - _totalNeededExp;
-						expIndex = new EncryptInt(needExpTable.Count-1);
+						expIndex = new EncryptInt(_level);
 						ShowLevelup();
 					} else {
 						currentGaugeExp = _userDoc.f("current_exp") + _exp;
