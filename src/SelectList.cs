@@ -42,6 +42,7 @@ public class SelectList : MonoBehaviour {
 
 	void Start() {
 		foreach (Transform trans in grid.transform) Destroy(trans.gameObject);
+		grid.transform.DetachChildren();
 		foreach (var e in titles) {
 			GameObject row = (GameObject)Common.instance.InstantiateByRatio(rowPrefab);
 			row.SetActive(true);

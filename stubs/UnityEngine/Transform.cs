@@ -71,6 +71,8 @@ namespace UnityEngine
 
         public Transform GetChild(int index) { return m_children[index]; }
 
+        public void DetachChildren() { foreach (Transform c in m_children.ToArray()) c.SetParent(null, true); }
+
         public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 
         // Finds a child by path ("a/b/c"); inactive children too. On built objects a missing child is
