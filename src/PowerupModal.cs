@@ -162,7 +162,7 @@ public class PowerupModal : MonoBehaviour {
 			return false;
 		}
 
-		if(powerupItem.HasCount() < tmp) {
+		if(powerupItem == null || powerupItem.HasCount() < tmp) {
 			warningLabel.enabled = false;
 			return false;
 		}

@@ -60,7 +60,7 @@ public class SkillPowerupModal : PowerupModal {
 		if (seedSkillDocument == null) {
 			// Item mode starts at as many items as are owned, capped at the number that reaches
 			// the next rank: owning 5 with 3 needed gives 3. Fusion mode always uses 1.
-			count = powerupItem.HasCount() <= 0 ? 0 : (int)Mathf.Min(levelCategory.maxItemForNextCategory, powerupItem.HasCount());
+			count = (powerupItem == null || powerupItem.HasCount() <= 0) ? 0 : (int)Mathf.Min(levelCategory.maxItemForNextCategory, powerupItem.HasCount());
 		} else {
 			count = 1;
 		}
@@ -88,7 +88,7 @@ public class SkillPowerupModal : PowerupModal {
 		skillTitle.text = String.Format("【{0}】", document.s("name", string.Empty));
 		skillDescription.text = document.s("description", string.Empty);
 		
-		if (powerupItem.HasCount() <= 0) {
+		if (powerupItem == null || powerupItem.HasCount() <= 0) {
 			warningLabel.enabled = false;
 		} else {
 			CanPowerup(true);
@@ -126,7 +126,7 @@ public class SkillPowerupModal : PowerupModal {
 		countLabel.text = String.Format(Localization.instance.Get("C_POWERUPMODAL_FORMAT_ITEM_NUM"), count.ToString("N0"));
 		upButton.isEnabled   = CanPowerup(true);
 		downButton.isEnabled = CanPowerup(false);
-		if (powerupItem.HasCount() <= 0) {
+		if (powerupItem == null || powerupItem.HasCount() <= 0) {
 			warningLabel.enabled = false;
 		} else {
 			CanPowerup(true);
@@ -146,7 +146,7 @@ public class SkillPowerupModal : PowerupModal {
 		// confirms.
 		string url = Setting.getBaseURL() + String.Format("/user_skills/powerup?uuid={0}&powerup_item_id={1}&count={2}",
 			document.s("uuid", string.Empty),
-			powerupItem.id,
+			powerupItem == null ? (object)string.Empty : powerupItem.id,
 			count);
 		
 		if (seedSkillDocument != null) {

@@ -74,5 +74,11 @@ public class SkillTests
         var next = modal.nextCountLabel.text;
         modal.UpButton();
         Assert.Equal(next, modal.nextCountLabel.text);
+        modal.CancelButton();
+
+        // Kinds 16 to 32 have no power-up item: the player is told so in place of the dialog.
+        common.cache.FindByKey("user_skills", "uuid", "s-2").AddField("skill_id", 16);
+        Harness.Tap(page + "/List/grid/0001");
+        Assert.Contains("modal: " + Localization.instance.Get("C_POWERUPMODAL_TITLE_POWERUP") + " / " + Localization.instance.Get("C_POWERUPMODAL_INFO_POWERUP_POWERUPITEM_NULL"), Harness.Screen);
     }
 }
