@@ -47,14 +47,14 @@ public class SkillWithUnitModal : SkillWithUnitListComponent {
 	}
 
 	/// <summary>
-	/// While a slot holds a skill of the same "id" as the one being placed, that slot wins over
+	/// While a slot holds a skill of the same "skill_id" as the one being placed, that slot wins over
 	/// whatever slot was tapped.
 	/// </summary>
 	protected override int AdjustIndex(int _index) {
 		int i = 0;
 		foreach (Document doc in this.currentRunes) {
 			if (doc != null) {
-				if (doc.i("id") == this.replaceRune.i("id")) {
+				if (doc.i("skill_id") == this.replaceRune.i("skill_id")) {
 					return i;
 				}
 			}
