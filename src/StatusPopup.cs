@@ -18,6 +18,7 @@ public class StatusPopup : PagePartsBase, IPageComponent {
 	private bool isShown = false;
 	private float labelInitialPos;
 	private float bgSpriteInitialWidth;
+	private bool isInitialLayoutCaptured = false;
 	protected Document userDocument;
 
 	void Start () {
@@ -39,8 +40,11 @@ public class StatusPopup : PagePartsBase, IPageComponent {
 		currentApDiff = userDocument.i("current_ap_diff");
 		// Initial width and label position are captured once, so widening in UpdateDisplay always
 		// starts from these and never accumulates.
-		bgSpriteInitialWidth = bgSprite.gameObject.transform.localScale.x;
-		labelInitialPos = expLabelTitle.gameObject.transform.localPosition.x;
+		if (!isInitialLayoutCaptured) {
+			bgSpriteInitialWidth = bgSprite.gameObject.transform.localScale.x;
+			labelInitialPos = expLabelTitle.gameObject.transform.localPosition.x;
+			isInitialLayoutCaptured = true;
+		}
 		UpdateDisplay();
 		yield break;
 	}
@@ -115,14 +119,15 @@ public class StatusPopup : PagePartsBase, IPageComponent {
 			// Re-adding only when the count changes stops the same gain being applied every frame;
 			// "ap" is capped at max_ap.
 			if (diffAp > 0 && diffAp != currentApDiff){
-				currentApDiff = diffAp;
 				Document newUserDoc = userDocument.Clone();
-				int newAp = Mathf.Min(userDocument.i("ap") + currentApDiff, userDocument.i("max_ap"));
+				int newAp = Mathf.Min(userDocument.i("ap") + diffAp - currentApDiff, userDocument.i("max_ap"));
+				currentApDiff = diffAp;
 				newUserDoc.AddField("ap", newAp);
 				newUserDoc.AddField("current_ap_diff", currentApDiff);
 				// Marks the clone as unmodified so the cached copy matches its own contents.
 				newUserDoc.json.originalStr = newUserDoc.json.str;
 				Common.instance.cache.Add("user", newUserDoc);
+				userDocument = newUserDoc;
 			}
 		}
 
