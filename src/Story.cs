@@ -179,7 +179,7 @@ public class Story : PageBase
 			Modal _modal = SingletonAppMonoBehaviour<Common>.instance.modal;
 			Document _nextStory = SingletonAppMonoBehaviour<Common>.instance.cache.Get("stories").doc(pageMessage.data["chapter_id"]).docList.Find((Document _doc) => _doc.s("id") == _nextStoryId);
 			// If the next story is not in the cache, the page closes without asking.
-			if (_nextStory.Count <= 0)
+			if (_nextStory == null || _nextStory.Count <= 0)
 			{
 				common.CurrentPageCloseAndBack();
 				return;

@@ -70,6 +70,15 @@ public class StoryTests
         Harness.WaitFor(common, "ChaptersAndStories");
         Assert.False(common.modal.IsShow());
         Assert.Equal(new[] { "The Journey Begins", "The Forest Road" }, Rows(common));
+
+        // A next story in another chapter isn't offered either: the story goes back to the list.
+        common.cache.Get("stories").doc("1").docList[0].AddField("next_story_id", "103");
+        Harness.Tap(Harness.Page(common) + "/List/grid/0000");
+        Harness.WaitFor(common, "Story");
+        Line(Viewer);
+        Harness.Tap(Viewer + "/skipButtonGo");
+        Harness.WaitFor(common, "ChaptersAndStories");
+        Assert.False(common.modal.IsShow());
     }
 
     [Fact]
