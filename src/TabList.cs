@@ -402,8 +402,9 @@ public class TabList : PageBase
         foreach (var doc in tabDocument.docs("rows"))
         {
             // The row prefab is chosen by prefab name and column count, e.g. "Body/Item_3"; Find
-            // throws rather than returning null if that child is absent.
-            var prefab = transform.Find("Body/" + doc.s("prefab") + "_" + tabDocument.s("col", "3")).gameObject;
+            // returns null if that child is absent.
+            var prefabTr = transform.Find("Body/" + doc.s("prefab") + "_" + tabDocument.s("col", "3"));
+            var prefab = (prefabTr != null) ? prefabTr.gameObject : null;
             go = null;
 
             switch (doc.s("prefab"))
@@ -590,9 +591,9 @@ public class TabList : PageBase
 
     public override void OnRequireDocumentUpdated(string _transactionId, string _key)
     {
-        // The same transaction can report several updated keys; only the first report per
-        // transaction is handled.
-        if (lastTransactionId == _transactionId)
+        // The same transaction can report several updated keys; the tab config key is handled
+        // once per transaction.
+        if (_key != option.s("tab_config") || lastTransactionId == _transactionId)
         {
             return;
         }
