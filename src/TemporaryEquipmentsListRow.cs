@@ -23,6 +23,7 @@ public class TemporaryEquipmentsListRow : ListRowBase
 		// contents.
 		timeTitleLabel.gameObject.SetActive(false);
 		timeLabel.gameObject.SetActive(false);
+		updateButton.isEnabled = true;
 
 		// A missing "te_ended_at" reads as 0, which is never later than the server time, so the
 		// row stays unlocked.
