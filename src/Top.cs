@@ -386,10 +386,12 @@ public class Top : PageBase {
 		Debug.Log ("CancelAssestLoading");
 		this.common.asset.CancelAllLoading();
 		// Stops the watcher by its string name, so it must still be started by that name;
-		// isLoading is not cleared here, so anything waiting on the flag keeps waiting.
+		// isLoading and the loading indicator are cleared here in its place.
 		StopCoroutine("WatchAssetLoading");
 		
 		this.cancelAdvanceLoadButton.gameObject.SetActive(false);
+		this.isLoading = false;
+		SingletonAppMonoBehaviour<Common>.instance.loading.Hide();
 		
 		// ロード終了に見える状態にする
 		ShowGameStartSprite();
