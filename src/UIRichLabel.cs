@@ -40,6 +40,7 @@ public class UIRichLabel : MonoBehaviour {
 
 	[Multiline(10)] public string mText = string.Empty;
 	List<Element> elms = new List<Element>();
+	int parseCount = 0;
 
 
 	/// <summary>
@@ -77,6 +78,7 @@ public class UIRichLabel : MonoBehaviour {
 		foreach( Transform t in transform )
 			GameObject.Destroy( t.gameObject );
 		elms.Clear ();
+		parseCount++;
 
 		Document doc = new Document( jsonText );
 		List<Document> parts = doc.docs( "parts" );
@@ -124,12 +126,16 @@ public class UIRichLabel : MonoBehaviour {
 	{
 		string _name = new JSONObject (e.content) ["name"].str;
 		string _res = new JSONObject (e.content) ["res"].str;
+		int _count = parseCount;
 
 		SingletonAppMonoBehaviour<AssetResources>.instance.LoadAssetBundleByName (_name);
 		// Polls every 0.1 seconds until the bundle request reports done.
 		while (!SingletonAppMonoBehaviour<AssetResources>.instance.IsRequestDone (_name)) {
 			yield return new WaitForSeconds (0.1f);
 		}
+
+		if (_count != parseCount)
+			yield break;
 
 		GameObject _prefab = SingletonAppMonoBehaviour<AssetResources>.instance.GetContents<GameObject> (_name, _res);
 		GameObject go = (GameObject)SingletonAppMonoBehaviour < Common>.instance.InstantiateByRatio(_prefab);
