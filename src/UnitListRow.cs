@@ -167,6 +167,7 @@ public class UnitListRow : PieceListRowBase
 	public GameObject awakeIconGo;
 	public UITexture powerupImage;
 	private GameObject exchangeModalPrefab_;
+	private int powerupGeneration;
 	public GameObject hasRecordGo
 	{
 		get
@@ -454,6 +455,7 @@ public class UnitListRow : PieceListRowBase
 	}
 	public override void UpdateContents()
 	{
+		this.powerupGeneration++;
 		// A null, empty or "hide" document shows the no-record objects instead of filling the row,
 		// matching the loading-label rule in SetOption.
 		if (this.document != null && this.document.Count > 0 && !this.document.b("hide"))
@@ -872,6 +874,7 @@ public class UnitListRow : PieceListRowBase
 		{
 			yield break;
 		}
+		int generation = this.powerupGeneration;
 		// Only a page holding a QuestSelectPartsV2 and a unit document with "powerups" enters the
 		// refresh loop; otherwise the coroutine ends after one pass and the label keeps the plain
 		// text set by SetStatusUI.
@@ -879,12 +882,10 @@ public class UnitListRow : PieceListRowBase
 		{
 			if (parts is QuestSelectPartsV2 && unitDoc.has("powerups"))
 			{
-				// This loop never ends by itself; it re-renders the label every 0.1 seconds for as
-				// long as the coroutine lives on the list, so the shown boost follows changes to
-				// the selected quest. It is started once per status part on each UpdateContents,
-				// so repeated refreshes of the same row add further loops rather than replacing
-				// the earlier one.
-				while (true)
+				// This loop re-renders the label every 0.1 seconds, so the shown boost follows
+				// changes to the selected quest. It is started once per status part on each
+				// UpdateContents and ends when the row is refreshed again or destroyed.
+				while (generation == this.powerupGeneration && !this.hasBeenDestroyed)
 				{
 					int index = 0;
 					bool powerup = false;
