@@ -46,7 +46,7 @@ public class UuidRequesterAndroid : MonoBehaviour
 	private string savingData = null;
 
 	// watchdog
-	private static UuidRequesterAndroid instance = new UuidRequesterAndroid();
+	private static UuidRequesterAndroid instance = null;
 	private UuidPlugin.ServiceType currentServiceType = UuidPlugin.ServiceType.None;
 
 	#endregion
@@ -65,6 +65,11 @@ public class UuidRequesterAndroid : MonoBehaviour
 
 	public static UuidRequesterAndroid GetInstance()
 	{
+		if (UuidRequesterAndroid.instance == null) {
+			GameObject go = new GameObject("UuidRequesterAndroid");
+			DontDestroyOnLoad(go);
+			UuidRequesterAndroid.instance = go.AddComponent<UuidRequesterAndroid>();
+		}
 		return UuidRequesterAndroid.instance;
 	}
 
@@ -123,6 +128,7 @@ public class UuidRequesterAndroid : MonoBehaviour
 
 		// When already connected, no connect call is made and WaitForConnect returns immediately.
 		if (!isApiConnected) {
+			isApiConnectionFailed = false;
 			bool connectResult;
 			// Only the first call uses Connect with a service type; every later one uses
 			// Reconnect, which reconnects to whatever service was chosen first.
