@@ -138,7 +138,7 @@ public class AlbumUnitDetail : DetailPageBase
 		common.header.UpdateTitleLabel(unitDocument.s("name", string.Empty), "- Unit -");
 
 		rightpanelNameLabel.text = unitDocument.s("name", string.Empty);
-		rightPanelStoryLabel.text = unitDocument.s("description", string.Empty).Replace(@"\\n","\n");
+		rightPanelStoryLabel.text = unitDocument.s("description", string.Empty).Replace(@"\n","\n");
 
 		rightPanelSummaryLabel1.text = unitDocument.s("attr_name", string.Empty);
 		rightPanelSummaryLabel2.text = common.cache.Enum("country", unitDocument.s("country_id", string.Empty), "name");
