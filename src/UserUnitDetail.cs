@@ -246,7 +246,7 @@ public class UserUnitDetail : DetailPageBase
         StartCoroutine(this.SetImageAsset("unit/unit_large_" + unitDocument.s("id"), detailImage));
         nameLabel.text = unitDocument.s("name");
         // Turns literal backslash-n sequences in the text into real line breaks.
-        descriptionLabel.text = unitDocument.s("description").Replace(@"\\n", "\n");
+        descriptionLabel.text = unitDocument.s("description").Replace(@"\n", "\n");
 
         detailImageOriginalPosition = detailImage.transform.localPosition;
 
