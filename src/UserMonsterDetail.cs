@@ -233,9 +233,8 @@ public class UserMonsterDetail : DetailPageBase
 		
 		StartCoroutine(this.SetTexture("monster/monster_large_ns_" + monsterDocument.s("id"), detailImage, null));
 		nameLabel.text = monsterDocument.s("name");
-		// The stored text holds two backslashes followed by n for a line break. These are turned
-		// into real newlines here.
-		descriptionLabel.text = monsterDocument.s("description").Replace("\\\\n", "\n");
+		// Turns the stored two-character sequence backslash-n into a real line break.
+		descriptionLabel.text = monsterDocument.s("description").Replace("\\n", "\n");
 		detailImageOriginalPosition = this.detailImage.transform.localPosition;
 		
 		if (onlyInfo) {
