@@ -1,4 +1,4 @@
-// Battle (issue 19): the Quest page, reached from quest select's Start (or opened with the page
+// Battle: the Quest page, reached from quest select's Start (or opened with the page
 // message that button sends), played as the player plays it.
 using System.Linq;
 using UnityEngine;

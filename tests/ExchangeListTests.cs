@@ -1,4 +1,4 @@
-// The tabbed medal exchange (issue 44): Home's pickup info opens it; item rows carry an exchange
+// The tabbed medal exchange: Home's pickup info opens it; item rows carry an exchange
 // button as a row widget, the story-unit tab wraps unit rows.
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Raids (issue 29): a raid monster appears after a quest, the Raid page lists the raids, calls
+// Raids: a raid monster appears after a quest, the Raid page lists the raids, calls
 // for help, shows the members and starts the raid battle.
 using UnityEngine;
 using Xunit;

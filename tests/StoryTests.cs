@@ -1,4 +1,4 @@
-// Reading stories (issue 20): Menu → stories → a chapter → a story, and the page story shown once.
+// Reading stories: Menu → stories → a chapter → a story, and the page story shown once.
 using System.Linq;
 using UnityEngine;
 using Xunit;

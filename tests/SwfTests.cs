@@ -1,4 +1,4 @@
-// SWF effects and the opening movie (issue 40): the effects the program plays end and remove
+// SWF effects and the opening movie: the effects the program plays end and remove
 // themselves.
 using System.Linq;
 using UnityEngine;

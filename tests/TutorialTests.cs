@@ -1,4 +1,4 @@
-// The tutorial (issue 15): a new player's way from the title's start to Home, and its refusals.
+// The tutorial: a new player's way from the title's start to Home, and its refusals.
 using System.Linq;
 using UnityEngine;
 using Xunit;
