@@ -432,7 +432,7 @@ public class Piece : AppMonoBehaviour
     
     public float largeness
     {
-        get { return ((float)document.f("offset_y_base") + (float)document.f("front_offset_x_base")) * imageScale; }
+        get { return (document.f("offset_y_base") + document.f("front_offset_x_base")) * imageScale; }
     }
 
     public float GetAttributeGuardRate(Attr attr)
@@ -508,7 +508,7 @@ public class Piece : AppMonoBehaviour
         };
         _originalAttributeGuardRate = new Dictionary<Attr, float>()
         {
-            {Attr.Fire, (float)document.f("fire_guard_rate", 1.0f)},
+            {Attr.Fire, document.f("fire_guard_rate", 1.0f)},
             {Attr.Water, document.f("water_guard_rate", 1.0f)},
             {Attr.Wind, document.f("wind_guard_rate", 1.0f)},
             {Attr.Light, document.f("light_guard_rate", 1.0f)},

@@ -743,7 +743,7 @@ public class Quest : PageBase
 		if(!_hasError) {
 			try {
 				Unit _helpUnit = AddUnit(_unitDocument);
-				_helpUnit.helpUserName(string.Format("{0}(Lv.{1})", _helpName , (int)_unitDocument.i("level")), (string)_unitDocument.s("text_color"));
+				_helpUnit.helpUserName(string.Format("{0}(Lv.{1})", _helpName , _unitDocument.i("level")), _unitDocument.s("text_color"));
 			}
 			catch (System.Exception e) {
 				Debug.LogWarning("PrepareAndAddUnit Exception : \n" + e.Message + ":\n" + e.ToString());
