@@ -186,13 +186,13 @@ public class UuidRequesterAndroid : MonoBehaviour
 		switch (type) {
 			case UuidPlugin.ServiceType.State:
 				return ManipulatePlugin(() => {
-					plugin.GetUuidFromAppState(5, true);
+					plugin.GetUuidFromAppState(MAX_RETRY_COUNT, true);
 				});
 			case UuidPlugin.ServiceType.SavedGames:
 				return ManipulatePlugin(
 					() => {
 						plugin.GetUuidFromSavedGame(
-							5,
+							MAX_RETRY_COUNT,
 							true
 						);
 					}
@@ -207,13 +207,13 @@ public class UuidRequesterAndroid : MonoBehaviour
 		switch (type) {
 			case UuidPlugin.ServiceType.State:
 				return ManipulatePlugin(() => {
-					plugin.SetUuidToAppState(uuid, 5, true);
+					plugin.SetUuidToAppState(uuid, MAX_RETRY_COUNT, true);
 				});
 			case UuidPlugin.ServiceType.SavedGames:
 				return ManipulatePlugin(() => {
 					plugin.SetUuidToSavedGame(
 						uuid,
-						5,
+						MAX_RETRY_COUNT,
 						false
 					);
 				});
