@@ -61,17 +61,17 @@ public class ControllerPanelBase : MonoBehaviour {
     this.titleLabel.gameObject.SetActive(true);
   }
 
-  public virtual void OnSwipe(bool isSwipeUp) {
+  public virtual void OnSwipe(bool isSwipeDown) {
     if (!this.isUsable) {
       return;
     }
     if (this.unit == null) {
       return;
     }
-    // Swipe up lowers the image unless the unit is already retreating; swipe down raises it unless
+    // Swipe down lowers the image unless the unit is already retreating; swipe up raises it unless
     // the unit is already walking. Subclasses react in SetPairControllerPosition when the tween
     // ends.
-    if (isSwipeUp) {
+    if (isSwipeDown) {
       if (this.unit.act != Act.Back) {
         TweenPosition tween = TweenPosition.Begin(this.pieceGo, DURATION, this.downPos);
         tween.eventReceiver = this.gameObject;

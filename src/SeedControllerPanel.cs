@@ -221,7 +221,7 @@ public class SeedControllerPanel : ControllerPanelBase
   /// <summary>
   /// Swipes are deliberately ignored on summon panels.
   /// </summary>
-  public override void OnSwipe(bool isSwipeUp) {
+  public override void OnSwipe(bool isSwipeDown) {
     return;
   }
 

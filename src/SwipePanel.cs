@@ -62,8 +62,8 @@ public class SwipePanel : MonoBehaviour
     // Movement of exactly swipePx or less counts as a tap and is sent as OnClick at the release
     // point.
     if (swipePx < Mathf.Abs(releaseMousePosition.y - pressMousePosition[UICamera.currentTouchID].y)) {
-      var isSwipeUp = (releaseMousePosition.y - pressMousePosition[UICamera.currentTouchID].y) < 0;
-      sendMessageToBack(pressMousePosition[UICamera.currentTouchID], "OnSwipe", isSwipeUp);
+      var isSwipeDown = (releaseMousePosition.y - pressMousePosition[UICamera.currentTouchID].y) < 0;
+      sendMessageToBack(pressMousePosition[UICamera.currentTouchID], "OnSwipe", isSwipeDown);
     } else {
       sendMessageToBack(releaseMousePosition, "OnClick");
     }
@@ -72,10 +72,10 @@ public class SwipePanel : MonoBehaviour
     sendMessageToBack(pressMousePosition[UICamera.currentTouchID], "OnPress", false);
   }
 
-  void sendMessageToBack(Vector3 _screenPoint, string _message, bool _isSwipeUp = false) {
+  void sendMessageToBack(Vector3 _screenPoint, string _message, bool _value = false) {
     var hits = quest.common.BackRaycastHits(_screenPoint, transform, 1f);
     foreach (RaycastHit hit in hits) {
-      hit.collider.gameObject.SendMessage(_message, _isSwipeUp);
+      hit.collider.gameObject.SendMessage(_message, _value);
     }
   }
 

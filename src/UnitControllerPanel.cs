@@ -279,7 +279,7 @@ public class UnitControllerPanel : ControllerPanelBase {
         }
     }
 
-    public override void OnSwipe( bool isSwipeUp )
+    public override void OnSwipe( bool isSwipeDown )
     {
         if( unit == null ){
             return;
@@ -291,9 +291,9 @@ public class UnitControllerPanel : ControllerPanelBase {
 
         quest.common.audioManager.PlaySE( "sound/S-3" );
 
-        // Swiping up tweens the piece down and sends the unit back. Swiping down tweens it to its
+        // Swiping down tweens the piece down and sends the unit back. Swiping up tweens it to its
         // start position, unflips the sprite and sets it idle.
-        if( isSwipeUp ){
+        if( isSwipeDown ){
             TweenPosition tween = TweenPosition.Begin( pieceGo, DURATION, downPos );
             tween.eventReceiver = gameObject;
 
