@@ -114,8 +114,6 @@ public class MissionsListRow : ListRowBase
                     )
                 );
 
-                ((MissionListParts)this.list).receiveButtonClicked = false;
-
                 modalInner.ShowOkModal();
             }
         });
