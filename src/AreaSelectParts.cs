@@ -149,8 +149,7 @@ public class AreaSelectParts : SelectListParts
 				qButton.Init(_doc2, this);
 				qButton.areaDoc = _doc;
 				
-				// Each difficulty adds at most 1 however often it was cleared. An area with no
-				// quests gives a total of 0, and this division throws.
+				// Each difficulty adds at most 1 however often it was cleared.
 				_areaClear += Mathf.Min(1, int.Parse(_doc2.s("normal_clear")));
 				_areaClear += Mathf.Min(1, int.Parse(_doc2.s("hard_clear")));
 				_areaClear += Mathf.Min(1, int.Parse(_doc2.s("very_hard_clear")));
@@ -159,8 +158,8 @@ public class AreaSelectParts : SelectListParts
 			grid.sorted = true;
 			grid.repositionNow = true;
 			
-			// Integer percent rounded down, e.g. 7 of 12 gives 58.
-			areaListRow.percentage = (EncryptInt)(_areaClear * 100 / _totalClear);
+			// Integer percent rounded down, e.g. 7 of 12 gives 58; an area with no quests gives 0.
+			areaListRow.percentage = (EncryptInt)(_totalClear > 0 ? _areaClear * 100 / _totalClear : 0);
 		}
 		
 		// _i has counted down to 0, so this is always 1.

@@ -43,4 +43,18 @@ public class QuestSelectTests
         Assert.Equal("QuestSelect", common.loadingPage.type);
         Assert.Contains("titleRightLabel: Deep Woods", Harness.Screen);
     }
+
+    [Fact]
+    public void AnAreaWithNoQuestsYetIsListedAtNoneCleared()
+    {
+        var common = Harness.Home();
+        Harness.Tap("Common/footer/buttonsGo", "QuestButton");
+        Harness.WaitFor(common, "StageSelect");
+        Harness.Tap(Harness.Page(common) + "/List/grid/0001");
+        Harness.WaitFor(common, "AreaSelect", shown: true);
+        var none = string.Format(Localization.instance.Get("C_AREALISTROW_STATE_ACHIEVEMENT"), 0);
+        Assert.Contains("AreaSelect/grid/002/achivementLabel: " + none, Harness.Screen);
+        Assert.Contains("AreaSelect/grid/001/areaLabel: Sunken Gate", Harness.Screen);
+        Assert.Contains("AreaSelect/grid/001/achivementLabel: " + none, Harness.Screen);
+    }
 }

@@ -108,7 +108,7 @@ public class StoryTests
     // Home → footer Quest → the second stage → Dune Road → Start, as the player goes.
     static void StartDuneRoad(Common common)
     {
-        Harness.ToQuestSelect(common, "0001", "001", "99994");
+        Harness.ToQuestSelect(common, "0001", "002", "99994");
         Harness.Tap(Harness.Page(common) + "/QuestSelect/startButton");
     }
 
